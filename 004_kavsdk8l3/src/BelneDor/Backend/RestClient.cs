@@ -1,0 +1,9 @@
+namespace BelneDor.Backend
+{
+    /// <summary>
+    /// Currently has no members.
+    /// </summary>
+    public class RestClient
+    {
+    }
+}
