@@ -7,6 +7,7 @@ namespace kavsdk8l3.Enums
         KDD_MEDIUM = 2u,
         KDD_LOW = 4u,
         KDD_INFORMATIONAL = 8u,
+        KDD_CRIT = 0x10u,
         /// <summary>
         /// Equals 1|2|4|8. Without Flags, a combination such as 3 prints as a number.
         /// </summary>
