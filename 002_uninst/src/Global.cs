@@ -77,7 +77,14 @@ namespace uninst
 			StringBuilder sbProgramPath = new StringBuilder(260);
 			// 260 matches MAX_PATH, the buffer size this shell call expects. The return value is
 			// not checked, so on failure startMenuFolder begins with an empty path.
-			SHGetSpecialFolderPath(IntPtr.Zero, sbProgramPath, CSIDL_COMMON_PROGRAMS, false);
+			if (Platform.IsWindows)
+			{
+				SHGetSpecialFolderPath(IntPtr.Zero, sbProgramPath, CSIDL_COMMON_PROGRAMS, false);
+			}
+			else
+			{
+				sbProgramPath.Append("/usr/share/applications");
+			}
 
 			// The default value of the App Paths key gives the installed exe. If it is unreadable,
 			// the uninstaller's own path is used, so parentFolder falls back to the folder this
@@ -143,7 +150,11 @@ namespace uninst
 				// The AV service is always unregistered with the 32-bit installutil, while
 				// BelneDor uses the framework matching the OS bitness. Both paths are
 				// built from the uninstaller's own folder, not from parentFolder.
-				StartProcess($"{InstallUtilPath32}", $"/u \"{System.Windows.Forms.Application.StartupPath}{Path.DirectorySeparatorChar}RensaRixAV.exe\"", wait: true);
+				// installutil and Windows services exist only on Windows.
+				if (Platform.IsWindows)
+				{
+					StartProcess($"{InstallUtilPath32}", $"/u \"{System.Windows.Forms.Application.StartupPath}{Path.DirectorySeparatorChar}RensaRixAV.exe\"", wait: true);
+				}
 			}
 			catch
 			{
@@ -180,7 +191,10 @@ namespace uninst
 
 			try
 			{
-				StartProcess($"{InstallUtilPath}", $"/u \"{System.Windows.Forms.Application.StartupPath}{Path.DirectorySeparatorChar}BelneDor.exe\"", wait: true);
+				if (Platform.IsWindows)
+				{
+					StartProcess($"{InstallUtilPath}", $"/u \"{System.Windows.Forms.Application.StartupPath}{Path.DirectorySeparatorChar}BelneDor.exe\"", wait: true);
+				}
 			}
 			catch
 			{
@@ -451,6 +465,14 @@ namespace uninst
 							buttons: MessageBoxButtons.OK, icon: MessageBoxIcon.Information);
 						}
 					}
+				}
+
+				if (Platform.IsLinux)
+				{
+					// The same job as uninst.bat for sh: remove the install folder, then the script itself.
+					File.WriteAllText(ltDataDir + "/uninst.sh", "rm -rf \"" + parentFolder.FullName + "\"\nrm -f \"$0\"\n");
+					StartProcess("/bin/sh", ltDataDir + "/uninst.sh", string.Empty, true, true, false);
+					return;
 				}
 
 				// The batch file is written to the temp log folder rather than the install folder
