@@ -14,7 +14,7 @@ namespace RensaRix.Shared
         public Guid guid { get; private set; }
         public CommandIDs CommandID { get; private set; }
         public ResponseIDs ResponseID { get; private set; }
-        public string Info { get; private set; }
+        public string Info { get; set; }
 
         /// <summary>
         /// A Standby_* id asks the correspondent for a reply.

@@ -15,12 +15,16 @@ namespace RensaRix.Shared
     /// </summary>
     public sealed class CrossProcessMutex
     {
-        private const int LOCK_EX = 2;
-        private const int LOCK_NB = 4;
-        private const int LOCK_UN = 8;
+        internal const int LOCK_SH = 1;
+        internal const int LOCK_EX = 2;
+        internal const int LOCK_NB = 4;
+        internal const int LOCK_UN = 8;
 
         [DllImport("libc", SetLastError = true)]
-        private static extern int flock(int fd, int operation);
+        internal static extern int flock(int fd, int operation);
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int chmod(string path, uint mode);
 
         /// <summary>
         /// The folder every process sees, holding the lock files and the files the maps lie on.
@@ -42,7 +46,7 @@ namespace RensaRix.Shared
         /// </summary>
         public CrossProcessMutex(string name)
         {
-            p_LockFile = new FileStream(SharedPath(name), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            p_LockFile = OpenShared(name);
         }
 
         public static implicit operator CrossProcessMutex(Mutex mutex)
@@ -56,6 +60,17 @@ namespace RensaRix.Shared
         public static string SharedPath(string name)
         {
             return Path.Combine(SharedFolder, name.Replace('\\', '.'));
+        }
+
+        /// <summary>
+        /// Opens the file of a name in SharedFolder, made readable and writable by every user as the Windows code
+        /// grants the world full control of its mutexes and maps (the service and the UI may run as different users).
+        /// </summary>
+        internal static FileStream OpenShared(string name)
+        {
+            FileStream file = new FileStream(SharedPath(name), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete);
+            chmod(file.Name, 438); // 0666
+            return file;
         }
 
         public bool WaitOne()

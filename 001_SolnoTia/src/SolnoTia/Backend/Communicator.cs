@@ -27,8 +27,12 @@ namespace SolnoTia.Backend
             public static int TIMEOUT_MS = 60_000;
             private static object debug_lock = new object();
 
-            public static Mutex GetMutex(string mutex_name, bool initially_owned = false)
+            public static CrossProcessMutex GetMutex(string mutex_name, bool initially_owned = false)
             {
+                if (Platform.IsLinux)
+                {
+                    return new CrossProcessMutex(mutex_name);
+                }
                 if (Mutex.TryOpenExisting(mutex_name, out Mutex retrievedMutex))
                 {
                     return retrievedMutex;
@@ -44,11 +48,15 @@ namespace SolnoTia.Backend
                 return retrievedMutex;
             }
 
-            public static MemoryMappedFile GetMemoryMappedFile(string map_name, int size, Mutex mutex, bool clean_start = false)
+            public static MemoryMappedFile GetMemoryMappedFile(string map_name, int size, CrossProcessMutex mutex, bool clean_start = false)
             {
                 try
                 {
                     mutex.WaitOne();
+                    if (Platform.IsLinux)
+                    {
+                        return CrossProcessMap.CreateOrOpen(map_name, size);
+                    }
                     MemoryMappedFileSecurity security = new MemoryMappedFileSecurity();
                     security.AddAccessRule(
                         new AccessRule<MemoryMappedFileRights>(
@@ -214,8 +222,8 @@ namespace SolnoTia.Backend
             public MemoryMappedFile marked_guids;
             public string sender_signature;
             public string receiver_signature;
-            public Mutex send_memory_mutex;
-            public Mutex receipt_acknowledgement_memory_mutex;
+            public CrossProcessMutex send_memory_mutex;
+            public CrossProcessMutex receipt_acknowledgement_memory_mutex;
             public Guid last_guid_from_receiver;
 
             public MessageSender(string sender_main_signature, string receiver_main_signature)
@@ -455,8 +463,8 @@ namespace SolnoTia.Backend
             // Read logic
             public MemoryMappedFile sent_messages;
             public MemoryMappedFile marked_guids;
-            public Mutex send_memory_mutex;
-            public Mutex receipt_acknowledgement_memory_mutex;
+            public CrossProcessMutex send_memory_mutex;
+            public CrossProcessMutex receipt_acknowledgement_memory_mutex;
             public string sender_signature;
             public string receiver_signature;
             public bool processing_switch;
@@ -606,6 +614,7 @@ namespace SolnoTia.Backend
                 message = new byte[0];
                 message_guid = new Guid();
                 byte[] guid_read_buffer = new byte[ComSysUtils.GUID_SIZE];
+                bool timed_out = false;
 
                 // *always* reading from the buffer, no matter what
                 try
@@ -613,6 +622,7 @@ namespace SolnoTia.Backend
                     // possible lock here
                     if (!this.send_memory_mutex.WaitOne(ComSysUtils.TIMEOUT_MS))
                     {
+                        timed_out = true;
                         return false;
                     }
 
@@ -668,7 +678,7 @@ namespace SolnoTia.Backend
                 }
                 finally
                 {
-                    this.send_memory_mutex.ReleaseMutex();
+                    if (!timed_out) this.send_memory_mutex.ReleaseMutex();
                 }
 
                 this.EraseSentMessageGUID();
@@ -693,6 +703,10 @@ namespace SolnoTia.Backend
                         }
                         ComSysUtils.SafeWriteToMemoryMapDebugLog("-----" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fffffffK") + " -UI- Dispose accessor\n");
                     }
+                    else
+                    {
+                        timed_out = true;
+                    }
                 }
                 catch (Exception e)
                 {
@@ -701,7 +715,7 @@ namespace SolnoTia.Backend
                 }
                 finally
                 {
-                    this.receipt_acknowledgement_memory_mutex.ReleaseMutex();
+                    if (!timed_out) this.receipt_acknowledgement_memory_mutex.ReleaseMutex();
                 }
 
                 return true;
@@ -780,9 +794,9 @@ namespace SolnoTia.Backend
         {
             switch (responseID)
             {
-                case ResponseIDs.Standby_OK:
-                case ResponseIDs.Standby_SuccessFail:
-                case ResponseIDs.Standby_YesNoCancel:
+                case ResponseIDs.Response1:
+                case ResponseIDs.Response2:
+                case ResponseIDs.Response3:
                     Global.LogEvent(GetType(), new Exception("Invalid Response ID, use SendResponse instead"), false, true, true);
                     return null;
                 default:

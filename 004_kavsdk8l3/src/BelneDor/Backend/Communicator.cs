@@ -53,8 +53,12 @@ namespace BelneDor.Backend
 			/// <param name="mutex_name">Mutex name that will identify it uniquely on the machine</param>
 			/// <param name="initially_owned">If true, the owner of this mutex will be the first one in line</param>
 			/// <returns>Mutex instance if obtained, throws exception otherwise</returns>
-			public static Mutex GetMutex(string mutex_name, bool initially_owned = false)
+			public static CrossProcessMutex GetMutex(string mutex_name, bool initially_owned = false)
 			{
+				if (Platform.IsLinux)
+				{
+					return new CrossProcessMutex(mutex_name);
+				}
 				if (Mutex.TryOpenExisting(mutex_name, out Mutex result))
 				{
 					return result;
@@ -77,11 +81,15 @@ namespace BelneDor.Backend
 			/// <param name="size">Size of the memory map in bytes that are to be preallocated</param>
 			/// <param name="mutex">Mutex instance gated for receing access to the memory map</param>
 			/// <returns>Memory mapped file instance if obtained, but otherwise throws exception</returns>
-			public static MemoryMappedFile GetMemoryMappedFile(string map_name, int size, Mutex mutex)
+			public static MemoryMappedFile GetMemoryMappedFile(string map_name, int size, CrossProcessMutex mutex)
 			{
 				try
 				{
 					mutex.WaitOne();
+					if (Platform.IsLinux)
+					{
+						return CrossProcessMap.CreateOrOpen(map_name, size);
+					}
 					MemoryMappedFileSecurity memory_map_security = new MemoryMappedFileSecurity();
 					memory_map_security.AddAccessRule(new System.Security.AccessControl.AccessRule<MemoryMappedFileRights>(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null),
 						MemoryMappedFileRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
@@ -257,9 +265,9 @@ namespace BelneDor.Backend
 		{
 			switch (responseID)
 			{
-				case ResponseIDs.Standby_OK:
-				case ResponseIDs.Standby_SuccessFail:
-				case ResponseIDs.Standby_YesNoCancel:
+				case ResponseIDs.Response1:
+				case ResponseIDs.Response2:
+				case ResponseIDs.Response3:
 					{
 						Global.LogEvent(GetType(), new Exception("Invalid Response ID, use SendResponse instead"), showWindow: true, logLineNumbers: true);
 						return null;
@@ -528,11 +536,11 @@ namespace BelneDor.Backend
 			/// <summary>
 			/// Mutex to be used to gate accesss to the send memory map between sender and receiver processes
 			/// </summary>
-			public Mutex send_memory_mutex;
+			public CrossProcessMutex send_memory_mutex;
 			/// <summary>
 			/// Mutex to be used to gate access to the acknowledement memory map between sender and receiver processes
 			/// </summary>
-			public Mutex receipt_acknowledgement_memory_mutex;
+			public CrossProcessMutex receipt_acknowledgement_memory_mutex;
 			/// <summary>
 			/// Last guid received from the receiver process upon message retrieval through the ack memory bufter
 			/// </summary>
@@ -793,11 +801,11 @@ namespace BelneDor.Backend
 			/// <summary>
 			/// Mutex controlling access to the send memory map file
 			/// </summary>
-			public Mutex send_memory_mutex;
+			public CrossProcessMutex send_memory_mutex;
 			/// <summary>
 			/// Mutex controlling access to the acknowledgement memory map file
 			/// </summary>
-			public Mutex receipt_acknowledgement_memory_mutex;
+			public CrossProcessMutex receipt_acknowledgement_memory_mutex;
 			/// <summary>
 			/// Process signature string for the service
 			/// </summary>
@@ -987,10 +995,12 @@ namespace BelneDor.Backend
 				byte[] guid_bytes = new byte[ComSysUtils.GUID_SIZE];
 				int message_file_size = 0;
 				byte[] message_bytes = new byte[0];
+				bool timed_out = false;
 				try
 				{
 					if (!send_memory_mutex.WaitOne(ComSysUtils.TIMEOUT_MS))
 					{
+						timed_out = true;
 						return false;
 					}
 					using (MemoryMappedViewAccessor accesor = sent_messages.CreateViewAccessor())
@@ -1042,7 +1052,7 @@ namespace BelneDor.Backend
 				}
 				finally
 				{
-					send_memory_mutex.ReleaseMutex();
+					if (!timed_out) send_memory_mutex.ReleaseMutex();
 				}
 				// we need to return a confirmation of reception of the message no matter how it was parsed, errors are up for the GUI side
 				EraseSentMessageGUID();
@@ -1079,6 +1089,10 @@ namespace BelneDor.Backend
 								$"SVC's ReadMessage writes to marked guids - {receiver_signature} -  exited in the finally clause");
 						}
 					}
+					else
+					{
+						timed_out = true;
+					}
 				}
 				catch (Exception e)
 				{
@@ -1087,7 +1101,7 @@ namespace BelneDor.Backend
 				}
 				finally
 				{
-					receipt_acknowledgement_memory_mutex.ReleaseMutex();
+					if (!timed_out) receipt_acknowledgement_memory_mutex.ReleaseMutex();
 				}
 				return true;
 			}

@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using BelneDor.Backend;
+using Newtonsoft.Json;
+using RensaRix.Shared;
+using Xunit;
+
+namespace RensaRix.Tests
+{
+	[Collection("Communicator")]
+	public class ServiceTests
+	{
+		private static Process StartService()
+		{
+			string service = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BelneDor.exe");
+			return Process.Start(new ProcessStartInfo("mono", "\"" + service + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+		}
+
+		// The UI's end of the link, in this process, talks to BelneDor.exe in another; settings saved before a
+		// restart of the service come back after it.
+		[Fact]
+		public void ServiceAnswersAcrossProcessesAndKeepsSettings()
+		{
+			File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BelneDor.settings.json"));
+			Communicator ui = new Communicator("UI-Service", "Service-UI");
+			ui.StartComms();
+			Process service = StartService();
+			try
+			{
+				string log = Path.Combine(Path.GetTempPath(), "RensaRix.Tests.service.txt");
+				Command reply = ui.SendCommand(CommandIDs.LogFile, ResponseIDs.Standby_SuccessFail, JsonConvert.SerializeObject(new LogFileInfo(Path.GetTempPath(), log)), 20).Result;
+				Assert.Equal(ResponseIDs.Response1, reply.ResponseID);
+				Assert.Equal(log, JsonConvert.DeserializeObject<ServiceResponse<StatusCodes, string>>(reply.Info).Data);
+
+				Addons addons = new Addons(true, false, true, false, false, true, false, "*.iso");
+				reply = ui.SendCommand(CommandIDs.SaveAddons, ResponseIDs.Standby_SuccessFail, JsonConvert.SerializeObject(addons), 20).Result;
+				Assert.Equal(ResponseIDs.Response1, reply.ResponseID);
+				Thread.Sleep(500); // the service sees the UI's receipt before it stops
+				service.Kill();
+				service.WaitForExit();
+
+				service = StartService();
+				Addons uiCopy = new Addons(false, false, false, false, false, false, false, "");
+				reply = ui.SendCommand(CommandIDs.LoadAddons, ResponseIDs.Standby_SuccessFail, JsonConvert.SerializeObject(uiCopy), 20).Result;
+				ServiceResponse<StatusCodes, Addons> loaded = JsonConvert.DeserializeObject<ServiceResponse<StatusCodes, Addons>>(reply.Info);
+				Assert.Equal(StatusCodes.Load_Addons_Success, loaded.Status);
+				Assert.Equal(JsonConvert.SerializeObject(addons), JsonConvert.SerializeObject(loaded.Data));
+			}
+			finally
+			{
+				service.Kill();
+				ui.StopComms();
+			}
+		}
+	}
+}
