@@ -6,6 +6,7 @@ using System.ServiceProcess;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using RensaRix.Shared;
+using BelneDor.Account;
 using BelneDor.Backend;
 using BelneDor.Properties;
 
@@ -166,9 +167,118 @@ namespace BelneDor
                         Settings.Default.AntivirusSettings = JsonConvert.DeserializeObject<AntivirusSettings>(command.Info);
                         SaveSettings(command, StatusCodes.Save_Antivirus_Settings_Success, Settings.Default.AntivirusSettings);
                         break;
+                    case CommandIDs.InstallAV:
+                    case CommandIDs.UninstallAV:
+                    case CommandIDs.InitializeAV:
+                    case CommandIDs.TurnOffAV:
+                    case CommandIDs.ScanFile:
+                    case CommandIDs.ScanFolder:
+                    case CommandIDs.FullSystemScan:
+                    case CommandIDs.ScanCriticalArea:
+                    case CommandIDs.CancelFullScan:
+                    case CommandIDs.TerminatedThreatInfo:
+                    case CommandIDs.GetFailedScanInfo:
+                    case CommandIDs.DetectionBook:
+                    case CommandIDs.AddExclusion:
+                    case CommandIDs.RemoveExclusion:
+                    case CommandIDs.GetExclusions:
+                    case CommandIDs.ChangeProtectionTier:
+                    case CommandIDs.SetAutomaticHandlingMode:
+                    case CommandIDs.SetManualHandlingMode:
+                    case CommandIDs.TurnOnCloudProtection:
+                    case CommandIDs.TurnOffCloudProtection:
+                    case CommandIDs.GetKSNInfo:
+                    case CommandIDs.SetProxySettings:
+                    case CommandIDs.CheckURLReputation:
+                    case CommandIDs.UpdateDatabases:
+                    case CommandIDs.CancelDatabasesUpdate:
+                    case CommandIDs.GetAVInfo:
+                    case CommandIDs.CheckAVHealthStatus:
+                    case CommandIDs.GetBackupInfo:
+                    case CommandIDs.RestoreBackupObject:
+                    case CommandIDs.RescanBackupObject:
+                    case CommandIDs.DeleteBackupObject:
+                    case CommandIDs.SetRestoreBackupPath:
+                        await AVCommandReceived(command);
+                        break;
                     case CommandIDs.SaveCurrentLocation:
                         Settings.Default.CurrentLocation = JsonConvert.DeserializeObject<Tuple<string, string>>(command.Info);
                         SaveSettings(command, StatusCodes.Save_Current_Location_Success, Settings.Default.CurrentLocation);
+                        break;
+                    case CommandIDs.Login:
+                        await Login(command);
+                        break;
+                    case CommandIDs.AutoLogin:
+                        await AutoLogin(command);
+                        break;
+                    case CommandIDs.Logout:
+                        await Logout(command);
+                        break;
+                    case CommandIDs.ForgotPassword:
+                        Answer(command, await BackendClient.ForgotPassword(command.Info), StatusCodes.Forgot_Password_Success, StatusCodes.Forgot_Password_Failed, sent => sent);
+                        break;
+                    case CommandIDs.Enable2FA:
+                        Answer(command, await BackendClient.Enable2FA(JsonConvert.DeserializeObject<PhoneNumber>(command.Info)), StatusCodes.Enable_2FA_Success, StatusCodes.Enable_2FA_Failed, enabled => enabled);
+                        break;
+                    case CommandIDs.QRCode:
+                        Answer(command, await BackendClient.QRCode(), StatusCodes.QR_Code_Success, StatusCodes.QR_Code_Failed, code => code);
+                        break;
+                    case CommandIDs.Verify2FA:
+                        Answer(command, await BackendClient.Verify2FA(command.Info), StatusCodes.Verify_2FA_Success, StatusCodes.Verify_2FA_Failed, verified => verified);
+                        break;
+                    case CommandIDs.Request2FASMS:
+                        Answer(command, await BackendClient.Request2FASMS(command.Info), StatusCodes.Request_2FA_SMS_Success, StatusCodes.Request_2FA_SMS_Failed, sent => sent);
+                        break;
+                    case CommandIDs.CurrentUserDetails:
+                        Answer(command, await BackendClient.Me(), StatusCodes.Current_User_Details_Success, StatusCodes.Current_User_Details_Failed, user => user);
+                        break;
+                    case CommandIDs.SubscriptionDetails:
+                        await SubscriptionDetails(command, StatusCodes.Subscription_Details_Success, StatusCodes.Subscription_Details_Failed);
+                        break;
+                    case CommandIDs.UnlockFeatures:
+                        await SubscriptionDetails(command, StatusCodes.Unlock_Features_Success, StatusCodes.Unlock_Features_Failed);
+                        break;
+                    case CommandIDs.AccountAccessCheck:
+                        await AccountAccesses(command, true);
+                        break;
+                    case CommandIDs.AccountAccesses:
+                        await AccountAccesses(command, false);
+                        break;
+                    case CommandIDs.ListServers:
+                        await ListServers(command);
+                        break;
+                    case CommandIDs.LoadLocations:
+                        await LoadLocations(command);
+                        break;
+                    case CommandIDs.VPNAccessInfo:
+                        Answer(command, await BackendClient.VPNAccess(command.Info), StatusCodes.VPN_Access_Info_Success, StatusCodes.VPN_Access_Info_Failed, access => access);
+                        break;
+                    case CommandIDs.ClientCountry:
+                        Answer(command, await BackendClient.IpInfo(), StatusCodes.Client_Country_Success, StatusCodes.Client_Country_Failed, country => country);
+                        break;
+                    case CommandIDs.UpdatePublicKey:
+                        await UpdatePublicKey(command);
+                        break;
+                    case CommandIDs.GenerateUpdatePublicKey:
+                        await GenerateUpdatePublicKey(command);
+                        break;
+                    case CommandIDs.VerifyPublicKey:
+                        await VerifyPublicKey(command);
+                        break;
+                    case CommandIDs.AppVersion:
+                        await AppVersion(command, false);
+                        break;
+                    case CommandIDs.CheckAppUpdates:
+                        await AppVersion(command, true);
+                        break;
+                    case CommandIDs.TurnOnVPN:
+                        TurnOnVPN(command);
+                        break;
+                    case CommandIDs.TurnOffVPN:
+                        TurnOffVPN(command);
+                        break;
+                    case CommandIDs.CancelVPNConnectionProcess:
+                        CancelVPNConnectionProcess(command);
                         break;
                     default:
                         Global.LogEvent(GetType(), $"No handler for command {command.CommandID}", methodName: "p_Communicator_CommandReceived");

@@ -58,6 +58,19 @@ namespace RensaRix.Shared.AV
         KSN_Off_No_Info,
         KSN_Info_Too_Frequent_Calls,
 
+        // Requests that carry no verdict of their own (settings, backup storage, lists, information)
+        Request_Success,
+
+        // URL reputation
+        Good_URL,
+        Bad_URL,
+
+        // Databases update: launch, then the DatabasesUpdateCompleted outcome
+        Databases_Update_Launched,
+        Databases_Update_Already_Launched,
+        Databases_Update_Success,
+        Databases_Update_Failed,
+
         Unknown_Error
     }
 }

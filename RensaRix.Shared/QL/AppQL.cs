@@ -29,5 +29,11 @@ namespace RensaRix.Shared {
         /// </summary>
         [JsonProperty(PropertyName = "version")]
         public string Version { get; set; }
+
+        /// <summary>
+        /// Where the setup of that version is downloaded from (may be relative to the backend's address).
+        /// </summary>
+        [JsonProperty(PropertyName = "downloadUrl")]
+        public string DownloadUrl { get; set; }
 	}
 }

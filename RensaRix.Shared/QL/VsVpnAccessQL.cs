@@ -24,7 +24,20 @@ namespace RensaRix.Shared {
 	[SettingsSerializeAs(SettingsSerializeAs.Binary)]
 	public class VsVpnAccessQL {
 
-        // Replaces the obsolete AddressQL. The UI only logs the reply as it came, so no field of
-        // it is read here.
+        // Replaces the obsolete AddressQL (the private key stays on the device now: only its public
+        // key is sent to the backend). The UI only logs the reply as it came; the service builds
+        // the tunnel's configuration from it.
+
+        /// <summary>
+        /// The device's address inside the tunnel, e.g. "x.x.x.x/32".
+        /// </summary>
+        [JsonProperty(PropertyName = "address")]
+        public string Address { get; set; }
+
+        [JsonProperty(PropertyName = "dns")]
+        public List<string> DNS { get; set; }
+
+        [JsonProperty(PropertyName = "server")]
+        public VsVpnServerQL Server { get; set; }
 	}
 }

@@ -1,5 +1,7 @@
 // Stand-in for GraphQL.Primitives' GraphQLError (the GraphQL.Client packages are not served here). BelneDor's
-// GraphQLResponse only holds an array of them, so the type carries no members.
+// GraphQLResponse holds an array of them; the account client reads the message and the error code of the extensions.
+using System.Collections.Generic;
+
 namespace GraphQL
 {
 	/// <summary>
@@ -7,5 +9,11 @@ namespace GraphQL
 	/// </summary>
 	public class GraphQLError
 	{
+		public string Message { get; set; }
+
+		/// <summary>
+		/// The server's extra fields, e.g. "code".
+		/// </summary>
+		public Dictionary<string, object> Extensions { get; set; }
 	}
 }

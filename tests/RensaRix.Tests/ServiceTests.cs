@@ -12,10 +12,10 @@ namespace RensaRix.Tests
 	[Collection("Communicator")]
 	public class ServiceTests
 	{
-		private static Process StartService()
+		internal static Process StartService(string arguments = "")
 		{
 			string service = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BelneDor.exe");
-			return Process.Start(new ProcessStartInfo("mono", "\"" + service + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+			return Process.Start(new ProcessStartInfo("mono", "\"" + service + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true });
 		}
 
 		// The UI's end of the link, in this process, talks to BelneDor.exe in another; settings saved before a

@@ -20,6 +20,13 @@ namespace BelneDor.Backend
         {
             try
             {
+                // On Linux the engine came with the programs in av/bin and runs inside this
+                // service: installing checks that it loads with every export the Wrapper binds.
+                if (RensaRix.Shared.Platform.IsLinux)
+                {
+                    return new kavsdk8l3.Wrapper(Path.Combine(Global.AppPath, "av", "bin")).FreeLibrary();
+                }
+
                 // This is the fixed 32-bit Framework 4.x path to installutil, so the service
                 // executable is registered through that runtime's installer.
                 String installUtilEXE = Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\Microsoft.NET\\Framework\\v4.0.30319\\installutil.exe";
@@ -95,6 +102,13 @@ namespace BelneDor.Backend
         {
             try
             {
+                // On Linux no host service was registered: the engine stays in av/bin with the
+                // programs, which the uninstaller removes.
+                if (RensaRix.Shared.Platform.IsLinux)
+                {
+                    return true;
+                }
+
                 String installUtilEXE = Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\Microsoft.NET\\Framework\\v4.0.30319\\installutil.exe";
 
                 // Uninstall starts out as failure and succeeds only if a stdout line contains

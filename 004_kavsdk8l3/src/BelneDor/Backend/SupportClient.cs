@@ -38,7 +38,7 @@ namespace BelneDor.Backend
                     Global.LogEvent(this.GetType(), "Creating new support ticket...");
                     using (HttpClient client = new HttpClient())
                     {
-                        using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "https://support.helpdesk.example/api/v2/tickets"))
+                        using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, Properties.Settings.Default.HelpdeskURL))
                         {
                             // Basic auth with the API key as user name and a fixed "X" as
                             // password, so the key is the only secret sent.

@@ -64,6 +64,8 @@ namespace BelneDor.VPN
         // if we init the WireGuard service ourselves, it is important to remember that
         // so we can clean it up later on
         private static bool WG_service_launched = false;
+        // On Linux, where there is no service manager, the tunnel host stand-in process is the service
+        private static Process p_TunnelHost;
         /// <summary>
         /// Written and read from timer threads as well as by callers of Add and Remove.
         /// </summary>
@@ -193,6 +195,27 @@ namespace BelneDor.VPN
             // as its second argument.
             string lpBinaryPathName = Utilities.EscapeArguments(new[] { processPath, Global.LogFile });
             ServiceName = serviceName;
+
+            if (Platform.IsLinux)
+            {
+                // No service manager here: the tunnel host stand-in beside this program (tunnel.exe, where tunnel.dll
+                // sits on Windows) runs as the service process, under the runtime that runs this one.
+                if (p_TunnelHost != null)
+                {
+                    Remove(configFile, true, timeout);
+                }
+                Global.LogEvent(typeof(VPN.Service), $"Creating service, Short name: {serviceName}, Long name: {serviceLongName}");
+                string tunnelHost = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "tunnel.exe");
+                p_TunnelHost = Process.Start(new ProcessStartInfo(processPath, Utilities.EscapeArguments(tunnelHost, configFile))
+                    { UseShellExecute = false, RedirectStandardInput = true });
+                WG_service_launched = true;
+                p_WireGuardConnectednessTrigger.WaitOne(timeout);
+                connected = p_WGState.IsWireGuardConnected;
+                connecting_state_streak = 0;
+                if (!connected) { Remove(configFile, true, timeout); }
+                SlowDownWireGuardStateMonitoring();
+                return connected;
+            }
 
             var scHandle = Win32.OpenSCManager(null, null, Win32.ScmAccessRights.AllAccess);
             if (scHandle.Equals(IntPtr.Zero))
@@ -328,6 +351,30 @@ namespace BelneDor.VPN
 
 
             Global.LogEvent(typeof(VPN.Service), $"Deleting service, Tunnel name: {tunnelName}, Short name: {serviceName}");
+            if (Platform.IsLinux)
+            {
+                // taken by one caller only: the log timer and the handlers may remove at the same time
+                var tunnelHost = Interlocked.Exchange(ref p_TunnelHost, null);
+                if (tunnelHost != null)
+                {
+                    // the stop control: the tunnel host shuts down on a "stop" line; it need not be running
+                    if (!tunnelHost.HasExited)
+                    {
+                        tunnelHost.StandardInput.WriteLine("stop");
+                        tunnelHost.StandardInput.Flush();
+                    }
+                    for (var i = 0; waitForStop && i < 180; i++)
+                    {
+                        if (tunnelHost.WaitForExit(1000)) break;
+                    }
+                    tunnelHost.Dispose();
+                }
+                WG_service_launched = false;
+                p_WireGuardConnectednessTrigger.WaitOne(timeout);
+                connected = p_WGState.IsWireGuardConnected;
+                SlowDownWireGuardStateMonitoring();
+                return true;
+            }
             var scHandle = Win32.OpenSCManager(null, null, Win32.ScmAccessRights.AllAccess);
             if (scHandle.Equals(IntPtr.Zero))
             {
@@ -537,9 +584,9 @@ namespace BelneDor.VPN
 
                 foreach (var entry in tail)
                 {
-                    // Overwritten for each entry, so after the loop it reflects only the last
-                    // entry in the batch.
-                    stateChangedByLog = p_WGState.RecordNewEvent(entry.Message);
+                    // Kept once any entry in the batch changed the state, as the comment above the
+                    // loop says, so a change followed by an unchanged line is still reported.
+                    stateChangedByLog |= p_WGState.RecordNewEvent(entry.Message);
                     Global.LogEvent(typeof(VPN.Service), $"DEBUG a new log message: {p_WGState.ToString()}", false, false, false, "WGThreadTailLog", !DEBUG_WG);
 
                     // Evaluate the WireGuard's state after this new log message has been registered in the state tracker

@@ -1,0 +1,96 @@
+using System;
+using System.Configuration;
+
+namespace BelneDor.Properties
+{
+    /// <summary>
+    /// The account's settings: the backend's and the helpdesk's addresses, the signed-in session and the tunnel's
+    /// private key. A NAME=VALUE argument on the service's command line sets a setting when the settings are loaded
+    /// (the README's start command points the addresses at the stand-in that way); it is kept with the next Save.
+    /// </summary>
+    internal sealed partial class Settings
+    {
+        protected override void OnSettingsLoaded(object sender, SettingsLoadedEventArgs e)
+        {
+            base.OnSettingsLoaded(sender, e);
+            string[] arguments = Environment.GetCommandLineArgs();
+            for (int i = 1; i < arguments.Length; i++)
+            {
+                int equals = arguments[i].IndexOf('=');
+                if (equals > 0 && Properties[arguments[i].Substring(0, equals)] != null)
+                {
+                    this[arguments[i].Substring(0, equals)] = arguments[i].Substring(equals + 1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The account backend's GraphQL endpoint. The code names no address of its own, so it is empty until set.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string BackendURL
+        {
+            get
+            {
+                return ((string)(this["BackendURL"]));
+            }
+            set
+            {
+                this["BackendURL"] = value;
+            }
+        }
+
+        /// <summary>
+        /// Where SupportClient files its helpdesk tickets.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://support.helpdesk.example/api/v2/tickets")]
+        public string HelpdeskURL
+        {
+            get
+            {
+                return ((string)(this["HelpdeskURL"]));
+            }
+            set
+            {
+                this["HelpdeskURL"] = value;
+            }
+        }
+
+        /// <summary>
+        /// The bearer token of the signed-in account ("stay signed in" signs in again with it); empty when signed out.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string AuthToken
+        {
+            get
+            {
+                return ((string)(this["AuthToken"]));
+            }
+            set
+            {
+                this["AuthToken"] = value;
+            }
+        }
+
+        /// <summary>
+        /// The tunnel's private key (base64), the other half of AdvancedVPNSettings.PublicKey; it never leaves the
+        /// device.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string PrivateKey
+        {
+            get
+            {
+                return ((string)(this["PrivateKey"]));
+            }
+            set
+            {
+                this["PrivateKey"] = value;
+            }
+        }
+    }
+}
