@@ -671,7 +671,7 @@ namespace RensaRix.Frontend
                         }
                         break;
                     case WM_SYSCOMMAND:
-                        if (Shared.Platform.IsWindows)
+                        if (Shared.Platform.IsWindows || Shared.Platform.IsLinux)
                         {
                             if (m.WParam.ToInt32().Equals(SC_CLOSE) && this.p_Control != null)
                             {
