@@ -5,6 +5,7 @@ using Xunit;
 
 namespace RensaRix.Tests
 {
+	[Collection("Log folder")]
 	public class UninstallerTests
 	{
 		// Runs the built uninst.exe as a user does ("mono uninst.exe /s") from a temporary install folder.
