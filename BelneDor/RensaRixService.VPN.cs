@@ -35,17 +35,36 @@ namespace BelneDor
         private readonly SemaphoreSlim p_VPNProcess = new SemaphoreSlim(1, 1);
 
         /// <summary>
-        /// Set by CancelVPNConnectionProcess, cleared when a connection starts.
+        /// The connections asked for (TurnOnVPN, and TurnOffVPN with a new location) are numbered; a cancellation
+        /// cancels every one asked for until then, whether it is on its way or still waiting for its turn. Pending
+        /// counts those that have not ended.
         /// </summary>
-        private volatile bool p_VPNCancelled;
+        private int p_VPNRequests;
+        private int p_VPNCancelledUpTo;
+        private int p_VPNPending;
+        private readonly object p_VPNRequestLock = new object();
 
         /// <summary>
-        /// True while a connection is on its way (ConnectVPN), and while Add is bringing the tunnel up: a cancellation
-        /// then ends the connection, and removes the tunnel.
+        /// True while Add is bringing the tunnel up: a cancellation then removes the tunnel.
         /// </summary>
-        private bool p_VPNConnecting;
         private volatile bool p_VPNAdding;
-        private readonly object p_VPNCancelLock = new object();
+
+        private int NewVPNRequest()
+        {
+            lock (p_VPNRequestLock)
+            {
+                p_VPNPending++;
+                return ++p_VPNRequests;
+            }
+        }
+
+        private bool VPNCancelled(int request)
+        {
+            lock (p_VPNRequestLock)
+            {
+                return request <= p_VPNCancelledUpTo;
+            }
+        }
 
         /// <summary>
         /// The info is the UI's VPNConnectionInfo: a location (country code, "Fastest" or empty for the location last
@@ -59,13 +78,14 @@ namespace BelneDor
                 Respond(command, false, StatusCodes.VPN_Already_Connected, info);
                 return;
             }
+            int request = NewVPNRequest();
             Respond(command, true, StatusCodes.VPN_Connection_Process_Started, info);
             Task.Run(async () =>
             {
                 await p_VPNProcess.WaitAsync();
                 try
                 {
-                    await ConnectVPN(info);
+                    await ConnectVPN(info, request);
                 }
                 finally
                 {
@@ -86,32 +106,42 @@ namespace BelneDor
                 Respond(command, false, StatusCodes.VPN_Already_Disconnected, info);
                 return;
             }
+            int request = string.IsNullOrEmpty(info.Location) ? 0 : NewVPNRequest();
             Respond(command, true, StatusCodes.VPN_Disconnection_Process_Started, info);
             Task.Run(async () =>
             {
                 await p_VPNProcess.WaitAsync();
                 try
                 {
+                    List<ServerError> errors = new List<ServerError>();
                     Global.LogEvent(GetType(), $"Disconnecting, new location: {info.Location} {info.SubLocation}", methodName: "TurnOffVPN");
-                    VPN.Service.Remove(Global.VPNConfigFile, true, VPN.Service.CONNECTION_TIMEOUT);
-                    if (!string.IsNullOrEmpty(info.Location))
+                    try
                     {
-                        await ConnectVPN(info);
+                        VPN.Service.Remove(Global.VPNConfigFile, true, VPN.Service.CONNECTION_TIMEOUT);
+                    }
+                    catch (Exception ex)
+                    {
+                        Global.LogEvent(GetType(), ex, methodName: "TurnOffVPN");
+                        errors.Add(new ServerError(StatusCodes.Disconnection_Failed, ex.Message));
+                    }
+                    if (request > 0 && errors.Count == 0)
+                    {
+                        await ConnectVPN(info, request);
                         return;
                     }
-                    List<ServerError> errors = new List<ServerError>();
+                    if (request > 0)
+                    {
+                        lock (p_VPNRequestLock)
+                        {
+                            p_VPNPending--;
+                        }
+                    }
                     if (VPN.Service.Connected)
                     {
                         errors.Add(new ServerError(StatusCodes.VPN_Still_Connected, "The tunnel did not stop"));
                     }
-                    await PushVPNResponse(CommandIDs.TurnOffVPNResponse, StatusCodes.Disconnect_Success,
+                    await PushVPNResponse(CommandIDs.TurnOffVPNResponse, errors.Count == 0 ? StatusCodes.Disconnect_Success : StatusCodes.Disconnection_Failed,
                         new VPNStatus { Connected = VPN.Service.Connected }, errors);
-                }
-                catch (Exception ex)
-                {
-                    Global.LogEvent(GetType(), ex, methodName: "TurnOffVPN");
-                    await PushVPNResponse(CommandIDs.TurnOffVPNResponse, StatusCodes.Disconnection_Failed, null,
-                        new List<ServerError> { new ServerError(StatusCodes.Disconnection_Failed, ex.Message) });
                 }
                 finally
                 {
@@ -121,20 +151,21 @@ namespace BelneDor
         }
 
         /// <summary>
-        /// Stops a connection on its way, which ends at once with a TurnOnVPNResponse of Connection_Cancelled: before
-        /// the tunnel is added nothing more is done, while it is being added it is removed.
+        /// Stops the connections on their way, which end at once with a TurnOnVPNResponse of Connection_Cancelled:
+        /// one that has not added the tunnel yet does nothing more, while it is being added it is removed.
         /// </summary>
         private void CancelVPNConnectionProcess(Command command)
         {
-            bool connecting;
-            lock (p_VPNCancelLock)
+            bool pending;
+            lock (p_VPNRequestLock)
             {
-                p_VPNCancelled = true;
-                connecting = p_VPNConnecting;
+                p_VPNCancelledUpTo = p_VPNRequests;
+                pending = p_VPNPending > 0;
             }
-            Global.LogEvent(GetType(), $"Cancelling the VPN connection, connecting: {connecting}, tunnel being added: {p_VPNAdding}", methodName: "CancelVPNConnectionProcess");
+            Global.LogEvent(GetType(), $"Cancelling the VPN connection, connections on their way: {pending}, tunnel being added: {p_VPNAdding}",
+                methodName: "CancelVPNConnectionProcess");
             Respond(command, true, StatusCodes.Connection_Cancellation_Requested, string.Empty);
-            if (connecting)
+            if (pending)
             {
                 Task.Run(() => PushVPNResponse(CommandIDs.TurnOnVPNResponse, StatusCodes.Connection_Cancelled, null,
                     new List<ServerError> { new ServerError(StatusCodes.Connection_Cancelled, "Connection cancelled") }));
@@ -147,18 +178,13 @@ namespace BelneDor
 
         /// <summary>
         /// Picks the server, writes the tunnel's configuration from the backend's VPN access, brings the tunnel up
-        /// and pushes the outcome: Connection_Success with the VPNStatus of the server, or the errors (a cancelled
-        /// connection has had its answer).
+        /// (in place of one that is up) and pushes the outcome: Connection_Success with the VPNStatus of the server,
+        /// or the errors. A cancelled connection has had its answer.
         /// </summary>
-        private async Task ConnectVPN(VPNConnectionInfo info)
+        private async Task ConnectVPN(VPNConnectionInfo info, int request)
         {
             List<ServerError> errors = new List<ServerError>();
             VPNStatus status = null;
-            lock (p_VPNCancelLock)
-            {
-                p_VPNConnecting = true;
-                p_VPNCancelled = false;
-            }
             try
             {
                 string location = info.Location;
@@ -169,9 +195,13 @@ namespace BelneDor
                     subLocation = Settings.Default.CurrentLocation.Item2;
                 }
                 ConnectionTypes type = string.IsNullOrEmpty(location) || location == "Fastest" ? ConnectionTypes.Fastest : ConnectionTypes.Location;
-                VPNConfigInfo? config = await VPNConfig(type == ConnectionTypes.Fastest ? string.Empty : location, subLocation, errors);
-                if (config.HasValue && !p_VPNCancelled)
+                VPNConfigInfo? config = VPNCancelled(request) ? null : await VPNConfig(type == ConnectionTypes.Fastest ? string.Empty : location, subLocation, errors);
+                if (config.HasValue && !VPNCancelled(request))
                 {
+                    if (VPN.Service.WG_Service_Launched)
+                    {
+                        VPN.Service.Remove(Global.VPNConfigFile, true, VPN.Service.CONNECTION_TIMEOUT);
+                    }
                     File.WriteAllText(Global.VPNConfigFile, WireGuardConfig(config.Value));
                     Global.LogEvent(GetType(), $"Connecting to {config.Value.endpointIp}:{config.Value.endpoint_port} ({config.Value.city}, {config.Value.countryCode})", methodName: "ConnectVPN");
                     VPN.Service.DisposeWireGuardStateTracker();
@@ -197,10 +227,10 @@ namespace BelneDor
                 errors.Add(new ServerError(StatusCodes.Connection_Failed, ex.Message));
             }
             bool cancelled;
-            lock (p_VPNCancelLock)
+            lock (p_VPNRequestLock)
             {
-                p_VPNConnecting = false;
-                cancelled = p_VPNCancelled;
+                p_VPNPending--;
+                cancelled = request <= p_VPNCancelledUpTo;
             }
             if (cancelled)
             {

@@ -240,7 +240,8 @@ namespace RensaRix.Tests
 	}
 
 	// The rules under those jobs, without the service: the tunnel host's lines, read back from its ring log with
-	// Ringlogger, move WireGuardState as VPN.Service's timer sees them.
+	// Ringlogger, move WireGuardState as VPN.Service's timer sees them. In the Communicator collection only so that it
+	// does not run beside the fixtures above, whose VPN server stand-in holds the same endpoints.
 	[Collection("Communicator")]
 	public class TunnelRingLogTests
 	{
