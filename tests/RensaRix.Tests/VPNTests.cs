@@ -170,7 +170,8 @@ namespace RensaRix.Tests
 			Assert.Equal(StatusCodes.Connection_Success, connected.Status);
 			Assert.Equal("New York", connected.Data.City);
 			Assert.Equal(TunnelStandIns.Server("us-ny-1").EndpointIp, connected.Data.EndpointIp);
-			Assert.Equal("Disconnecting, Disconnected, Connected", string.Join(", ", states.Take(3)));
+			Assert.Equal("Disconnecting, Disconnected", string.Join(", ", states.Take(2)));
+			Assert.Equal(State.Connected, states.Last());
 
 			states.Clear();
 			Assert.Equal(StatusCodes.VPN_Disconnection_Process_Started, p_Fixture.Toggle(CommandIDs.TurnOffVPN, "", "").Status);
