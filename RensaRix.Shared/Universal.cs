@@ -106,7 +106,7 @@ namespace RensaRix.Shared
 			return 0;
 		}
 
-		public static string ToString(int value, string logFile = "")
+		public static string ToString(int? value, string logFile = "")
 		{
 			return value.ToString();
 		}

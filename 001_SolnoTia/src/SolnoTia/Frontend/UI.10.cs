@@ -8,18 +8,11 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Equin.ApplicationFramework;
-using Gma.QrCodeNet.Encoding;
-using Gma.QrCodeNet.Encoding.Windows.Render;
 using Microsoft.WindowsAPICodePack.Taskbar;
 using Newtonsoft.Json;
-using QRCoder;
 using RensaRix.Shared;
 using RensaRix.Shared.AV;
-using RensaRix.Shared.Firewall;
-using RensaRix.Shared.Updater;
 using SolnoTia.Backend;
-using SolnoTia.Backend.Account;
 using SolnoTia.Properties;
 using Timer = System.Windows.Forms.Timer;
 

@@ -11,10 +11,6 @@ using RensaRix.Shared.AV;
 using Newtonsoft.Json;
 using RensaRix.Shared.VPN;
 using System.Windows.Forms;
-using VPN.SplitTunnel;
-using RensaRix.Shared.Settings;
-using VPN.Connect;
-using OperatingSystem = VPN.OS.OperatingSystem;
 
 namespace SolnoTia.Frontend
 {

@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
 using RensaRix.Shared.AV;
-using RensaRix.Shared.MetaProperties;
 using SolnoTia.Backend;
 using Command = RensaRix.Shared.Command;
 using AlertSeverity = SolnoTia.Backend.AlertSeverity;

@@ -358,7 +358,7 @@ namespace SolnoTia.Frontend
 			ResetSubscriptionDetails(subscriptionDetails, errors, loginData, false, firstTime, animate, tries);
 		}
 
-		private void GetTerminatedThreatInfo(bool showThreats, int tries = 0)
+		private void GetTerminatedThreatInfo(bool showThreats = false, int tries = 0)
 		{
 			Command response = null;
 			LinkedList<ThreatInfo> threats = null;

@@ -10,11 +10,7 @@ using System.Media;
 using System.Windows.Forms;
 using Timer = System.Windows.Forms.Timer;
 using RensaRix.Shared;
-using RensaRix.Shared.AC;
 using RensaRix.Shared.AV;
-using RensaRix.Shared.Comm;
-using RensaRix.Shared.Security;
-using RensaRix.Shared.Utilities;
 using SolnoTia.Backend;
 using SolnoTia.Properties;
 namespace SolnoTia.Frontend
@@ -405,7 +401,7 @@ namespace SolnoTia.Frontend
         /// Name: LoadAntivirusSettings <br />
         /// Date: 03/25/2020
         /// </remarks>
-        private void LoadAntivirusSettings(Boolean showWindow, Int32 tries = 0)
+        private void LoadAntivirusSettings(Boolean showWindow = false, Int32 tries = 0)
         {
             // command responses
             Command response = null;
@@ -764,7 +760,7 @@ namespace SolnoTia.Frontend
         /// Name: LoadAppSettings <br />
         /// Date: 04/03/2020
         /// </remarks>
-        private void LoadAppSettings(Boolean showWindow, Int32 tries = 0)
+        private void LoadAppSettings(Boolean showWindow = false, Int32 tries = 0)
         {
             // command responses
             Command response = null;
@@ -1038,7 +1034,7 @@ namespace SolnoTia.Frontend
         /// Name: LoadLocations <br />
         /// Date: 02/15/2020
         /// </remarks>
-        private void LoadLocations(Boolean showWindow, Int32 tries = 0)
+        private void LoadLocations(Boolean showWindow = false, Int32 tries = 0)
         {
             // update network
             UpdateNetwork(true, false);

@@ -283,7 +283,7 @@ namespace SolnoTia.Frontend
     	/// <summary>
     	/// Switches the panels to the antivirus settings view without loading anything.
     	/// </summary>
-    	private void LoadManualScan(bool showWindow)
+    	private void LoadManualScan(bool showWindow = false)
     	{
     	    if(showWindow)
 	        {
@@ -303,7 +303,7 @@ namespace SolnoTia.Frontend
     	/// hands over to LoadVPNSettingsCompleted. tries counts attempts already made, so a retry
     	/// from the completion handler continues the count instead of restarting it.
     	/// </summary>
-    	private void LoadVPNSettings(bool showWindow, int tries = 0)
+    	private void LoadVPNSettings(bool showWindow = false, int tries = 0)
     	{
             Command                                                          response = null;
             List<ServerError>                                                errors   = new List<ServerError>();
@@ -325,7 +325,7 @@ namespace SolnoTia.Frontend
                         {
             	            // Blocking on .Result is acceptable here because this is the worker
             	            // thread, not the UI thread.
-            	            response = p_Communicator.SendCommand(CommandIDs.LoadVPNSettings, ResponseIDs.Standby_SuccessFail).Result;
+            	            response = p_Communicator.SendCommand(CommandIDs.LoadVPNSettings, ResponseIDs.Standby_SuccessFail, String.Empty).Result;
             	            
             	            if(response != null)
             	            {

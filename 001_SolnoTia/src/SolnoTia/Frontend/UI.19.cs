@@ -174,15 +174,15 @@ namespace SolnoTia.Frontend
                     // rememberMe is true only after a confirmed logout and is passed on to the
                     // login screen.
                     rememberMe = true;
-                    Global.LogEvent(GetType(), "Logged out successfully", active: false);
+                    Global.LogEvent(GetType(), "Logged out successfully");
                 }
                 else
                 {
-                    Global.LogEvent(GetType(), $"Failure logging out, errors: {errors.Count}", active: false);
+                    Global.LogEvent(GetType(), $"Failure logging out, errors: {errors.Count}");
 
                     foreach (ServerError error in errors)
                     {
-                        Global.LogEvent(GetType(), $"Error status: {error.Status}, Message: {error.Message}", active: false);
+                        Global.LogEvent(GetType(), $"Error status: {error.Status}, Message: {error.Message}");
                     }
                 }
             }
@@ -299,19 +299,19 @@ namespace SolnoTia.Frontend
             {
                 if (!String.IsNullOrEmpty(publicKey))
                 {
-                    Global.LogEvent(GetType(), "Public key regenerated successfully", active: false);
+                    Global.LogEvent(GetType(), "Public key regenerated successfully");
                     // Only a non-empty key is shown; an empty string counts as failure.
                     p_LabelKeyGenerated1.Text = publicKey;
                 }
                 else
                 {
-                    Global.LogEvent(GetType(), $"Failure regenerating public key, errors: {errors.Count}", active: false);
+                    Global.LogEvent(GetType(), $"Failure regenerating public key, errors: {errors.Count}");
 
                     bool unauthorized = false;
 
                     foreach (ServerError error in errors)
                     {
-                        Global.LogEvent(GetType(), $"Error status: {error.Status}, Message: {error.Message}", active: false);
+                        Global.LogEvent(GetType(), $"Error status: {error.Status}, Message: {error.Message}");
 
                         if (error.Status.Equals(StatusCodes.Unauthorized_Request)) unauthorized = true;
                     }
@@ -321,7 +321,7 @@ namespace SolnoTia.Frontend
                     // VPN connection.
                     if (unauthorized)
                     {
-                        Global.LogEvent(GetType(), "Unauthorized request, logging out...", active: false);
+                        Global.LogEvent(GetType(), "Unauthorized request, logging out...");
                         Logout();
                         return;
                     }

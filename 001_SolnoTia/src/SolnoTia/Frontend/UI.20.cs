@@ -444,7 +444,7 @@ namespace SolnoTia.Frontend
                     }
 
                     UpdateControls(isConnected);
-                    UpdateVPNStatus(p_VPNStatus);
+                    UpdateVPNStatus(p_VPNStatus, false);
                 }
             }
             catch (Exception ex)

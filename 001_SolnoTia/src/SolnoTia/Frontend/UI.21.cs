@@ -8,9 +8,7 @@ using System.ServiceProcess;
 using RensaRix.Shared;
 
 using SolnoTia.Backend;
-using Resolution = RensaRix.Shared.Extra.Resolution;
 
-using Encryption = RensaRix.Shared.Extra.Encryption;
 
 using Microsoft.Win32;
 
@@ -20,7 +18,7 @@ namespace SolnoTia.Frontend
 	{
 		#region Methods
 
-		private void EnableControls(bool enable, bool includeMenu, bool includeAlerts, bool includeVPN, bool includeAntivirus, bool includeManualScan, bool includeSettings)
+		private void EnableControls(bool enable = true, bool includeMenu = true, bool includeAlerts = true, bool includeVPN = true, bool includeAntivirus = true, bool includeManualScan = true, bool includeSettings = true)
 		{
 			try
 			{

@@ -6,9 +6,7 @@ using System.Security.Cryptography;
 using System.Net.NetworkInformation;
 using System.ServiceProcess;
 using System.Xml.Serialization;
-using Ookii.Dialogs.WinForms;
 using SolnoTia.Backend;
-using PropertyChanged;
 using SolnoTia.Properties;
 using System.Xml.XPath;
 using Microsoft.Win32;
@@ -391,7 +389,7 @@ namespace SolnoTia.Frontend
 				// assignment after the failing one is skipped, including all the menu images,
 				// while controls reached before the failure keep their new fonts. The method name
 				// is passed explicitly so the log entry names this method.
-				Global.LogEvent(this.GetType(), ex, callerName: "InitializeControls");
+				Global.LogEvent(this.GetType(), ex, methodName: "InitializeControls");
 			}
 		}
 	}

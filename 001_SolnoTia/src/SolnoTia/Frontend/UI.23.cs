@@ -264,7 +264,7 @@ namespace SolnoTia.Frontend
         /// <param name="accountSettings">Show account settings.</param>
         /// <param name="appSettings">Show app settings.</param>
         /// <param name="addons">Show add-ons.</param>
-        private void ShowAccountInfo(bool mySubscription, bool accountSettings, bool appSettings, bool addons)
+        private void ShowAccountInfo(bool mySubscription = false, bool accountSettings = false, bool appSettings = false, bool addons = false)
         {
             try
             {
@@ -441,7 +441,7 @@ namespace SolnoTia.Frontend
         /// <param name="threats">Show threats.</param>
         /// <param name="locations">Show locations.</param>
         /// <param name="mainScreen">Show main screen.</param>
-        private void ShowAlertsPanel(bool alerts, bool threats, bool locations, bool mainScreen)
+        private void ShowAlertsPanel(bool alerts = false, bool threats = false, bool locations = false, bool mainScreen = false)
         {
             try
             {

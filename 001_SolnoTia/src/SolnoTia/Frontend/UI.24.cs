@@ -25,7 +25,7 @@ namespace SolnoTia.Frontend
         /// autoConnect and vpnPlus pick sub-pages under vpnSettings, and appGuard, regenerateKey
         /// and defaultPort pick sub-pages under advancedVPNSettings.
         /// </summary>
-        private void ShowVPNSettings(bool vpnSettings, bool advancedVPNSettings, bool autoConnect, bool vpnPlus, bool appGuard, bool regenerateKey, bool defaultPort)
+        private void ShowVPNSettings(bool vpnSettings = false, bool advancedVPNSettings = false, bool autoConnect = false, bool vpnPlus = false, bool appGuard = false, bool regenerateKey = false, bool defaultPort = false)
         {
             try
             {
@@ -256,7 +256,7 @@ namespace SolnoTia.Frontend
         /// Lays out the antivirus area. manualScan and antivirusSettings pick the tab, and
         /// protectionTier and exclusions pick sub-pages under antivirusSettings.
         /// </summary>
-        private void ShowAntivirusSettings(bool manualScan, bool antivirusSettings, bool protectionTier, bool exclusions)
+        private void ShowAntivirusSettings(bool manualScan = false, bool antivirusSettings = false, bool protectionTier = false, bool exclusions = false)
         {
             try
             {
@@ -503,7 +503,7 @@ namespace SolnoTia.Frontend
                     }
 
                     // Controls are disabled before the animation starts.
-                    _ = EnableControls(false, true, false, false, false, false, true);
+                    EnableControls(false, true, false, false, false, false, true);
                     p_Loop = loop;
                     // The button's own Loop stays false, and the looping request is kept in p_Loop
                     // instead.
@@ -525,7 +525,7 @@ namespace SolnoTia.Frontend
         {
             try
             {
-                _ = EnableControls(false, true, false, false, true, false, false);
+                EnableControls(false, true, false, false, true, false, false);
                 p_PanelScan.Dock = DockStyle.Fill;
                 p_PanelScan.Show(canCancel, startAnimation, startTimer, left1, right1, left2, right2, left3, right3);
             }
@@ -573,7 +573,7 @@ namespace SolnoTia.Frontend
                 }
 
                 p_PanelScan.Hide(true, true);
-                _ = EnableControls(true, true, false, false, true, false, false);
+                EnableControls(true, true, false, false, true, false, false);
             }
             catch (Exception ex)
             {
@@ -596,7 +596,7 @@ namespace SolnoTia.Frontend
             {
                 if (firstTime)
                 {
-                    Global.LogEvent(GetType(), "Refreshing last app updates time...", log: false, logToConsole: false, useDebugLevel: false, methodName: "TimerTick", logToDisk: false);
+                    Global.LogEvent(GetType(), "Refreshing last app updates time...", methodName: "TimerTick", suppress: true);
                     // The update time is stamped before the check, so the 12-hour interval below
                     // counts from this first tick. This holds even in debug mode, where no check
                     // is made.
@@ -620,7 +620,7 @@ namespace SolnoTia.Frontend
                     // on the first tick at or after 09:00 the next day.
                     if (DateTime.Now >= Settings.Default.LastLoggedIn.AddDays(1))
                     {
-                        Global.LogEvent(GetType(), "Refreshing last logged in time...", log: false, logToConsole: false, useDebugLevel: false, methodName: "TimerTick", logToDisk: false);
+                        Global.LogEvent(GetType(), "Refreshing last logged in time...", methodName: "TimerTick", suppress: true);
                         // Timestamps are saved before the network call, so a failed refresh is not
                         // retried until its next interval.
                         Settings.Default.LastLoggedIn = DateTime.Now;
@@ -630,7 +630,7 @@ namespace SolnoTia.Frontend
                     }
                     else if (DateTime.Now >= Settings.Default.FeaturesUpdated.AddHours(1))
                     {
-                        Global.LogEvent(GetType(), "Refreshing features updated time...", log: false, logToConsole: false, useDebugLevel: false, methodName: "TimerTick", logToDisk: false);
+                        Global.LogEvent(GetType(), "Refreshing features updated time...", methodName: "TimerTick", suppress: true);
                         Settings.Default.FeaturesUpdated = DateTime.Now;
                         SaveLocalSettings();
                         UnlockFeatures(localLoginData, false, 0);
@@ -647,7 +647,7 @@ namespace SolnoTia.Frontend
                     // Without it the 12-hour check is skipped entirely.
                     if (DateTime.Now >= Settings.Default.AppUpdatesCheck.AddHours(12))
                     {
-                        Global.LogEvent(GetType(), "Refreshing last app updates time...", log: false, logToConsole: false, useDebugLevel: false, methodName: "TimerTick", logToDisk: false);
+                        Global.LogEvent(GetType(), "Refreshing last app updates time...", methodName: "TimerTick", suppress: true);
                         Settings.Default.AppUpdatesCheck = DateTime.Now;
                         SaveLocalSettings();
 
@@ -659,7 +659,7 @@ namespace SolnoTia.Frontend
                 }
                 else
                 {
-                    Global.LogEvent(GetType(), "Not logged in", log: false, logToConsole: false, useDebugLevel: false, methodName: "TimerTick", logToDisk: false);
+                    Global.LogEvent(GetType(), "Not logged in", methodName: "TimerTick", suppress: true);
                 }
             }
             catch (Exception ex)

@@ -10,108 +10,14 @@ using SolnoTia.Properties;
 
 namespace SolnoTia.Frontend;
 
-public class UI : VirtualUserControl
+public partial class UI : VirtualUserControl
 {
-	private bool p_Flag;
-
-	private int p_IconFrame;
-
-	private List<VirtualAlert> p_Alerts;
-
-	private Color p_OldColor;
-
-	private Color p_NewColor;
-
-	private CustomNotifyIcon p_IconMain;
-
-	private System.Windows.Forms.Timer p_TimerTransition;
-
-	private VirtualPowerButton p_ButtonActivate;
-
-	private VirtualBitmap p_BitmapText1;
-
-	private VirtualBitmap p_BitmapDetails1;
-
-	private VirtualCategoryPanel p_CategoryPanel;
-
-	private VirtualToolTip p_TipInfo;
-
-	private CustomRichTextBox p_TextLocations;
-
-	private VirtualButton p_ButtonDismissAll;
-
-	private VirtualAlertsButton p_ButtonThreats;
-
-	private VirtualAlertsButton p_ButtonAlerts;
-
-	private VirtualCategory p_CategoryVPN;
-
-	private VirtualToggleButton p_ToggleVPN;
-
-	private VirtualButton p_ButtonExpandVPN;
-
-	private VirtualButton p_ButtonMenuVPN;
-
-	private VirtualLocationButton p_ButtonLocation;
-
-	private VirtualLabel p_LabelIPStatus;
-
-	private VirtualLabel p_LabelSeparator1;
-
-	private VirtualLabel p_LabelLocationTitle;
-
-	private VirtualLabel p_LabelLocationDesc;
-
-	private VirtualLabel p_LabelKillSwitchTitle;
-
-	private VirtualLabel p_LabelKillSwitchDesc;
-
-	private VirtualAntivirusCategory p_CategoryAntivirus;
-
-	private VirtualToggleButton p_ToggleAntivirus;
-
-	private VirtualButton p_ButtonExpandAntivirus;
-
-	private VirtualButton p_ButtonMenuAntivirus;
-
-	private VirtualAlertButton p_ButtonAlert1;
-
-	private VirtualCategory p_CategoryMonitoring;
-
-	private VirtualToggleButton p_ToggleMonitoring;
-
-	private VirtualButton p_ButtonExpandMonitoring;
-
-	private VirtualButton p_ButtonMenuMonitoring;
-
-	private VirtualLabel p_LabelNoConnection;
-
-	private VirtualLabel p_LabelPlan2;
-
-	private MenuItem p_MenuToggleVPN;
-
-	private MenuItem p_MenuVPNSettings;
-
-	private MenuItem p_MenuAdvancedVPNSettings;
-
-	private MenuItem p_MenuChooseLocation;
-
-	private MenuItem p_MenuToggleAntivirus;
-
-	private MenuItem p_MenuManualScan;
-
-	private MenuItem p_MenuAntivirusSettings;
-
-	public bool Enabled { get; set; }
-
-	public override string Text { get; set; }
-
 	/// <summary>
 	/// Recounts alerts by severity and sets the antivirus section's description, colour and height
 	/// from them. If save is true, it rewrites the stored alerts. It refills the panel's list when
 	/// the panel is showing alerts, then lays the header controls out again.
 	/// </summary>
-	private void UpdateAlerts(bool save)
+	private void UpdateAlerts(bool save = true)
 	{
 		try
 		{
@@ -298,7 +204,7 @@ public class UI : VirtualUserControl
 		}
 		catch (Exception e)
 		{
-			Global.LogEvent(GetType(), e, log: false, notify: true, running: true);
+			Global.LogEvent(GetType(), e);
 		}
 	}
 
@@ -369,7 +275,7 @@ public class UI : VirtualUserControl
 		}
 		catch (Exception e)
 		{
-			Global.LogEvent(GetType(), e, log: false, notify: true, running: true);
+			Global.LogEvent(GetType(), e);
 		}
 	}
 
@@ -378,7 +284,7 @@ public class UI : VirtualUserControl
 	/// VPN text, bitmaps, tray icon, title and target colour for the connection state. If animate
 	/// is true, it then starts the transition timer.
 	/// </summary>
-	private void UpdateControls(bool connected, bool connecting, bool cancelling, bool animate)
+	private void UpdateControls(bool connected, bool connecting = false, bool cancelling = false, bool animate = true)
 	{
 		try
 		{
@@ -633,7 +539,7 @@ public class UI : VirtualUserControl
 		}
 		catch (Exception e)
 		{
-			Global.LogEvent(GetType(), e, log: false, notify: true, running: true);
+			Global.LogEvent(GetType(), e);
 		}
 	}
 
@@ -662,7 +568,7 @@ public class UI : VirtualUserControl
 		}
 		catch (Exception e)
 		{
-			Global.LogEvent(GetType(), e, log: false, notify: true, running: true);
+			Global.LogEvent(GetType(), e);
 		}
 	}
 }

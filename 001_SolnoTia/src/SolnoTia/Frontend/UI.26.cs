@@ -3,10 +3,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using RensaRix.Shared;
-using RensaRix.Tools;
 using SolnoTia.Backend;
 using SolnoTia.Properties;
-using RensaRix.Localizations;
 
 namespace SolnoTia.Frontend
 {

@@ -460,7 +460,7 @@ namespace SolnoTia.Frontend
                             case 1001:
 
                                 // Ensure category panel is hidden
-                                ShowCategoryPanel(false);
+                                ShowCategoryPanel(false, false, false, false, false, false);
 
                                 // Check connection flag
                                 if (p_VPNStatus.Connected)

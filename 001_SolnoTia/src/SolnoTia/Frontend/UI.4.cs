@@ -242,7 +242,7 @@ namespace SolnoTia.Frontend
 								}
 								else
 								{
-									await CloseWindow(yesClicked: true, systemShutdown: true);
+									await CloseWindow(showWarnings: true, center: true);
 								}
 								break;
 
@@ -280,7 +280,7 @@ namespace SolnoTia.Frontend
 					if (!BusyOrWaiting(true) && !p_PanelLogin.Visible && !p_PanelLanding.Visible)
 					{
 						ShowAccountInfo(false, false, false, false);
-						ShowAlertsPanel(yesClicked: true);
+						ShowAlertsPanel(alerts: true);
 						ShowVPNSettings(false);
 						ShowAntivirusSettings(false);
 						Invalidate();
@@ -331,7 +331,7 @@ namespace SolnoTia.Frontend
 		{
 			if (Enabled && p_ButtonAlerts.DrawAlerts && !BusyOrWaiting(true))
 			{
-				TimerTick();
+				TimerTick(false, false);
 			}
 		}
 
@@ -415,7 +415,7 @@ namespace SolnoTia.Frontend
                                 // The login form is shown interactively when nothing is stored or
                                 // Stay Signed In is off. Otherwise the stored data is used for the
                                 // automatic sign-in below.
-                                ShowLoginScreen(string.IsNullOrEmpty(Settings.Default.LoginData) || !Settings.Default.StaySignedIn);
+                                ShowLoginScreen(string.IsNullOrEmpty(Settings.Default.LoginData) || !Settings.Default.StaySignedIn, false);
 
                                 if (!string.IsNullOrEmpty(Settings.Default.LoginData) && Settings.Default.StaySignedIn) // Auto-login enabled
                                 {
@@ -570,7 +570,7 @@ namespace SolnoTia.Frontend
                                     break;
 
                                 case 2: // Launch Setup
-                                    LaunchSetup();
+                                    LaunchSetup(0);
 
                                     if (parentForm != null)
                                     {

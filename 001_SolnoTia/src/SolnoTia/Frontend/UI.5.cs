@@ -805,14 +805,14 @@ namespace SolnoTia.Frontend
 				{
 					// Only an OK result clears the list. Any other answer, or a closed dialog,
 					// leaves it untouched.
-					if ((await p_MainDialog.Show(string.Format("Dismiss all {0} threat(s)? They can not be recovered later.", p_CategoryPanel.Threats.Count), "RensaRix", IconTypes.Question, "Yes", "No", string.Empty, true, true, true)).Equals(Results.OK))
+					if ((await p_MainDialog.Show(string.Format("Dismiss all {0} threat(s)? They can not be recovered later.", p_CategoryPanel.Threats.Count), "RensaRix", IconTypes.Question, "Yes", "No", string.Empty, true, true, true)).Equals((int)DialogResult.OK))
 					{
 						ClearThreats(true);
 					}
 				}
 				else
 				{
-					if ((await p_MainDialog.Show(string.Format("Dismiss all {0} alert(s)? They can not be recovered later.", p_CategoryPanel.Alerts.Count), "RensaRix", IconTypes.Question, "Yes", "No", string.Empty, true, true, true)).Equals(Results.OK))
+					if ((await p_MainDialog.Show(string.Format("Dismiss all {0} alert(s)? They can not be recovered later.", p_CategoryPanel.Alerts.Count), "RensaRix", IconTypes.Question, "Yes", "No", string.Empty, true, true, true)).Equals((int)DialogResult.OK))
 					{
 						ClearAlerts(true);
 					}

@@ -388,7 +388,7 @@ namespace SolnoTia.Frontend
                     return;
                 }
 
-                CheckAppUpdates(true, ADDONTYPES.App_Update);
+                CheckAppUpdates(true, (int)ADDONTYPES.App_Update);
             }
             catch (Exception ex)
             {
@@ -448,7 +448,7 @@ namespace SolnoTia.Frontend
         {
             // Webcam, microphone, real-time, state selection and the cleaning choices are sent
             // only through SaveCurrentSettings, not through SaveLocalSettings.
-            SaveCurrentSettings(SETTINGSFORMS.Server);
+            SaveCurrentSettings((int)SETTINGSFORMS.Server);
         }
 
         private void p_OptionWebcam_MouseClick(object sender, EventArgs e)
@@ -531,7 +531,7 @@ namespace SolnoTia.Frontend
 
         private void p_OptionMicrophone_AnimationEnded(object sender, EventArgs e)
         {
-            SaveCurrentSettings(SETTINGSFORMS.Server);
+            SaveCurrentSettings((int)SETTINGSFORMS.Server);
         }
 
         private void p_OptionMicrophone_MouseClick(object sender, EventArgs e)
@@ -614,7 +614,7 @@ namespace SolnoTia.Frontend
 
         private void p_OptionRealTime_AnimationEnded(object sender, EventArgs e)
         {
-            SaveCurrentSettings(SETTINGSFORMS.Server);
+            SaveCurrentSettings((int)SETTINGSFORMS.Server);
         }
 
         /// <summary>
@@ -723,7 +723,7 @@ namespace SolnoTia.Frontend
                 if (BusyOrWaiting(true, true)) { return; }
                 // Each cleaning check box saves straight away on click. There is no animation step
                 // here, so the save follows the click directly.
-                SaveCurrentSettings(SETTINGSFORMS.Server);
+                SaveCurrentSettings((int)SETTINGSFORMS.Server);
             }
             catch (Exception ex)
             {
@@ -736,7 +736,7 @@ namespace SolnoTia.Frontend
             try
             {
                 if (BusyOrWaiting(true, true)) { return; }
-                SaveCurrentSettings(SETTINGSFORMS.Server);
+                SaveCurrentSettings((int)SETTINGSFORMS.Server);
             }
             catch (Exception ex)
             {
@@ -749,7 +749,7 @@ namespace SolnoTia.Frontend
             try
             {
                 if (BusyOrWaiting(true, true)) { return; }
-                SaveCurrentSettings(SETTINGSFORMS.Server);
+                SaveCurrentSettings((int)SETTINGSFORMS.Server);
             }
             catch (Exception ex)
             {
@@ -762,7 +762,7 @@ namespace SolnoTia.Frontend
             try
             {
                 if (BusyOrWaiting(true, true)) { return; }
-                SaveCurrentSettings(SETTINGSFORMS.Server);
+                SaveCurrentSettings((int)SETTINGSFORMS.Server);
             }
             catch (Exception ex)
             {
@@ -797,7 +797,7 @@ namespace SolnoTia.Frontend
                 // The button is disabled before saving, so it stays greyed until the next key
                 // press in p_TextIgnore. This keeps the same text from being saved twice.
                 p_ButtonIgnore.Enabled = false;
-                SaveCurrentSettings(SETTINGSFORMS.Server);
+                SaveCurrentSettings((int)SETTINGSFORMS.Server);
             }
             catch (Exception ex)
             {
@@ -891,7 +891,7 @@ namespace SolnoTia.Frontend
 
         private void p_OptionStateSelection_AnimationEnded(object sender, EventArgs e)
         {
-            SaveCurrentSettings(SETTINGSFORMS.Server);
+            SaveCurrentSettings((int)SETTINGSFORMS.Server);
         }
 
         private void p_OptionStateSelection_MouseClick(object sender, EventArgs e)
@@ -980,7 +980,7 @@ namespace SolnoTia.Frontend
             // finishes before the server call starts.
             Properties.Settings.Default.KillSwitch = p_OptionKillSwitch.Checked;
             SaveLocalSettings();
-            SaveCurrentSettings(SETTINGSFORMS.Server);
+            SaveCurrentSettings((int)SETTINGSFORMS.Server);
         }
 
         private void p_OptionKillSwitch_MouseClick(object sender, EventArgs e)

@@ -287,7 +287,7 @@ namespace SolnoTia.Frontend
         /// </summary>
         private void p_OptionSplitTunneling_AnimationEnded(object sender, EventArgs e)
         {
-            SaveCurrentSettings(Category.None);
+            SaveCurrentSettings((int)Category.None);
         }
 
         private void p_OptionSplitTunneling_MouseClick(object sender, EventArgs e)
@@ -375,7 +375,7 @@ namespace SolnoTia.Frontend
         /// </summary>
         private void p_OptionIPv6Protection_AnimationEnded(object sender, EventArgs e)
         {
-            SaveCurrentSettings(Category.None);
+            SaveCurrentSettings((int)Category.None);
         }
 
         private void p_OptionIPv6Protection_MouseClick(object sender, EventArgs e)
@@ -721,7 +721,7 @@ namespace SolnoTia.Frontend
 
                 if (p_Network == null)
                 {
-                    NoInternetConnection(false);
+                    NoInternetConnection(false, false);
 
                     return;
                 }
@@ -783,7 +783,7 @@ namespace SolnoTia.Frontend
 
                         UpdateTrustedNetworks();
 
-                        SaveCurrentSettings(Category.None);
+                        SaveCurrentSettings((int)Category.None);
 
                         break;
                     case 2:
@@ -890,7 +890,7 @@ namespace SolnoTia.Frontend
                 // The category panel is hidden before regeneration starts.
                 ShowCategoryPanel(false, false, false, false, false, false);
 
-                RegeneratePublicKey(Category.None);
+                RegeneratePublicKey((int)Category.None);
             }
             catch (Exception ex)
             {
@@ -905,7 +905,7 @@ namespace SolnoTia.Frontend
                 if (BusyOrWaiting(true))
                     return;
 
-                VerifyPublicKey(Category.None);
+                VerifyPublicKey((int)Category.None);
             }
             catch (Exception ex)
             {
@@ -1107,7 +1107,7 @@ namespace SolnoTia.Frontend
                 // Tag is updated before the settings are saved.
                 p_ComboDefaultPort.Tag = p_ComboDefaultPort.Text;
 
-                SaveCurrentSettings(Category.None);
+                SaveCurrentSettings((int)Category.None);
 
                 ShowCategoryPanel(false, false, false, false, false, false);
             }

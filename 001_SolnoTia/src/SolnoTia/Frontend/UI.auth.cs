@@ -40,8 +40,8 @@ namespace SolnoTia.Frontend
                         }
                         else
                         {
-                            EnableControls(enableClose: true, enableSetDefaults: true, enableLogin: true, enableConnect: true, enableTrial: false,
-                                enableCategories: false);
+                            EnableControls(enable: true, includeMenu: true, includeAlerts: true, includeVPN: true, includeAntivirus: false,
+                                includeManualScan: false, includeSettings: false);
                         }
                     }
                     else
@@ -66,14 +66,14 @@ namespace SolnoTia.Frontend
                     }
                     else
                     {
-                        EnableControls(enableClose: true, enableSetDefaults: true, enableLogin: true, enableConnect: true, enableTrial: false,
-                            enableCategories: false);
+                        EnableControls(enable: true, includeMenu: true, includeAlerts: true, includeVPN: true, includeAntivirus: false,
+                            includeManualScan: false, includeSettings: false);
                     }
                 }
             }
             catch (Exception ex)
             {
-                Global.LogEvent(GetType(), ex, writeToLog: false, writeToEventLog: true);
+                Global.LogEvent(GetType(), ex);
             }
         }
 
@@ -81,14 +81,14 @@ namespace SolnoTia.Frontend
         /// Loads add-on, advanced VPN, app and VPN settings in one request on a worker thread,
         /// retrying null or failed replies, then hands the outcome to LoadAllSettingsCompleted.
         /// </summary>
-        private void LoadAllSettings(bool showWindow, int tries = 0)
+        private void LoadAllSettings(bool showWindow = false, int tries = 0)
         {
             UpdateNetwork(true, false);
             // Without a network nothing is requested, and neither the completion step nor
             // ShowWindow runs, even when showWindow is true.
             if (p_Network == null)
             {
-                NoInternetConnection(false, startup: false);
+                NoInternetConnection(false, logout: false);
             }
             else
             {
@@ -271,7 +271,7 @@ namespace SolnoTia.Frontend
                 }
                 catch (Exception ex)
                 {
-                    Global.LogEvent(GetType(), ex, writeToLog: false, writeToEventLog: true);
+                    Global.LogEvent(GetType(), ex);
                 }
                 LoadAllSettingsCompleted(errors, showWindow, tries);
             }
@@ -550,12 +550,12 @@ namespace SolnoTia.Frontend
             }
             catch (Exception ex)
             {
-                Global.LogEvent(GetType(), ex, writeToLog: false, writeToEventLog: true);
+                Global.LogEvent(GetType(), ex);
             }
             
             if (showWindow)
             {
-                ShowWindow(startup: true);
+                ShowWindow(center: true);
             }
         }
 
@@ -564,7 +564,7 @@ namespace SolnoTia.Frontend
         /// LoadAllSettings. It then passes the cache, the errors and the final try count to
         /// LoadAddonsCompleted.
         /// </summary>
-        private void LoadAddons(bool showWindow, int tries = 0)
+        private void LoadAddons(bool showWindow = false, int tries = 0)
         {
             Command command = null;
             List<ServerError> errors = new List<ServerError>();
@@ -652,7 +652,7 @@ namespace SolnoTia.Frontend
             }
             catch (Exception ex)
             {
-                Global.LogEvent(GetType(), ex, writeToLog: false, writeToEventLog: true);
+                Global.LogEvent(GetType(), ex);
             }
 
             LoadAddonsCompleted(p_AddonsCached, errors, showWindow, tries);
@@ -753,17 +753,17 @@ namespace SolnoTia.Frontend
             }
             catch (Exception ex)
             {
-                Global.LogEvent(GetType(), ex, writeToLog: false, writeToEventLog: true);
+                Global.LogEvent(GetType(), ex);
             }
             
             // These steps run after every outcome that did not return early, including a caught
             // exception.
-            UpdateRealTime(write: true);
+            UpdateRealTime(showAddons: true);
             if (showWindow)
             {
-                ShowWindow(startup: true);
+                ShowWindow(center: true);
             }
-            ShowSettings(live: false, hardware: false, connectPage: false, connectDefaultSettings: true);
+            ShowSettings(showWindow: false, accountSettings: false, appSettings: false, addons: true);
         }
 
         /// <summary>
@@ -771,7 +771,7 @@ namespace SolnoTia.Frontend
         /// the other loads. It then hands the cache, the errors and the try count to
         /// LoadAdvancedVPNSettingsCompleted.
         /// </summary>
-        private void LoadAdvancedVPNSettings(bool showWindow, int tries = 0)
+        private void LoadAdvancedVPNSettings(bool showWindow = false, int tries = 0)
         {
             Command command = null;
             List<ServerError> errors = new List<ServerError>();
@@ -851,7 +851,7 @@ namespace SolnoTia.Frontend
             }
             catch (Exception ex)
             {
-                Global.LogEvent(GetType(), ex, writeToLog: false, writeToEventLog: true);
+                Global.LogEvent(GetType(), ex);
             }
 
             LoadAdvancedVPNSettingsCompleted(p_AdvancedVPNSettingsCached, errors, showWindow, tries);

@@ -8,18 +8,14 @@ using System.Windows.Forms;
 using RensaRix.Shared.VPN;
 using Newtonsoft.Json;
 using System.Collections.Specialized;
-using RensaRix.Shared.Login;
 using Newtonsoft.Json.Converters;
 using RensaRix.Shared.AV;
-using Ookii.Dialogs.WinForms;
 using SolnoTia.Properties;
 using System.Data.Common;
-using Microsoft.VisualBasic.Devices;
 using System.Drawing.Drawing2D;
 using System.Security.Policy;
 using System.Runtime.CompilerServices;
 using static SolnoTia.Frontend.UI;
-using Microsoft.VisualBasic;
 using System.Security.Cryptography.X509Certificates;
 
 namespace SolnoTia.Frontend

@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using RensaRix.Shared;
 using SolnoTia.Backend;
 using SolnoTia.Properties;
-using SolnoTia.UpdateModels;
 
 namespace SolnoTia.Frontend
 {

@@ -414,10 +414,10 @@ namespace SolnoTia.Frontend
                                 p_ButtonResponse.SetBounds(owner.Width - 130, 11, 100, 36);
                             }
 
-                            Color theColor = Color.FromArgb(Convert.ToInt32(owner.Alpha.Percent(1, 255)), Color.White);
+                            Color theColor = Color.FromArgb(Convert.ToInt32(Universal.Percent(owner.Alpha, 1, 255)), Color.White);
                             if (!this.Enabled)
                             {
-                                theColor = Color.FromArgb(Convert.ToInt32(owner.Alpha.Percent(1, 255)), Global.ControlColor);
+                                theColor = Color.FromArgb(Convert.ToInt32(Universal.Percent(owner.Alpha, 1, 255)), Global.ControlColor);
                             }
                             // Pressed takes precedence over hover, and both replace the white and
                             // disabled fills chosen above.

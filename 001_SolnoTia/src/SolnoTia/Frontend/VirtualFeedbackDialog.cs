@@ -113,7 +113,7 @@ namespace SolnoTia.Frontend
                 p_ButtonClose.ForeColor = Color.Black;
                 p_ButtonClose.Image = Resources.Close;
                 p_ButtonClose.MouseClick += p_ButtonClose_MouseClick;
-                p_ButtonClose.SetBounds(696, 140, 32, 32, BoundsSpecified.All);
+                p_ButtonClose.SetBounds(696, 140, 32, 32);
                 VirtualControls.Add(p_ButtonClose);
 
                 p_Icon = new VirtualIcon(IconTypes.Information);
@@ -123,7 +123,7 @@ namespace SolnoTia.Frontend
                 p_LabelComments = new VirtualLabel();
                 p_LabelComments.Alignment = StringAlignment.Near;
                 p_LabelComments.ForeColor = Global.LabelColor;
-                p_LabelComments.SetBounds(275, 330, 447, 32, BoundsSpecified.All);
+                p_LabelComments.SetBounds(275, 330, 447, 32);
                 p_LabelComments.Text = String.Empty;
                 VirtualControls.Add(p_LabelComments);
 
@@ -158,7 +158,7 @@ namespace SolnoTia.Frontend
                 p_ButtonSubmit.Enabled = false;
                 p_ButtonSubmit.ForeColor = Color.White;
                 p_ButtonSubmit.MouseClick += p_ButtonSubmit_MouseClick;
-                p_ButtonSubmit.SetBounds(270, 506, 224, 50, BoundsSpecified.All);
+                p_ButtonSubmit.SetBounds(270, 506, 224, 50);
                 VirtualControls.Add(p_ButtonSubmit);
 
                 p_ButtonCancel = new VirtualButton();
@@ -166,7 +166,7 @@ namespace SolnoTia.Frontend
                 p_ButtonCancel.DrawBackground = true;
                 p_ButtonCancel.ForeColor = Color.Black;
                 p_ButtonCancel.MouseClick += p_ButtonCancel_MouseClick;
-                p_ButtonCancel.SetBounds(504, 506, 224, 50, BoundsSpecified.All);
+                p_ButtonCancel.SetBounds(504, 506, 224, 50);
                 VirtualControls.Add(p_ButtonCancel);
 
                 p_BackgroundImage = null;
@@ -568,7 +568,7 @@ namespace SolnoTia.Frontend
                 BringToFront();
                 p_Icon.IconType = iconType;
                 p_Icon.Visible = true;
-                p_Icon.SetBounds(466, 180, 64, 64, BoundsSpecified.All);
+                p_Icon.SetBounds(466, 180, 64, 64);
 
                 if (animate)
                     TimerShow.Start();

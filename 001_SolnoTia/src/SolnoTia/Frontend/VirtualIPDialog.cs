@@ -9,8 +9,6 @@ using System.Windows.Forms;
 
 using RensaRix.Shared;
 using SolnoTia.Backend;
-using SolnoTia.Configuration;
-using SolnoTia.MethodExtensions;
 using SolnoTia.Properties;
 
 namespace SolnoTia.Frontend

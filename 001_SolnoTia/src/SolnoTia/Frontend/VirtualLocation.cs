@@ -1228,7 +1228,7 @@ namespace SolnoTia.Frontend
 								var favoriteLocationsJson = JsonConvert.SerializeObject(favoritesJson);
 								Settings.Default.Favorites = favoriteLocationsJson;
 								Settings.Default.Save();
-								Global.LogEvent(GetType(), string.Format("Favorite locations saved: {0}", favoritesJson.Count), false, verbose: false);
+								Global.LogEvent(GetType(), string.Format("Favorite locations saved: {0}", favoritesJson.Count), false);
 
 								Invalidate();
 								owner.UpdateBounds();
@@ -1290,7 +1290,7 @@ namespace SolnoTia.Frontend
 											var favoriteLocationsJson = JsonConvert.SerializeObject(favoritesJson);
 											Settings.Default.Favorites = favoriteLocationsJson;
 											Settings.Default.Save();
-											Global.LogEvent(GetType(), string.Format("Favorite locations saved: {0}", favoritesJson.Count), false, verbose: false);
+											Global.LogEvent(GetType(), string.Format("Favorite locations saved: {0}", favoritesJson.Count), false);
 
 											Invalidate();
 											owner.UpdateBounds();
@@ -1349,7 +1349,7 @@ namespace SolnoTia.Frontend
 								var favoriteLocationsJson = JsonConvert.SerializeObject(favoritesJson);
 								Settings.Default.Favorites = favoriteLocationsJson;
 								Settings.Default.Save();
-								Global.LogEvent(GetType(), string.Format("Favorite locations saved: {0}", favoritesJson.Count), false, verbose: false);
+								Global.LogEvent(GetType(), string.Format("Favorite locations saved: {0}", favoritesJson.Count), false);
 							}
 							else
 							{

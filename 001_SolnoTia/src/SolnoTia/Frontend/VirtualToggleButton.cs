@@ -227,11 +227,11 @@ namespace SolnoTia.Frontend
     #region Public Methods
 
     /// <summary>
-    /// Animates only when check differs from the current state; otherwise it just snaps the frame
+    /// Animates only when state differs from the current state; otherwise it just snaps the frame
     /// to match. Checked keeps its old value during the animation and flips only when the timer
     /// reaches the last frame.
     /// </summary>
-    public void Toggle(bool check)
+    public void Toggle(bool state)
     {
       try
       {
@@ -239,7 +239,7 @@ namespace SolnoTia.Frontend
 
         if (p_Checked)
         {
-          if (!check)
+          if (!state)
           {
             // Checked is already true at this point, so this assignment raises nothing.
             Checked = true;
@@ -251,7 +251,7 @@ namespace SolnoTia.Frontend
         }
         else
         {
-          if (check)
+          if (state)
           {
             Checked = false;
 
