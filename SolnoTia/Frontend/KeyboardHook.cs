@@ -14,7 +14,7 @@ namespace SolnoTia.Frontend
     /// they are read from the key presses the UI's window receives while it has keyboard focus.
     /// Nothing is installed while the HotKeys setting is off.
     /// </summary>
-    public class KeyboardHook
+    public class KeyboardHook : IMessageFilter
     {
         private const int WM_KEYDOWN = 0x0100;
         private const int WM_HOTKEY = 0x0312;
@@ -45,6 +45,11 @@ namespace SolnoTia.Frontend
 
             p_Handle = handle;
 
+            if (Platform.IsLinux)
+            {
+                Application.AddMessageFilter(this);
+            }
+
             foreach (Keys key in p_Keys)
             {
                 HotKey hotKey = new HotKey(ModifierKeys.Ctrl, ModifierKeys.Shift, key);
@@ -69,8 +74,21 @@ namespace SolnoTia.Frontend
                 }
             }
 
+            Application.RemoveMessageFilter(this);
             p_HotKeys.Clear();
             p_Handle = IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// On Linux a key press goes to the focused control, mostly one of the UI's panels, not to the
+        /// UI itself: the key presses of the UI and of every control inside it are looked at here first.
+        /// </summary>
+        public bool PreFilterMessage(ref Message m)
+        {
+            Control owner = Control.FromHandle(p_Handle);
+            Control control = Control.FromHandle(m.HWnd);
+
+            return m.Msg == WM_KEYDOWN && owner != null && control != null && (control == owner || owner.Contains(control)) && WndProc(ref m) == 0;
         }
 
         /// <summary>

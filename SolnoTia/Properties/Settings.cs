@@ -39,6 +39,25 @@ namespace SolnoTia.Properties
         }
 
         /// <summary>
+        /// A NAME=VALUE argument on the launcher's command line sets a setting when the settings are
+        /// loaded (the README's start command points HelpdeskURL and FeedbackURL at the stand-in that
+        /// way); it is kept with the next Save.
+        /// </summary>
+        protected override void OnSettingsLoaded(object sender, global::System.Configuration.SettingsLoadedEventArgs e)
+        {
+            base.OnSettingsLoaded(sender, e);
+            string[] arguments = global::System.Environment.GetCommandLineArgs();
+            for (int i = 1; i < arguments.Length; i++)
+            {
+                int equals = arguments[i].IndexOf('=');
+                if (equals > 0 && Properties[arguments[i].Substring(0, equals)] != null)
+                {
+                    this[arguments[i].Substring(0, equals)] = arguments[i].Substring(equals + 1);
+                }
+            }
+        }
+
+        /// <summary>
         /// Seconds to wait between two tries of a failed service request.
         /// </summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
@@ -515,6 +534,40 @@ namespace SolnoTia.Properties
             set
             {
                 this["LastSentryEvent"] = value;
+            }
+        }
+
+        /// <summary>
+        /// Where SupportClient files its helpdesk tickets.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://support.rensarix.example/api/v2/tickets")]
+        public string HelpdeskURL
+        {
+            get
+            {
+                return ((string)(this["HelpdeskURL"]));
+            }
+            set
+            {
+                this["HelpdeskURL"] = value;
+            }
+        }
+
+        /// <summary>
+        /// Where RequestUserFeedback sends the user's feedback on a Sentry event.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://sentry.io/api/0/projects/rensarix/vs-windows/user-feedback/")]
+        public string FeedbackURL
+        {
+            get
+            {
+                return ((string)(this["FeedbackURL"]));
+            }
+            set
+            {
+                this["FeedbackURL"] = value;
             }
         }
     }

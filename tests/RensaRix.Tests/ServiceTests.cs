@@ -2,9 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using BelneDor.Backend;
 using Newtonsoft.Json;
 using RensaRix.Shared;
+using SolnoTia.Backend;
 using Xunit;
 
 namespace RensaRix.Tests
@@ -18,8 +18,8 @@ namespace RensaRix.Tests
 			return Process.Start(new ProcessStartInfo("mono", "\"" + service + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true });
 		}
 
-		// The UI's end of the link, in this process, talks to BelneDor.exe in another; settings saved before a
-		// restart of the service come back after it.
+		// The UI's own end of the link (SolnoTia's Communicator, with the UI's names), in this process, talks to
+		// BelneDor.exe in another; settings saved before a restart of the service come back after it.
 		[Fact]
 		public void ServiceAnswersAcrossProcessesAndKeepsSettings()
 		{

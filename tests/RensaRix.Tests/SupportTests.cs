@@ -4,11 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using BelneDor.Backend;
+using SolnoTia.Backend;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
 using Xunit;
+using UserFeedbackWebClient = BelneDor.Backend.UserFeedbackWebClient;
 
 namespace RensaRix.Tests
 {
@@ -23,9 +24,10 @@ namespace RensaRix.Tests
 			return AccountFixture.Kept(received, kind).ElementAtOrDefault(count - 1);
 		}
 
-		// As the UI does it: the feedback goes to the feedback API with UserFeedbackWebClient, and on success a
-		// helpdesk ticket with the feedback's event goes through SupportClient; empty comments and a wrong key are
-		// refused, so the stand-in keeps only the good ones.
+		// As the UI does it (RequestUserFeedback, RequestUserFeedbackCompleted, the subscription panel's cancel link):
+		// the feedback goes to the feedback API with UserFeedbackWebClient, and on success a helpdesk ticket with the
+		// feedback's event goes through the UI's SupportClient to its HelpdeskURL; the cancellation ticket carries its
+		// category. Empty comments and a wrong key are refused, so the stand-in keeps only the good ones.
 		[Fact]
 		public void FeedbackAndTicketReachTheStandIn()
 		{
@@ -33,7 +35,7 @@ namespace RensaRix.Tests
 			global::Backend.Program standIn = AccountFixture.StartStandIn(received, out string url);
 			try
 			{
-				ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(Global).Assembly.GetType("BelneDor.Properties.Settings").GetProperty("Default").GetValue(null);
+				ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(SupportClient).Assembly.GetType("SolnoTia.Properties.Settings").GetProperty("Default").GetValue(null);
 				settings["HelpdeskURL"] = url + "api/v2/tickets";
 				LoginDataQL loginData = new LoginDataQL { Id = "1001", Email = "alice@example.com", FirstName = "Alice", LastName = "Archer" };
 
@@ -52,8 +54,8 @@ namespace RensaRix.Tests
 						new SupportClient("YOUR_SUPPORT_CLIENT_KEY").NewTicket(new SupportTicket(loginData.Email, webClient.Data, webClient.Feedback, 1, 2, new SupportTicketCustomFields(loginData, webClient)));
 					}
 				}
-				new SupportClient("WRONG_KEY").NewTicket(new SupportTicket(loginData.Email, "Account Cancellation Request", "Too expensive", 1, 2, new SupportTicketCustomFields(loginData)));
-				new SupportClient("YOUR_SUPPORT_CLIENT_KEY").NewTicket(new SupportTicket(loginData.Email, "Account Cancellation Request", "Too expensive", 1, 2, new SupportTicketCustomFields(loginData)));
+				new SupportClient("WRONG_KEY").NewTicket(new SupportTicket(loginData.Email, "Account Cancellation Request", "Too expensive", SupportCategories.Cancellation, SupportSubCategories.NoSubcategory, new SupportTicketCustomFields(loginData)));
+				new SupportClient("YOUR_SUPPORT_CLIENT_KEY").NewTicket(new SupportTicket(loginData.Email, "Account Cancellation Request", "Too expensive", SupportCategories.Cancellation, SupportSubCategories.NoSubcategory, new SupportTicketCustomFields(loginData)));
 
 				JObject kept = AccountFixture.Kept(received, "feedback").Single();
 				Assert.Equal("The map does not load.", (string)kept["comments"]);
@@ -65,7 +67,11 @@ namespace RensaRix.Tests
 				Assert.Equal("1001", (string)crash["custom_fields"]["cf_customer_id"]);
 				Assert.Equal("True", (string)crash["custom_fields"]["cf_fatal_error"]);
 				Assert.EndsWith("0123456789abcdef0123456789abcdef", (string)crash["custom_fields"]["cf_sentry_url"]);
-				Assert.Equal("Too expensive", (string)AccountFixture.Kept(received, "ticket").Single(t => (string)t["subject"] == "Account Cancellation Request")["description"]);
+				Assert.Null(crash["category"]);
+				JObject cancellation = AccountFixture.Kept(received, "ticket").Single(t => (string)t["subject"] == "Account Cancellation Request");
+				Assert.Equal("Too expensive", (string)cancellation["description"]);
+				Assert.Equal("Cancellation", (string)cancellation["category"]);
+				Assert.Equal("NoSubcategory", (string)cancellation["sub_category"]);
 				Thread.Sleep(500);
 				Assert.Equal(2, AccountFixture.Kept(received, "ticket").Count);
 			}

@@ -37,7 +37,7 @@ namespace SolnoTia.Backend
                     using (HttpClient client = new HttpClient())
                     using (HttpRequestMessage request = new HttpRequestMessage()
                     {
-                        RequestUri = new Uri("https://support.rensarix.example/api/v2/tickets"),
+                        RequestUri = new Uri(Properties.Settings.Default.HelpdeskURL),
                         Method = HttpMethod.Post,
                     })
                     {

@@ -8,6 +8,12 @@ namespace SolnoTia.Backend
     /// </summary>
     public class SupportTicket
     {
+        private string p_Category;
+        [JsonProperty(PropertyName = "category", NullValueHandling = NullValueHandling.Ignore)]
+        public string Category {
+            get { return p_Category; }
+        }
+
         private SupportTicketCustomFields p_CustomFields;
         [JsonProperty(PropertyName = "custom_fields")]
         public SupportTicketCustomFields CustomFields {
@@ -38,6 +44,12 @@ namespace SolnoTia.Backend
             get { return p_Status; }
         }
 
+        private string p_SubCategory;
+        [JsonProperty(PropertyName = "sub_category", NullValueHandling = NullValueHandling.Ignore)]
+        public string SubCategory {
+            get { return p_SubCategory; }
+        }
+
         private string p_Subject;
         [JsonProperty(PropertyName = "subject")]
         public string Subject {
@@ -56,6 +68,17 @@ namespace SolnoTia.Backend
             p_Priority = priority;
             p_Status = status;
             p_Subject = subject;
+        }
+
+        /// <summary>
+        /// A ticket filed under a helpdesk category and sub-category, sent by name; priority and
+        /// status keep their defaults. Tickets built without them send neither field.
+        /// </summary>
+        public SupportTicket(string email, string subject, string description, SupportCategories category, SupportSubCategories subCategory, SupportTicketCustomFields customFields = null)
+            : this(email, subject, description, customFields: customFields)
+        {
+            p_Category = category.ToString();
+            p_SubCategory = subCategory.ToString();
         }
     }
 }

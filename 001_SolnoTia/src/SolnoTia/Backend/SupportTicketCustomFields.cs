@@ -1,5 +1,6 @@
 using System;
 using Newtonsoft.Json;
+using UserFeedbackWebClient = BelneDor.Backend.UserFeedbackWebClient;
 
 namespace SolnoTia.Backend
 {

@@ -697,8 +697,8 @@ namespace SolnoTia.Frontend
         {
             try
             {
-                // A null or empty result is ignored. A token disables the whole control and shows
-                // the login wheel.
+                // A null or empty result is ignored. A token disables the whole control, shows
+                // the login wheel and signs in again with the code.
                 if (!string.IsNullOrEmpty(p_2FADialog.Result))
                 {
                     Enabled = false;
@@ -709,6 +709,9 @@ namespace SolnoTia.Frontend
                         password = p_TextPassword.Text,
                         two_fa_token = p_2FADialog.Result
                     };
+                    // Posted, so the dialog has hidden itself (after this event) before a wrong
+                    // code shows it again.
+                    BeginInvoke(new Action(() => Login(credentials)));
                 }
             }
             catch (Exception ex) { Global.LogEvent(GetType(), ex, false, true, true, "p_2FADialog_ResultChanged"); }

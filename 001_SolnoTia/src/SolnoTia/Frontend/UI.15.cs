@@ -11,6 +11,7 @@ namespace SolnoTia.Frontend {
     using RensaRix.Shared.AV;
     using SolnoTia.Backend;
     using static SolnoTia.Backend.Global;
+    using UserFeedbackWebClient = BelneDor.Backend.UserFeedbackWebClient;
 
     public partial class UI : VirtualUserControl {
 		/// <summary>
@@ -161,7 +162,7 @@ namespace SolnoTia.Frontend {
                         webClient.UploadStringCompleted += RequestUserFeedbackCompleted;
 
                         webClient.UploadStringAsync(
-                            new Uri(@"https://sentry.io/api/0/projects/rensarix/vs-windows/user-feedback/"),
+                            new Uri(Properties.Settings.Default.FeedbackURL),
                             WebRequestMethods.Http.Post,
                             JsonConvert.SerializeObject(
                                 new UserFeedback(eventID, name, email, feedback.Trim())

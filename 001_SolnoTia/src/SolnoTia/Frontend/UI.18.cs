@@ -584,9 +584,10 @@ namespace SolnoTia.Frontend
         
 		/// <summary>
 		/// Validates the form, locks the login controls, sends credentials with retries on a worker
-		/// thread, then passes the outcome to LoginCompleted.
+		/// thread, then passes the outcome to LoginCompleted. The 2FA dialog's ResultChanged passes
+		/// the credentials with its code.
 		/// </summary>
-		private void Login()
+		private void Login(Credentials twoFACredentials = null)
 		{
 			// Network state is refreshed first so the p_Network check reflects the current
 			// connection.
@@ -638,7 +639,7 @@ namespace SolnoTia.Frontend
 			
 			// Credentials are read from the text boxes here, on the UI thread, so the worker never
 			// touches the controls.
-			Credentials credentials = new Credentials
+			Credentials credentials = twoFACredentials ?? new Credentials
 			{
 			    username = p_TextEmail.Text,
 			    password = p_TextPassword.Text
@@ -775,7 +776,9 @@ namespace SolnoTia.Frontend
             }
 	        
 			// loginData is non-null only when an attempt returned Response1. Every other outcome
-			// arrives here as null plus errors.
+			// arrives here as null plus errors. The control, disabled by the 2FA dialog's
+			// ResultChanged, is re-enabled first, so the completion's dialogs take input.
+			Enabled = true;
 			LoginCompleted(loginData, errors, true);
 		}
 
@@ -846,8 +849,9 @@ namespace SolnoTia.Frontend
 	        		{
 	        		    Global.LogEvent(GetType(), "2FA authentication enabled, 2FA code required");
 	        		    
-	        		    // After the 2FA dialog closes, execution continues to the Logout below
-	        		    // like every other failure.
+	        		    // The code comes back through p_2FADialog_ResultChanged, which signs in
+	        		    // again with it. The dialog never signals the event its Show awaits, so
+	        		    // the Logout below is not reached.
 	        		    await p_2FADialog.Show();
 	        		}
 	        		
@@ -877,7 +881,7 @@ namespace SolnoTia.Frontend
 	        		    await p_LoginDialog.Show("Unable to log in, please try again later or contact support.", "RensaRix", IconTypes.Error, "OK", "", "", true, true, true, 0, 1, 0);
 	        		}
 	        		
-                    // Every failure path ends signed out, including the unauthorized, 2FA and
+                    // Every other failure path ends signed out, including the unauthorized and
                     // user-details cases.
                     Logout();
                 }

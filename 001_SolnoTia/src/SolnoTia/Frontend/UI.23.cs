@@ -10,6 +10,7 @@ namespace SolnoTia.Frontend
     using Newtonsoft.Json;
     using SolnoTia.Backend;
     using SolnoTia.Properties;
+    using UserFeedbackWebClient = BelneDor.Backend.UserFeedbackWebClient;
 
     /// <summary>
     /// UI class.

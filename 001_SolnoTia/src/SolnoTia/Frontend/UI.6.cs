@@ -743,7 +743,7 @@ namespace SolnoTia.Frontend
                     // Malformed JSON in LoginData makes DeserializeObject throw. That ends the
                     // handler in the catch block, after the message has already been shown.
                     LoginDataQL ldqQueryResults = JsonConvert.DeserializeObject<LoginDataQL>(Settings.Default.LoginData);
-                    p_SupportClient.NewTicket(new SupportTicket(ldqQueryResults.Email, "Account Reactivation Request", "I would like to reactivate my VPN subscription.", 1, 2, new SupportTicketCustomFields(ldqQueryResults)));
+                    p_SupportClient.NewTicket(new SupportTicket(ldqQueryResults.Email, "Account Reactivation Request", "I would like to reactivate my VPN subscription.", SupportCategories.Cancellation, SupportSubCategories.NoSubcategory, new SupportTicketCustomFields(ldqQueryResults)));
                 }
             }
             catch (Exception ex)
@@ -836,7 +836,7 @@ namespace SolnoTia.Frontend
                         // The thank-you message is awaited before the ticket is filed, so the
                         // request goes out only after the user dismisses it.
                         await p_MainDialog.Show("Thank you for your feedback." + Environment.NewLine + "A support representative will be in touch with you shortly.", "Account Cancellation", IconTypes.Information, "OK");
-                        p_SupportClient.NewTicket(new SupportTicket(ldqQueryResults.Email, "Account Cancellation Request", Feedback, 1, 2, new SupportTicketCustomFields(ldqQueryResults)));
+                        p_SupportClient.NewTicket(new SupportTicket(ldqQueryResults.Email, "Account Cancellation Request", Feedback, SupportCategories.Cancellation, SupportSubCategories.NoSubcategory, new SupportTicketCustomFields(ldqQueryResults)));
                     }
                 }
             }

@@ -1,0 +1,69 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using SolnoTia.Frontend;
+using Xunit;
+
+namespace RensaRix.Tests
+{
+	// The UI's Communicator has the names the service answers, which the other tests of the collection use too.
+	[Collection("Communicator")]
+	public class UITests
+	{
+		// The UI starts as the launcher starts it: the real control in a shown window, with its launch Text set as
+		// FormMain.LoadUI sets it. With the service running it connects and the landing screen draws its Login and
+		// Sign Up buttons, each in its own colour.
+		[Fact]
+		public void UIStartsAndDrawsTheLandingScreen()
+		{
+			Process service = ServiceTests.StartService();
+			ExceptionDispatchInfo error = null;
+			Thread thread = new Thread(() =>
+			{
+				try
+				{
+					using (Form form = new Form { ClientSize = new Size(996, 680) })
+					{
+						form.Show();
+						UI ui = new UI();
+						form.Controls.Add(ui);
+						ui.Text = "\"" + Path.Combine(Path.GetTempPath(), "RensaRix.Tests.ui.txt") + "\" \"" + Application.StartupPath + "\" \"" + 0 + "\"";
+
+						VirtualPanel landing = ui.Controls.OfType<VirtualPanel>().SelectMany(p => p.Controls.OfType<VirtualPanel>()).First(p => p.VirtualControls.OfType<VirtualButton>().Any(b => b.Text == "Sign Up"));
+						VirtualButton[] buttons = landing.VirtualControls.OfType<VirtualButton>().Where(b => b.Text == "Login" || b.Text == "Sign Up").ToArray();
+						for (Stopwatch time = Stopwatch.StartNew(); !buttons.All(b => b.Visible) && time.Elapsed.TotalSeconds < 60; Thread.Sleep(10))
+						{
+							Application.DoEvents();
+						}
+						Assert.True(landing.Visible && buttons.All(b => b.Visible));
+
+						using (Bitmap bitmap = new Bitmap(landing.Width, landing.Height))
+						{
+							landing.DrawToBitmap(bitmap, landing.ClientRectangle);
+							foreach (VirtualButton button in buttons)
+							{
+								Assert.True(landing.ClientRectangle.Contains(button.Bounds));
+								Color pixel = bitmap.GetPixel(button.Bounds.Right - 20, button.Bounds.Top + button.Bounds.Height / 2);
+								Assert.Equal(button.BackColor.ToArgb(), pixel.ToArgb());
+							}
+						}
+					}
+				}
+				catch (Exception e)
+				{
+					error = ExceptionDispatchInfo.Capture(e);
+				}
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			thread.Join();
+			service.Kill();
+			error?.Throw();
+		}
+	}
+}
