@@ -250,7 +250,7 @@ namespace RensaRix.Tests
 		{
 			Directory.CreateDirectory(folder);
 			string config = Path.Combine(folder, "RensaRix.conf");
-			File.WriteAllText(config, $"[Interface]\nPrivateKey = {Convert.ToBase64String(new byte[32])}\nAddress = 10.0.0.2/32\n\n" +
+			File.WriteAllText(config, $"[Interface]\nPrivateKey = {Convert.ToBase64String(new byte[32])}\nAddress = 127.0.10.2/32\n\n" +
 				$"[Peer]\nPublicKey = {publicKey}\nAllowedIPs = 0.0.0.0/0\nEndpoint = {server.EndpointIp}:{server.EndpointPort}\n");
 			return Process.Start(new ProcessStartInfo("mono", $"\"{TunnelStandIns.TunnelHost()}\" \"{config}\"") { UseShellExecute = false, RedirectStandardInput = true });
 		}
