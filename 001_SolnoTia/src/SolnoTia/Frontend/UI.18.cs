@@ -849,10 +849,12 @@ namespace SolnoTia.Frontend
 	        		{
 	        		    Global.LogEvent(GetType(), "2FA authentication enabled, 2FA code required");
 	        		    
-	        		    // The code comes back through p_2FADialog_ResultChanged, which signs in
-	        		    // again with it. The dialog never signals the event its Show awaits, so
-	        		    // the Logout below is not reached.
-	        		    await p_2FADialog.Show();
+	        		    // A code comes back through p_2FADialog_ResultChanged, which signs in
+	        		    // again with it; a closed, escaped or timed-out dialog signs out below.
+	        		    if(!string.IsNullOrEmpty(await p_2FADialog.Show()))
+	        		    {
+	        		        return;
+	        		    }
 	        		}
 	        		
 	        		if(invalidPassword)
@@ -881,7 +883,7 @@ namespace SolnoTia.Frontend
 	        		    await p_LoginDialog.Show("Unable to log in, please try again later or contact support.", "RensaRix", IconTypes.Error, "OK", "", "", true, true, true, 0, 1, 0);
 	        		}
 	        		
-                    // Every other failure path ends signed out, including the unauthorized and
+                    // Every failure path ends signed out, including the unauthorized, cancelled 2FA and
                     // user-details cases.
                     Logout();
                 }

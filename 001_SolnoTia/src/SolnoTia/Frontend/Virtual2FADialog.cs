@@ -137,6 +137,9 @@ namespace SolnoTia.Frontend
                     // Stop timer
                     p_TimerTimeout.Stop();
 
+                    // Release the awaiting GetResult, then raise ResultChanged
+                    g_DialogComplete.Set();
+
                     // Invoke event
                     OnResultChanged(EventArgs.Empty);
                 }
