@@ -114,6 +114,16 @@ namespace RensaRix.Tests
 			return null;
 		}
 
+		/// <summary>
+		/// The state pushes follow the tunnel's log, so they may come after the response: waits until the state arrives.
+		/// </summary>
+		public void UntilState(State state, List<State> states)
+		{
+			while (!states.Contains(state) && Next(CommandIDs.VPNConnectionStateChanged, 5, states) != null)
+			{
+			}
+		}
+
 		public ServiceResponse<StatusCodes, VPNStatus> NextResponse(CommandIDs commandID, int seconds, List<State> states)
 		{
 			Command command = Next(commandID, seconds, states);
@@ -157,6 +167,7 @@ namespace RensaRix.Tests
 			Assert.True(connected.Data.Connected);
 			Assert.Equal("Dallas", connected.Data.City);
 			Assert.Equal(texas.EndpointIp, connected.Data.EndpointIp);
+			p_Fixture.UntilState(State.Connected, states);
 			Assert.Equal(State.Connected, states.Last());
 			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RensaRix.conf"));
 			Assert.Contains($"Endpoint = {texas.EndpointIp}:{texas.EndpointPort}", config);
@@ -171,6 +182,7 @@ namespace RensaRix.Tests
 			Assert.Equal("New York", connected.Data.City);
 			Assert.Equal(TunnelStandIns.Server("us-ny-1").EndpointIp, connected.Data.EndpointIp);
 			Assert.Equal("Disconnecting, Disconnected", string.Join(", ", states.Take(2)));
+			p_Fixture.UntilState(State.Connected, states);
 			Assert.Equal(State.Connected, states.Last());
 
 			states.Clear();
@@ -178,6 +190,7 @@ namespace RensaRix.Tests
 			ServiceResponse<StatusCodes, VPNStatus> disconnected = p_Fixture.NextResponse(CommandIDs.TurnOffVPNResponse, 20, states);
 			Assert.Equal(StatusCodes.Disconnect_Success, disconnected.Status);
 			Assert.False(disconnected.Data.Connected);
+			p_Fixture.UntilState(State.Disconnected, states);
 			Assert.Equal(State.Disconnected, states.Last());
 			Assert.Equal(StatusCodes.VPN_Already_Disconnected, p_Fixture.Toggle(CommandIDs.TurnOffVPN, "", "", false).Status);
 		}
@@ -207,9 +220,7 @@ namespace RensaRix.Tests
 			ServiceResponse<StatusCodes, VPNStatus> cancelled = p_Fixture.NextResponse(CommandIDs.TurnOnVPNResponse, 5, states);
 			Assert.Equal(StatusCodes.Connection_Cancelled, cancelled.Errors.Single().Status);
 			Assert.Null(cancelled.Data);
-			while (!states.Contains(State.Disconnected) && p_Fixture.Next(CommandIDs.VPNConnectionStateChanged, 5, states) != null)
-			{
-			}
+			p_Fixture.UntilState(State.Disconnected, states);
 			Assert.Equal("Connecting, Disconnecting, Disconnected", string.Join(", ", states));
 		}
 	}
