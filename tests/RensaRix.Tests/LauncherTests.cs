@@ -6,15 +6,17 @@ using Xunit;
 
 namespace RensaRix.Tests
 {
-	// The launcher and the uninstaller share the log folder, so they don't run side by side.
+	// The uninstaller clears the log folder the launcher writes, so they don't run side by side.
 	[Collection("Log folder")]
 	public class LauncherTests
 	{
 		internal static readonly string Install = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "install"));
 
+		// Each launcher gets a /dev/shm of its own, so the UI it loads does not talk over the other tests' link; the
+		// running instance is found through the log folder.
 		internal static Process StartLauncher()
 		{
-			return Process.Start(new ProcessStartInfo("mono", "RensaRix.exe") { WorkingDirectory = Install, UseShellExecute = false });
+			return Process.Start(new ProcessStartInfo("unshare", "--mount --propagation private sh -c \"mount -t tmpfs tmpfs /dev/shm && exec mono RensaRix.exe\"") { WorkingDirectory = Install, UseShellExecute = false });
 		}
 
 		// A second start finds the running launcher, hands it the front and exits; both log to today's file.
