@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Text;
 
@@ -77,6 +79,23 @@ namespace RensaRix.Shared
 			for (int i = folders.Count - 1; i >= 0; i--)
 			{
 				Directory.Delete(folders[i]);
+			}
+		}
+
+		/// <summary>
+		/// Sets each setting that a NAME=VALUE argument of the program's command line names; the value is kept with
+		/// the next Save. The start commands point the programs' addresses at the stand-ins this way.
+		/// </summary>
+		public static void ApplyCommandLineSettings(ApplicationSettingsBase settings)
+		{
+			string[] arguments = Environment.GetCommandLineArgs();
+			for (int i = 1; i < arguments.Length; i++)
+			{
+				int equals = arguments[i].IndexOf('=');
+				if (equals > 0 && settings.Properties[arguments[i].Substring(0, equals)] != null)
+				{
+					settings[arguments[i].Substring(0, equals)] = arguments[i].Substring(equals + 1);
+				}
 			}
 		}
 	}

@@ -13,15 +13,7 @@ namespace BelneDor.Properties
         protected override void OnSettingsLoaded(object sender, SettingsLoadedEventArgs e)
         {
             base.OnSettingsLoaded(sender, e);
-            string[] arguments = Environment.GetCommandLineArgs();
-            for (int i = 1; i < arguments.Length; i++)
-            {
-                int equals = arguments[i].IndexOf('=');
-                if (equals > 0 && Properties[arguments[i].Substring(0, equals)] != null)
-                {
-                    this[arguments[i].Substring(0, equals)] = arguments[i].Substring(equals + 1);
-                }
-            }
+            RensaRix.Shared.Utilities.ApplyCommandLineSettings(this);
         }
 
         /// <summary>

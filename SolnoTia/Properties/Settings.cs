@@ -46,15 +46,7 @@ namespace SolnoTia.Properties
         protected override void OnSettingsLoaded(object sender, global::System.Configuration.SettingsLoadedEventArgs e)
         {
             base.OnSettingsLoaded(sender, e);
-            string[] arguments = global::System.Environment.GetCommandLineArgs();
-            for (int i = 1; i < arguments.Length; i++)
-            {
-                int equals = arguments[i].IndexOf('=');
-                if (equals > 0 && Properties[arguments[i].Substring(0, equals)] != null)
-                {
-                    this[arguments[i].Substring(0, equals)] = arguments[i].Substring(equals + 1);
-                }
-            }
+            global::RensaRix.Shared.Utilities.ApplyCommandLineSettings(this);
         }
 
         /// <summary>
