@@ -274,11 +274,19 @@ namespace BelneDor
             GraphQLResponse<JObject> response = await BackendClient.UpdatePublicKey(keyPair.Item2);
             if (Answer(command, response, StatusCodes.Update_Public_Key_Success, StatusCodes.Update_Public_Key_Failed, data => keyPair.Item2))
             {
-                Settings.Default.PrivateKey = keyPair.Item1;
-                Settings.Default.AdvancedVPNSettings.PublicKey = keyPair.Item2;
-                Settings.Default.AdvancedVPNSettings.PublicKeyUpdated = DateTime.Now;
-                Settings.Default.Save();
+                KeepKeyPair(keyPair);
             }
+        }
+
+        /// <summary>
+        /// Keeps a key pair the backend has registered (private key, public key) as the device's own.
+        /// </summary>
+        private static void KeepKeyPair(Tuple<string, string> keyPair)
+        {
+            Settings.Default.PrivateKey = keyPair.Item1;
+            Settings.Default.AdvancedVPNSettings.PublicKey = keyPair.Item2;
+            Settings.Default.AdvancedVPNSettings.PublicKeyUpdated = DateTime.Now;
+            Settings.Default.Save();
         }
 
         /// <summary>

@@ -336,10 +336,7 @@ namespace BelneDor
             }
             if (keyPair.Item2 != Settings.Default.AdvancedVPNSettings.PublicKey)
             {
-                Settings.Default.PrivateKey = keyPair.Item1;
-                Settings.Default.AdvancedVPNSettings.PublicKey = keyPair.Item2;
-                Settings.Default.AdvancedVPNSettings.PublicKeyUpdated = DateTime.Now;
-                Settings.Default.Save();
+                KeepKeyPair(keyPair);
             }
             Global.LogEvent(GetType(), $"Public key registered: {keyPair.Item2}", methodName: "RegisterKeyPair");
             return true;
