@@ -83,7 +83,7 @@ namespace RensaRix.Tests
 
 		public void Dispose()
 		{
-			p_Service.Kill();
+			ServiceTests.StopService(p_Service);
 			UI.StopComms();
 			Directory.Delete(Folder, true);
 		}

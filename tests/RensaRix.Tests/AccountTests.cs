@@ -68,7 +68,7 @@ namespace RensaRix.Tests
 
 		public void Dispose()
 		{
-			p_Service.Kill();
+			ServiceTests.StopService(p_Service);
 			UI.StopComms();
 			p_StandIn.Stop();
 			File.Delete(Received);

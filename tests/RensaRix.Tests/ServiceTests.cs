@@ -18,6 +18,27 @@ namespace RensaRix.Tests
 			return Process.Start(new ProcessStartInfo("mono", "\"" + service + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true });
 		}
 
+		// Kills the service once it has taken the UI's last receipt off the link: a service killed before that leaves
+		// the receipt to the next one, whose sender takes it for the answer to its first message and sends no more.
+		internal static void StopService(Process service)
+		{
+			byte[] receipt = new byte[16];
+			for (int wait = 0; wait < 100; wait++)
+			{
+				using (FileStream ack = new FileStream(CrossProcessMutex.SharedPath(@"Global\UI-ServiceAck"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+				{
+					ack.Read(receipt, 0, receipt.Length);
+				}
+				if (Array.TrueForAll(receipt, b => b == 0))
+				{
+					break;
+				}
+				Thread.Sleep(100);
+			}
+			service.Kill();
+			service.WaitForExit();
+		}
+
 		// The UI's own end of the link (SolnoTia's Communicator, with the UI's names), in this process, talks to
 		// BelneDor.exe in another; settings saved before a restart of the service come back after it.
 		[Fact]
@@ -37,9 +58,7 @@ namespace RensaRix.Tests
 				Addons addons = new Addons(true, false, true, false, false, true, false, "*.iso");
 				reply = ui.SendCommand(CommandIDs.SaveAddons, ResponseIDs.Standby_SuccessFail, JsonConvert.SerializeObject(addons), 20).Result;
 				Assert.Equal(ResponseIDs.Response1, reply.ResponseID);
-				Thread.Sleep(500); // the service sees the UI's receipt before it stops
-				service.Kill();
-				service.WaitForExit();
+				StopService(service);
 
 				service = StartService();
 				Addons uiCopy = new Addons(false, false, false, false, false, false, false, "");
@@ -50,7 +69,7 @@ namespace RensaRix.Tests
 			}
 			finally
 			{
-				service.Kill();
+				StopService(service);
 				ui.StopComms();
 			}
 		}

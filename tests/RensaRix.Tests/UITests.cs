@@ -62,7 +62,7 @@ namespace RensaRix.Tests
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			thread.Join();
-			service.Kill();
+			ServiceTests.StopService(service);
 			error?.Throw();
 		}
 	}

@@ -133,7 +133,7 @@ namespace RensaRix.Tests
 
 		public void Dispose()
 		{
-			p_Service.Kill();
+			ServiceTests.StopService(p_Service);
 			p_VPNServer.Kill();
 			UI.StopComms();
 			p_StandIn.Stop();
