@@ -18,16 +18,18 @@ namespace RensaRix.Tests
 			return Process.Start(new ProcessStartInfo("mono", "\"" + service + "\" " + arguments) { UseShellExecute = false, RedirectStandardOutput = true });
 		}
 
-		// Kills the service once it has taken the UI's last receipt off the link: a service killed before that leaves
-		// the receipt to the next one, whose sender takes it for the answer to its first message and sends no more.
+		// Kills the service once both ends have taken their receipts off the link: a receipt left behind is read by the
+		// next sender on that side as the answer to its first message, and that sender sends no more.
 		internal static void StopService(Process service)
 		{
-			byte[] receipt = new byte[16];
+			byte[] receipt = new byte[32];
 			for (int wait = 0; wait < 100; wait++)
 			{
-				using (FileStream ack = new FileStream(CrossProcessMutex.SharedPath(@"Global\UI-ServiceAck"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+				using (FileStream ui = new FileStream(CrossProcessMutex.SharedPath(@"Global\UI-ServiceAck"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+				using (FileStream own = new FileStream(CrossProcessMutex.SharedPath(@"Global\Service-UIAck"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
 				{
-					ack.Read(receipt, 0, receipt.Length);
+					ui.Read(receipt, 0, 16);
+					own.Read(receipt, 16, 16);
 				}
 				if (Array.TrueForAll(receipt, b => b == 0))
 				{
