@@ -12,6 +12,14 @@ namespace RensaRix.Tests
 	[Collection("Communicator")]
 	public class ServiceTests
 	{
+		// Each Communicator keeps pool threads for its rollers while its process lives. The programs make one, this
+		// process one a test, so the pool gets threads for them all at once instead of adding them slowly while a
+		// command waits.
+		static ServiceTests()
+		{
+			ThreadPool.SetMinThreads(100, 100);
+		}
+
 		internal static Process StartService(string arguments = "")
 		{
 			string service = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BelneDor.exe");
