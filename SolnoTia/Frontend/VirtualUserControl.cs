@@ -147,25 +147,7 @@ namespace SolnoTia.Frontend
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            bool handled = false;
-
-            try
-            {
-                for (int i = p_VirtualControls.Count - 1; i >= 0; i--)
-                {
-                    if (p_VirtualControls[i].KeyDownProc(e))
-                    {
-                        handled = true;
-                        break;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Global.LogEvent(this.GetType(), ex, false, true, true, "OnKeyDown");
-            }
-
-            if (!handled)
+            if (!ToVirtualControls(control => control.KeyDownProc(e), "OnKeyDown"))
             {
                 base.OnKeyDown(e);
             }
@@ -173,25 +155,7 @@ namespace SolnoTia.Frontend
 
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            bool handled = false;
-
-            try
-            {
-                for (int i = p_VirtualControls.Count - 1; i >= 0; i--)
-                {
-                    if (p_VirtualControls[i].KeyPressProc(e))
-                    {
-                        handled = true;
-                        break;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Global.LogEvent(this.GetType(), ex, false, true, true, "OnKeyPress");
-            }
-
-            if (!handled)
+            if (!ToVirtualControls(control => control.KeyPressProc(e), "OnKeyPress"))
             {
                 base.OnKeyPress(e);
             }
@@ -199,25 +163,7 @@ namespace SolnoTia.Frontend
 
         protected override void OnKeyUp(KeyEventArgs e)
         {
-            bool handled = false;
-
-            try
-            {
-                for (int i = p_VirtualControls.Count - 1; i >= 0; i--)
-                {
-                    if (p_VirtualControls[i].KeyUpProc(e))
-                    {
-                        handled = true;
-                        break;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Global.LogEvent(this.GetType(), ex, false, true, true, "OnKeyUp");
-            }
-
-            if (!handled)
+            if (!ToVirtualControls(control => control.KeyUpProc(e), "OnKeyUp"))
             {
                 base.OnKeyUp(e);
             }
@@ -229,7 +175,7 @@ namespace SolnoTia.Frontend
         /// </summary>
         protected override void OnMouseClick(MouseEventArgs e)
         {
-            if (!MouseClickVirtualControls(e))
+            if (!ToVirtualControls(control => control.MouseClickProc(e), "OnMouseClick"))
             {
                 base.OnMouseClick(e);
             }
@@ -241,7 +187,7 @@ namespace SolnoTia.Frontend
         /// </summary>
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
-            if (!MouseClickVirtualControls(e))
+            if (!ToVirtualControls(control => control.MouseClickProc(e), "OnMouseClick"))
             {
                 base.OnMouseDoubleClick(e);
             }
@@ -249,25 +195,7 @@ namespace SolnoTia.Frontend
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            bool handled = false;
-
-            try
-            {
-                for (int i = p_VirtualControls.Count - 1; i >= 0; i--)
-                {
-                    if (p_VirtualControls[i].MouseDownProc(e))
-                    {
-                        handled = true;
-                        break;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Global.LogEvent(this.GetType(), ex, false, true, true, "OnMouseDown");
-            }
-
-            if (!handled)
+            if (!ToVirtualControls(control => control.MouseDownProc(e), "OnMouseDown"))
             {
                 base.OnMouseDown(e);
             }
@@ -345,25 +273,7 @@ namespace SolnoTia.Frontend
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
-            bool handled = false;
-
-            try
-            {
-                for (int i = p_VirtualControls.Count - 1; i >= 0; i--)
-                {
-                    if (p_VirtualControls[i].MouseUpProc(e))
-                    {
-                        handled = true;
-                        break;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Global.LogEvent(this.GetType(), ex, false, true, true, "OnMouseUp");
-            }
-
-            if (!handled)
+            if (!ToVirtualControls(control => control.MouseUpProc(e), "OnMouseUp"))
             {
                 base.OnMouseUp(e);
             }
@@ -374,37 +284,22 @@ namespace SolnoTia.Frontend
         /// </summary>
         protected override void OnMouseWheel(MouseEventArgs e)
         {
-            bool handled = false;
-
-            try
-            {
-                for (int i = p_VirtualControls.Count - 1; i >= 0; i--)
-                {
-                    if (p_VirtualControls[i].MouseWheelProc(e))
-                    {
-                        handled = true;
-                        break;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Global.LogEvent(this.GetType(), ex, false, true, true, "OnMouseWheel");
-            }
-
-            if (!handled)
+            if (!ToVirtualControls(control => control.MouseWheelProc(e), "OnMouseWheel"))
             {
                 base.OnMouseWheel(e);
             }
         }
 
-        private bool MouseClickVirtualControls(MouseEventArgs e)
+        /// <summary>
+        /// Passes input to the controls from the top down until one takes it.
+        /// </summary>
+        private bool ToVirtualControls(Func<VirtualControl, bool> proc, string methodName)
         {
             try
             {
                 for (int i = p_VirtualControls.Count - 1; i >= 0; i--)
                 {
-                    if (p_VirtualControls[i].MouseClickProc(e))
+                    if (proc(p_VirtualControls[i]))
                     {
                         return true;
                     }
@@ -412,7 +307,7 @@ namespace SolnoTia.Frontend
             }
             catch (Exception ex)
             {
-                Global.LogEvent(this.GetType(), ex, false, true, true, "OnMouseClick");
+                Global.LogEvent(this.GetType(), ex, false, true, true, methodName);
             }
 
             return false;
