@@ -621,7 +621,7 @@ namespace BelneDor
                     return StatusCodes.Install_AV_Failed;
                 }
                 PushAV(CommandIDs.InstallAVProgress, InstallProgress(StatusCodes.Install_AV_Success, size, size));
-                bool installed = !install.IsCancellationRequested && AVServiceUtils.InstallAVService() && (Platform.IsLinux || AVServiceUtils.StartAVService());
+                bool installed = !install.IsCancellationRequested && AVServiceUtils.InstallAVService() && AVServiceUtils.StartAVService();
                 return install.IsCancellationRequested ? StatusCodes.Install_AV_Cancelled : installed ? StatusCodes.Install_AV_Success : StatusCodes.Install_AV_Failed;
             });
             Global.LogEvent(GetType(), $"Antivirus installation: {status}", methodName: "InstallAV");
@@ -643,10 +643,7 @@ namespace BelneDor
             await StopEngine();
             p_AVWrapper?.FreeLibrary();
             p_AVWrapper = null;
-            if (Platform.IsWindows)
-            {
-                AVServiceUtils.StopAVService();
-            }
+            AVServiceUtils.StopAVService();
             bool uninstalled = AVServiceUtils.UninstallAVService();
             Global.LogEvent(GetType(), $"Antivirus uninstalled: {uninstalled}", methodName: "UninstallAV");
             Respond(command, true, uninstalled ? AVM_Status_Code.Request_Success : AVM_Status_Code.Unknown_Error, uninstalled);

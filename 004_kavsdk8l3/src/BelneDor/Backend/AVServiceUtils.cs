@@ -172,6 +172,12 @@ namespace BelneDor.Backend
         {
             try
             {
+                // On Linux the engine runs inside this service: there is no host service to start.
+                if (RensaRix.Shared.Platform.IsLinux)
+                {
+                    return true;
+                }
+
                 // sc.exe is taken from the System folder rather than from the search path.
                 String scEXE = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\sc.exe";
 
@@ -238,6 +244,12 @@ namespace BelneDor.Backend
         {
             try
             {
+                // On Linux the engine runs inside this service: there is no host service to stop.
+                if (RensaRix.Shared.Platform.IsLinux)
+                {
+                    return true;
+                }
+
                 String scEXE = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\sc.exe";
 
                 // Stop counts as success when a stdout line contains "SERVICE_EXIT_CODE". That is
