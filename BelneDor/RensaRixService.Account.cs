@@ -43,7 +43,7 @@ namespace BelneDor
                 Respond(command, true, success, data(response.Data));
                 return true;
             }
-            List<ServerError> errors = response.Errors.Select(error => new ServerError(Status(error, failure), error.Message)).ToList();
+            List<ServerError> errors = ServerErrors(response, failure).ToList();
             Fail(command, errors.Count > 0 ? errors[0].Status : failure, default(TData), errors.ToArray());
             return false;
         }

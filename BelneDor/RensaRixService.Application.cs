@@ -60,7 +60,7 @@ namespace BelneDor
             if (File.Exists(setup))
             {
                 Global.LogEvent(GetType(), "Launching RensaRix Setup: " + setup, methodName: "Update");
-                Process.Start(new ProcessStartInfo(setup, $"\"{folders[3]}\"") { WorkingDirectory = folders[1], UseShellExecute = false });
+                Process.Start(new ProcessStartInfo(setup, Utilities.EscapeArguments(folders[3])) { WorkingDirectory = folders[1], UseShellExecute = false });
             }
             else
             {

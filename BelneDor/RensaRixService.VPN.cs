@@ -260,7 +260,7 @@ namespace BelneDor
             GraphQLResponse<List<VsVpnServerQL>> servers = await BackendClient.Servers();
             if (servers.HasFaulted())
             {
-                errors.AddRange(VPNErrors(servers, StatusCodes.List_Servers_Failed));
+                errors.AddRange(ServerErrors(servers, StatusCodes.List_Servers_Failed));
                 return null;
             }
             List<VsVpnServerQL> candidates = servers.Data.Where(server => server.Enabled
@@ -287,7 +287,7 @@ namespace BelneDor
             GraphQLResponse<VsVpnAccessQL> access = await BackendClient.VPNAccess(fastest.Key);
             if (access.HasFaulted())
             {
-                errors.AddRange(VPNErrors(access, StatusCodes.VPN_Access_Info_Failed));
+                errors.AddRange(ServerErrors(access, StatusCodes.VPN_Access_Info_Failed));
                 return null;
             }
             return new VPNConfigInfo
@@ -320,7 +320,7 @@ namespace BelneDor
                 GraphQLResponse<JObject> registered = await BackendClient.PublicKey();
                 if (registered.HasFaulted())
                 {
-                    errors.AddRange(VPNErrors(registered, StatusCodes.Verify_Public_Key_Failed));
+                    errors.AddRange(ServerErrors(registered, StatusCodes.Verify_Public_Key_Failed));
                     return false;
                 }
                 if (registered.Data != null && (string)registered.Data["publicKey"] == keyPair.Item2)
@@ -331,7 +331,7 @@ namespace BelneDor
             GraphQLResponse<JObject> response = await BackendClient.UpdatePublicKey(keyPair.Item2);
             if (response.HasFaulted())
             {
-                errors.AddRange(VPNErrors(response, StatusCodes.Update_Public_Key_Failed));
+                errors.AddRange(ServerErrors(response, StatusCodes.Update_Public_Key_Failed));
                 return false;
             }
             if (keyPair.Item2 != Settings.Default.AdvancedVPNSettings.PublicKey)
@@ -342,7 +342,7 @@ namespace BelneDor
             return true;
         }
 
-        private static IEnumerable<ServerError> VPNErrors<T>(GraphQLResponse<T> response, StatusCodes failure)
+        private static IEnumerable<ServerError> ServerErrors<T>(GraphQLResponse<T> response, StatusCodes failure)
         {
             return response.Errors.Select(error => new ServerError(Status(error, failure), error.Message));
         }

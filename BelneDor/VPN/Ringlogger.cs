@@ -35,10 +35,10 @@ namespace BelneDor.VPN
         private const int LineSize = 8 + MaxLineLength;
 
         private readonly MemoryMappedViewAccessor p_View;
-        private readonly string p_Tag;
 
         /// <summary>
-        /// Opens the ring log, making an empty one when the file is absent. tag marks the lines this process writes.
+        /// Opens the ring log, making an empty one when the file is absent. tag would mark the lines this process
+        /// writes; the service only reads.
         /// </summary>
         public Ringlogger(string filename, string tag)
         {
@@ -55,7 +55,6 @@ namespace BelneDor.VPN
             {
                 p_View.Write(0, Magic);
             }
-            p_Tag = tag;
         }
 
         /// <summary>
