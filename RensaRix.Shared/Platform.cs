@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace RensaRix.Shared
 {
@@ -40,6 +41,21 @@ namespace RensaRix.Shared
 				if (IsWindows10Plus) return "Windows 10";
 				if (IsWindows) return "Windows";
 				return IsLinux ? "Linux" : Environment.OSVersion.Platform.ToString();
+			}
+		}
+
+		/// <summary>
+		/// The folder of every program's log files, the same one the uninstaller clears.
+		/// </summary>
+		public static string LogFolder
+		{
+			get
+			{
+				if (IsWindows)
+				{
+					return Path.GetTempPath() + "RensaRix";
+				}
+				return "/usr/local/share/RensaRix";
 			}
 		}
 	}

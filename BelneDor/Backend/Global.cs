@@ -21,17 +21,7 @@ namespace BelneDor.Backend
         /// <summary>
         /// The folder of every program's log files, the same one the launcher, the UI and the uninstaller use.
         /// </summary>
-        public static string LogFolder
-        {
-            get
-            {
-                if (Platform.IsWindows)
-                {
-                    return Path.GetTempPath() + "RensaRix";
-                }
-                return "/usr/local/share/RensaRix";
-            }
-        }
+        public static string LogFolder => Platform.LogFolder;
 
         /// <summary>
         /// The log file: today's log of the launcher until the UI sends the one it writes to (CommandIDs.LogFile).

@@ -19,16 +19,7 @@ namespace RensaRix.Backend
         /// <summary>
         /// The folder of every program's log files, the same one the uninstaller clears.
         /// </summary>
-        public static string LogFolder
-        {
-            get
-            {
-                if (Platform.IsWindows)
-                    return Path.GetTempPath() + "RensaRix";
-
-                return "/usr/local/share/RensaRix";
-            }
-        }
+        public static string LogFolder => Platform.LogFolder;
 
         /// <summary>
         /// Today's log file of the launcher, which the UI writes to as well.

@@ -61,17 +61,7 @@ namespace SolnoTia.Backend
         /// <summary>
         /// The folder of every program's log files, the same one the launcher and the uninstaller use.
         /// </summary>
-        public static string LogFolder
-        {
-            get
-            {
-                if (Platform.IsWindows)
-                {
-                    return Path.GetTempPath() + "RensaRix";
-                }
-                return "/usr/local/share/RensaRix";
-            }
-        }
+        public static string LogFolder => Platform.LogFolder;
 
         /// <summary>
         /// The launcher's folder (Application.StartupPath), given in the launch string.
