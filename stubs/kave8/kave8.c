@@ -809,14 +809,9 @@ static DWORD kaveScanFile(const WCHAR *name, DWORD priority, DWORD scanning, DWO
 	put(objectId, sc.id);
 	char *path = w2u(name, 1);
 	struct stat st;
-	DWORD ret = S_OK, res;
-	if (stat(path, &st) != 0) {
-		res = scan_path(&sc, path, 1);
-		ret = KAV_E_READ_ERROR;
-	} else {
-		res = scan_path(&sc, path, 1);
-		if (sc.timedOut) ret = KAV_E_TIMEOUT;
-	}
+	int missing = stat(path, &st) != 0;
+	DWORD res = scan_path(&sc, path, 1);
+	DWORD ret = missing ? KAV_E_READ_ERROR : sc.timedOut ? KAV_E_TIMEOUT : S_OK;
 	put(result, res);
 	free(path);
 	scan_end(&sc);
