@@ -27,7 +27,7 @@ namespace RensaRix.Tests
 		public AVFixture()
 		{
 			Directory.CreateDirectory(Path.Combine(Folder, "av", "bin"));
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../install/av/bin/kave8.dll"), Path.Combine(Folder, "av", "bin", "kave8.dll"));
+			File.Copy(Path.Combine(LauncherTests.Install, "av", "bin", "kave8.dll"), Path.Combine(Folder, "av", "bin", "kave8.dll"));
 			File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BelneDor.settings.json"));
 			UI.CommandReceived += command =>
 			{
@@ -77,7 +77,7 @@ namespace RensaRix.Tests
 		{
 			string path = Path.Combine(Folder, "files", Guid.NewGuid().ToString("N"), name);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			System.IO.File.WriteAllText(path, eicar ? string.Concat(@"X5O!P%@AP[4\PZX54(P^)7CC)7}$", "EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*") : "a clean file");
+			System.IO.File.WriteAllText(path, eicar ? string.Concat(EngineTests.EicarHead, EngineTests.EicarTail) : "a clean file");
 			return path;
 		}
 

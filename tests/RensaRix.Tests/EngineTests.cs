@@ -15,8 +15,8 @@ namespace RensaRix.Tests
 	public class EngineTests
 	{
 		// Built at run time so that no file of the project holds the test string whole.
-		private static readonly string EicarHead = @"X5O!P%@AP[4\PZX54(P^)7CC)7}$";
-		private static readonly string EicarTail = "EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
+		internal static readonly string EicarHead = @"X5O!P%@AP[4\PZX54(P^)7CC)7}$";
+		internal static readonly string EicarTail = "EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
 		private static string lastThreat;
 		private static readonly PFNCALLBACKW callback = (ev, id, name, data, context) =>
 		{
@@ -29,7 +29,7 @@ namespace RensaRix.Tests
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "RensaRixEngine" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
-			var wrapper = new Wrapper(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../install/av/bin")));
+			var wrapper = new Wrapper(Path.Combine(LauncherTests.Install, "av", "bin"));
 			var settings = new KAV_SETTINGS { structSize = (uint)Marshal.SizeOf(typeof(KAV_SETTINGS)), databasesFolder = Path.Combine(dir, "bases"), backupFolder = Path.Combine(dir, "backup"), userCallback = callback };
 			Assert.Equal(ResultCode.S_OK, wrapper.kaveInitializeEx(ref settings));
 			string eicar = Path.Combine(dir, "eicar.com");

@@ -29,7 +29,7 @@ namespace RensaRix.Tests
 		public static string TunnelHost()
 		{
 			string tunnel = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tunnel.exe");
-			File.Copy(Path.Combine(Repo, "install", "tunnel.exe"), tunnel, true);
+			File.Copy(Path.Combine(LauncherTests.Install, "tunnel.exe"), tunnel, true);
 			return tunnel;
 		}
 
