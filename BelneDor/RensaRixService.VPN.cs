@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
+using RensaRix.Shared.VPN;
 using BelneDor.Account;
 using BelneDor.Backend;
 using BelneDor.Properties;
@@ -68,7 +70,8 @@ namespace BelneDor
 
         /// <summary>
         /// The info is the UI's VPNConnectionInfo: a location (country code, "Fastest" or empty for the location last
-        /// saved) and a sub location (state, "Fastest" or empty for any).
+        /// saved) and a sub location (state, "Fastest" or empty for any). The UI's automatic connections carry the
+        /// network the machine is on, and connect only where the saved auto-connect mode allows it.
         /// </summary>
         private void TurnOnVPN(Command command)
         {
@@ -76,6 +79,13 @@ namespace BelneDor
             if (VPN.Service.Connected)
             {
                 Respond(command, false, StatusCodes.VPN_Already_Connected, info);
+                return;
+            }
+            if (!string.IsNullOrEmpty(info.NetworkName) && !AutoConnectAllowed(info.NetworkName))
+            {
+                Global.LogEvent(GetType(), $"No automatic connection on {info.NetworkName}, auto-connect: {(Attributes.StateSelection)Settings.Default.VPNSettings.AutoConnect}",
+                    methodName: "TurnOnVPN");
+                Respond(command, false, StatusCodes.VPN_Still_Disconnected, info);
                 return;
             }
             int request = NewVPNRequest();
@@ -92,6 +102,27 @@ namespace BelneDor
                     p_VPNProcess.Release();
                 }
             });
+        }
+
+        /// <summary>
+        /// Whether the saved auto-connect mode lets the VPN connect by itself on the network: never (Off), on a wireless
+        /// one as this machine's interfaces tell (Wi-Fi networks), on one that is not trusted (Untrusted networks), or
+        /// always.
+        /// </summary>
+        private static bool AutoConnectAllowed(string network)
+        {
+            VPNSettings settings = Settings.Default.VPNSettings;
+            switch ((Attributes.StateSelection)settings.AutoConnect)
+            {
+                case Attributes.StateSelection.Wi_Fi_Networks:
+                    return NetworkInterface.GetAllNetworkInterfaces().Any(adapter => adapter.Name == network && adapter.NetworkInterfaceType == NetworkInterfaceType.Wireless80211);
+                case Attributes.StateSelection.Untrusted_Networks:
+                    return settings.TrustedNetworks == null || !settings.TrustedNetworks.Contains(network);
+                case Attributes.StateSelection.Always:
+                    return true;
+                default:
+                    return false;
+            }
         }
 
         /// <summary>
@@ -253,7 +284,7 @@ namespace BelneDor
         /// <summary>
         /// The tunnel's configuration for the location: the fastest enabled server there (all of them for an empty
         /// location), the device's key pair registered with the backend (made when there is none), and the backend's
-        /// VPN access to that server. Null, with the errors, when any step fails.
+        /// VPN access to that server, at the saved default port unless that is RANDOM. Null, with the errors, when any step fails.
         /// </summary>
         private async Task<VPNConfigInfo?> VPNConfig(string location, string subLocation, List<ServerError> errors)
         {
@@ -295,7 +326,8 @@ namespace BelneDor
                 address = access.Data.Address,
                 DNSs = string.Join(", ", access.Data.DNS ?? new List<string>()),
                 public_key = access.Data.Server.PublicKey,
-                endpoint_port = access.Data.Server.EndpointPort.ToString(),
+                endpoint_port = (Settings.Default.AdvancedVPNSettings.DefaultPort != (int)NetworkDefaultPorts.RANDOM
+                    ? Settings.Default.AdvancedVPNSettings.DefaultPort : access.Data.Server.EndpointPort).ToString(),
                 endpointIp = access.Data.Server.EndpointIp,
                 city = access.Data.Server.City,
                 state = access.Data.Server.State,

@@ -47,7 +47,7 @@ namespace RensaRix.Shared {
         public DateTime PublicKeyUpdated { get; set; }
 
         /// <summary>
-        /// A port of NetworkDefaultPorts; 0 (RANDOM) keeps the last port that worked.
+        /// A port of NetworkDefaultPorts, the tunnel's endpoint port; 0 (RANDOM) keeps the server's own port.
         /// </summary>
         [JsonProperty(PropertyName = "defaultPort")]
         public int DefaultPort { get; set; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -14,6 +15,7 @@ using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
 using Xunit;
 using State = RensaRix.Shared.WireGuardState.State;
+using StateSelection = RensaRix.Shared.VPN.Attributes.StateSelection;
 
 namespace RensaRix.Tests
 {
@@ -144,6 +146,8 @@ namespace RensaRix.Tests
 
 	public class VPNServerDownFixture : VPNFixture { }
 
+	public class VPNSettingsFixture : VPNFixture { }
+
 	// Connect, switch location, disconnect: through the service's handlers and VPN.Service, with the tunnel host
 	// exchanging handshakes with the VPN server at the configuration's endpoint.
 	[Collection("Communicator")]
@@ -193,6 +197,96 @@ namespace RensaRix.Tests
 			p_Fixture.UntilState(State.Disconnected, states);
 			Assert.Equal(State.Disconnected, states.Last());
 			Assert.Equal(StatusCodes.VPN_Already_Disconnected, p_Fixture.Toggle(CommandIDs.TurnOffVPN, "", "", false).Status);
+		}
+	}
+
+	// What the saved VPN settings change: the UI's automatic connections (a TurnOnVPN that carries the network) follow
+	// the auto-connect mode and the trusted networks, the default port is the tunnel's endpoint port, and the UI's
+	// default toggle connects to the fastest server of the saved location.
+	[Collection("Communicator")]
+	public class VPNSettingsTests : IClassFixture<VPNSettingsFixture>
+	{
+		private readonly VPNSettingsFixture p_Fixture;
+
+		public VPNSettingsTests(VPNSettingsFixture fixture)
+		{
+			p_Fixture = fixture;
+		}
+
+		private VPNStatus Connected(List<State> states)
+		{
+			ServiceResponse<StatusCodes, VPNStatus> connected = p_Fixture.NextResponse(CommandIDs.TurnOnVPNResponse, 20, states);
+			Assert.Equal(StatusCodes.Connection_Success, connected.Status);
+			p_Fixture.UntilState(State.Connected, states);
+			Assert.Equal(State.Connected, states.Last());
+			return connected.Data;
+		}
+
+		private void Disconnect()
+		{
+			List<State> states = new List<State>();
+			Assert.Equal(StatusCodes.VPN_Disconnection_Process_Started, p_Fixture.Toggle(CommandIDs.TurnOffVPN, "", "").Status);
+			Assert.Equal(StatusCodes.Disconnect_Success, p_Fixture.NextResponse(CommandIDs.TurnOffVPNResponse, 20, states).Status);
+			p_Fixture.UntilState(State.Disconnected, states);
+		}
+
+		private ServiceResponse<StatusCodes, VPNConnectionInfo> Automatic(string network, bool success)
+		{
+			return p_Fixture.Send<VPNConnectionInfo>(CommandIDs.TurnOnVPN, JsonConvert.SerializeObject(new VPNConnectionInfo("", "", Guid.NewGuid().ToString(), network)), success);
+		}
+
+		[Fact]
+		public void AutomaticConnectionsFollowTheModeAndTheTrustedNetworks()
+		{
+			p_Fixture.Send<Tuple<string, string>>(CommandIDs.SaveCurrentLocation, JsonConvert.SerializeObject(Tuple.Create("US", "Texas")));
+			StringCollection trusted = new StringCollection { "Home" };
+			foreach (StateSelection mode in new[] { StateSelection.Off, StateSelection.Wi_Fi_Networks, StateSelection.Untrusted_Networks })
+			{
+				p_Fixture.Send<VPNSettings>(CommandIDs.SaveVPNSettings, JsonConvert.SerializeObject(new VPNSettings(false, false, (int)mode, trusted, 3)));
+				Assert.Equal(StatusCodes.VPN_Still_Disconnected, Automatic("Home", false).Status);
+			}
+			List<State> states = new List<State>();
+			Assert.Null(p_Fixture.Next(CommandIDs.TurnOnVPNResponse, 1, states));
+			Assert.Empty(states);
+
+			Assert.Equal(StatusCodes.VPN_Connection_Process_Started, Automatic("Cafe", true).Status);
+			Assert.Equal("Dallas", Connected(states).City);
+			Disconnect();
+		}
+
+		[Fact]
+		public void DefaultPortIsTheEndpointPort()
+		{
+			VsVpnServerQL texas = TunnelStandIns.Server("us-tx-1");
+			p_Fixture.Send<AdvancedVPNSettings>(CommandIDs.SaveAdvancedVPNSettings,
+				JsonConvert.SerializeObject(new AdvancedVPNSettings(false, new StringCollection(), "", DateTime.Now, (int)NetworkDefaultPorts.OPENVPN)));
+			try
+			{
+				List<State> states = new List<State>();
+				Assert.Equal(StatusCodes.VPN_Connection_Process_Started, p_Fixture.Toggle(CommandIDs.TurnOnVPN, "US", "Texas").Status);
+				Connected(states);
+				Assert.Contains($"Endpoint = {texas.EndpointIp}:1194", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RensaRix.conf")));
+				Disconnect();
+			}
+			finally
+			{
+				p_Fixture.Send<AdvancedVPNSettings>(CommandIDs.SaveAdvancedVPNSettings,
+					JsonConvert.SerializeObject(new AdvancedVPNSettings(false, new StringCollection(), "", DateTime.Now, (int)NetworkDefaultPorts.RANDOM)));
+			}
+		}
+
+		// The power button sends no location: the service takes the saved one, here the fastest of the two US servers.
+		[Fact]
+		public void DefaultToggleConnectsToTheFastestServerOfTheSavedCountry()
+		{
+			p_Fixture.Send<Tuple<string, string>>(CommandIDs.SaveCurrentLocation, JsonConvert.SerializeObject(Tuple.Create("US", "Fastest")));
+			List<State> states = new List<State>();
+			Assert.Equal(StatusCodes.VPN_Connection_Process_Started, p_Fixture.Toggle(CommandIDs.TurnOnVPN, "", "").Status);
+			VPNStatus status = Connected(states);
+			Assert.Equal("US", status.CountryCode);
+			Assert.Contains(status.EndpointIp, new[] { TunnelStandIns.Server("us-tx-1").EndpointIp, TunnelStandIns.Server("us-ny-1").EndpointIp });
+			Assert.Contains($"Endpoint = {status.EndpointIp}:51820", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RensaRix.conf")));
+			Disconnect();
 		}
 	}
 

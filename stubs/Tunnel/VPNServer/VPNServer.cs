@@ -6,7 +6,8 @@
 //   mono VPNServer.exe <ip:port> <public key> [<ip:port> <public key> ...]
 //
 // With --data it serves the enabled servers of the backend stand-in's data (endpointIp:endpointPort, publicKey), or
-// only the ones whose keys are named; otherwise the endpoints and keys of the arguments. A server it does not serve, or
+// only the ones whose keys are named; otherwise the endpoints and keys of the arguments. Each server answers on its own
+// port and on every port the VPN can be told to use (NetworkDefaultPorts). A server it does not serve, or
 // stopping it (Ctrl+C), is a server that is down: the tunnel's handshakes then go unanswered.
 using System;
 using System.Collections.Generic;
@@ -16,6 +17,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
+using RensaRix.Shared;
 
 namespace Tunnel
 {
@@ -50,10 +52,14 @@ namespace Tunnel
 			}
 			foreach (Tuple<IPEndPoint, string> server in servers)
 			{
-				Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-				socket.Bind(server.Item1);
-				new Thread(() => Serve(socket, server.Item2)) { IsBackground = true }.Start();
-				Console.WriteLine($"VPN server listening on {server.Item1}, public key {server.Item2}");
+				foreach (int port in Enum.GetValues(typeof(NetworkDefaultPorts)).Cast<int>().Where(port => port != (int)NetworkDefaultPorts.RANDOM)
+					.Prepend(server.Item1.Port).Distinct())
+				{
+					Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+					socket.Bind(new IPEndPoint(server.Item1.Address, port));
+					new Thread(() => Serve(socket, server.Item2)) { IsBackground = true }.Start();
+				}
+				Console.WriteLine($"VPN server listening on {server.Item1} and the default ports, public key {server.Item2}");
 			}
 			ManualResetEvent stop = new ManualResetEvent(false);
 			Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
