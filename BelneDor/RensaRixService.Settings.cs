@@ -1,6 +1,10 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
+using BelneDor.Backend;
 using BelneDor.Properties;
 
 namespace BelneDor
@@ -30,6 +34,26 @@ namespace BelneDor
             Settings.Default.AppSettings = Settings.Default.AppSettings ?? current[1].ToObject<AppSettings>();
             SaveSettings(command, StatusCodes.Load_All_Settings_Success, new JsonSettings[] { Settings.Default.Addons, Settings.Default.AppSettings,
                 Settings.Default.VPNSettings, Settings.Default.AdvancedVPNSettings, Settings.Default.AntivirusSettings });
+        }
+
+        /// <summary>
+        /// "Open on Startup": the launcher as the value "RensaRix" of the machine's Run key (which the uninstaller
+        /// deletes), or no such value.
+        /// </summary>
+        private static void OpenOnStartup(bool open)
+        {
+            using (RegistryKey localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32))
+            using (RegistryKey run = localMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+            {
+                if (open)
+                {
+                    run.SetValue("RensaRix", "\"" + Path.Combine(Global.AppPath, "RensaRix.exe") + "\"");
+                }
+                else
+                {
+                    run.DeleteValue("RensaRix", false);
+                }
+            }
         }
 
         /// <summary>

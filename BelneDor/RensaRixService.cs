@@ -137,6 +137,7 @@ namespace BelneDor
                         break;
                     case CommandIDs.SaveAppSettings:
                         Settings.Default.AppSettings = JsonConvert.DeserializeObject<AppSettings>(command.Info);
+                        OpenOnStartup(Settings.Default.AppSettings.OpenOnStartup);
                         SaveSettings(command, StatusCodes.Save_App_Settings_Success, Settings.Default.AppSettings);
                         break;
                     case CommandIDs.LoadAddons:

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Microsoft.Win32;
 using Newtonsoft.Json;
 using RensaRix.Shared;
 using SolnoTia.Backend;
@@ -76,6 +77,33 @@ namespace RensaRix.Tests
 				ServiceResponse<StatusCodes, Addons> loaded = JsonConvert.DeserializeObject<ServiceResponse<StatusCodes, Addons>>(reply.Info);
 				Assert.Equal(StatusCodes.Load_Addons_Success, loaded.Status);
 				Assert.Equal(JsonConvert.SerializeObject(addons), JsonConvert.SerializeObject(loaded.Data));
+			}
+			finally
+			{
+				StopService(service);
+				ui.StopComms();
+			}
+		}
+
+		// "Open on Startup" saved on puts the launcher into the machine's Run key, whose value the uninstaller deletes;
+		// saved off, the value goes.
+		[Fact]
+		public void OpenOnStartupSetsTheRunValue()
+		{
+			Communicator ui = new Communicator("UI-Service", "Service-UI");
+			ui.StartComms();
+			Process service = StartService();
+			try
+			{
+				foreach (bool open in new[] { true, false })
+				{
+					Command reply = ui.SendCommand(CommandIDs.SaveAppSettings, ResponseIDs.Standby_SuccessFail, JsonConvert.SerializeObject(new AppSettings(true, true, open, true)), 20).Result;
+					Assert.Equal(ResponseIDs.Response1, reply.ResponseID);
+					using (RegistryKey run = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+					{
+						Assert.Equal(open ? "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RensaRix.exe") + "\"" : null, run.GetValue("RensaRix"));
+					}
+				}
 			}
 			finally
 			{

@@ -65,5 +65,21 @@ namespace RensaRix.Tests
 			ServiceTests.StopService(service);
 			error?.Throw();
 		}
+
+		// BringToFront (an info tip is brought above the other controls of its owner) moves the control to the end of
+		// its owner's list and leaves it in that owner.
+		[Fact]
+		public void BringToFrontKeepsTheOwnerAndMovesLast()
+		{
+			using (VirtualPanel panel = new VirtualPanel())
+			{
+				VirtualButton first = new VirtualButton(), second = new VirtualButton();
+				panel.VirtualControls.Add(first);
+				panel.VirtualControls.Add(second);
+				first.BringToFront();
+				Assert.Equal(new VirtualControl[] { second, first }, panel.VirtualControls);
+				Assert.Same(panel, first.Owner);
+			}
+		}
 	}
 }

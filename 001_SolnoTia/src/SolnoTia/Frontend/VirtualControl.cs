@@ -688,40 +688,42 @@ namespace SolnoTia.Frontend
         {
             if (p_Owner != null)
             {
+                // Remove clears p_Owner; Add puts the control back into the owner kept here.
+                Object owner = p_Owner;
                 if (p_Owner is VirtualUserControl)
                 {
                     ((VirtualUserControl)p_Owner).VirtualControls.Remove(this);
-                    ((VirtualUserControl)p_Owner).VirtualControls.Add(this);
+                    ((VirtualUserControl)owner).VirtualControls.Add(this);
                 }
 
                 if (p_Owner is VirtualPanel)
                 {
                     ((VirtualPanel)p_Owner).VirtualControls.Remove(this);
-                    ((VirtualPanel)p_Owner).VirtualControls.Add(this);
+                    ((VirtualPanel)owner).VirtualControls.Add(this);
                 }
 
                 if (p_Owner is VirtualCategory)
                 {
                     ((VirtualCategory)p_Owner).VirtualControls.Remove(this);
-                    ((VirtualCategory)p_Owner).VirtualControls.Add(this);
+                    ((VirtualCategory)owner).VirtualControls.Add(this);
                 }
 
                 if (p_Owner is VirtualAlert)
                 {
                     ((VirtualAlert)p_Owner).VirtualControls.Remove(this);
-                    ((VirtualAlert)p_Owner).VirtualControls.Add(this);
+                    ((VirtualAlert)owner).VirtualControls.Add(this);
                 }
 
                 if (p_Owner is VirtualIDCard)
                 {
                     ((VirtualIDCard)p_Owner).VirtualControls.Remove(this);
-                    ((VirtualIDCard)p_Owner).VirtualControls.Add(this);
+                    ((VirtualIDCard)owner).VirtualControls.Add(this);
                 }
 
                 if (p_Owner is VirtualLocation)
                 {
                     ((VirtualLocation)p_Owner).VirtualControls.Remove(this);
-                    ((VirtualLocation)p_Owner).VirtualControls.Add(this);
+                    ((VirtualLocation)owner).VirtualControls.Add(this);
                 }
             }
         }
