@@ -84,7 +84,7 @@ namespace BelneDor
             List<string> closed = new List<string>();
             foreach (string application in Settings.Default.AdvancedVPNSettings.Applications)
             {
-                foreach (Process process in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(application)))
+                foreach (Process process in Platform.GetProcessesByName(Path.GetFileNameWithoutExtension(application)))
                 {
                     process.Kill();
                     closed.Add(application);

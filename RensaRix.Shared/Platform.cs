@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace RensaRix.Shared
 {
@@ -57,6 +60,51 @@ namespace RensaRix.Shared
 				}
 				return "/usr/local/share/RensaRix";
 			}
+		}
+
+		/// <summary>
+		/// The machine-wide documents folder (Windows' public documents); Mono has none on Linux, so there it is the
+		/// folder beside the log folder.
+		/// </summary>
+		public static string CommonDocuments
+		{
+			get
+			{
+				if (IsWindows)
+				{
+					return Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
+				}
+				return "/usr/local/share/Documents";
+			}
+		}
+
+		/// <summary>
+		/// The running processes of a program, by the name Process.GetProcessesByName takes. Under Mono on Linux a .NET
+		/// program runs as a mono process, so those are also found by the program file their command line runs.
+		/// </summary>
+		public static Process[] GetProcessesByName(string name)
+		{
+			if (!IsLinux)
+			{
+				return Process.GetProcessesByName(name);
+			}
+			List<Process> processes = new List<Process>(Process.GetProcessesByName(name));
+			foreach (string folder in Directory.GetDirectories("/proc"))
+			{
+				try
+				{
+					string program = File.ReadAllText(Path.Combine(folder, "cmdline")).Split('\0').FirstOrDefault(argument => argument.EndsWith(".exe", StringComparison.OrdinalIgnoreCase));
+					if (program != null && Path.GetFileNameWithoutExtension(program) == name)
+					{
+						processes.Add(Process.GetProcessById(int.Parse(Path.GetFileName(folder))));
+					}
+				}
+				catch (Exception)
+				{
+					// Not a process, or one that has ended meanwhile.
+				}
+			}
+			return processes.ToArray();
 		}
 	}
 }

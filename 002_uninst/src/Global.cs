@@ -131,7 +131,7 @@ namespace uninst
 			{
 				// The main app is closed first so it does not hold files or restart services while
 				// they are removed.
-				foreach (var process in Process.GetProcessesByName("RensaRix"))
+				foreach (var process in Platform.GetProcessesByName("RensaRix"))
 				{
 					process.Kill();
 				}
@@ -164,7 +164,7 @@ namespace uninst
 			// kill any lingering A/V processes
 			try
 			{
-				foreach (var process in Process.GetProcessesByName("RensaRixAV"))
+				foreach (var process in Platform.GetProcessesByName("RensaRixAV"))
 				{
 					process.Kill();
 				}
@@ -203,7 +203,7 @@ namespace uninst
 
 			try
 			{
-				foreach (var process in Process.GetProcessesByName("BelneDor"))
+				foreach (var process in Platform.GetProcessesByName("BelneDor"))
 				{
 					process.Kill();
 				}
@@ -527,7 +527,7 @@ namespace uninst
 				string definitionsFolder = Path.Combine(baseFolder, "bin", "bases");
 				string logsFolder = Global.LogFolder;
 				string definitionsUpdateFolder = Path.Combine(definitionsFolder, "updater");
-				string quarantineFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "RensaRix Restored Files");
+				string quarantineFolder = Path.Combine(Platform.CommonDocuments, "RensaRix Restored Files");
 
 				try
 				{

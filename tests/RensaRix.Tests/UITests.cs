@@ -3,9 +3,11 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
+using RensaRix.Shared;
 using SolnoTia.Frontend;
 using Xunit;
 
@@ -15,13 +17,14 @@ namespace RensaRix.Tests
 	[Collection("Communicator")]
 	public class UITests
 	{
-		// The UI starts as the launcher starts it: the real control in a shown window, with its launch Text set as
-		// FormMain.LoadUI sets it. With the service running it connects and the landing screen draws its Login and
-		// Sign Up buttons, each in its own colour.
-		[Fact]
-		public void UIStartsAndDrawsTheLandingScreen()
+		/// <summary>
+		/// Starts the UI as the launcher starts it: the real control in a shown window, with its launch Text set as
+		/// FormMain.LoadUI sets it, and the service running. Once the landing screen shows, the test runs on the UI's
+		/// thread with the UI and that screen.
+		/// </summary>
+		internal static void WithUI(Action<UI, VirtualPanel> test, string serviceArguments = "")
 		{
-			Process service = ServiceTests.StartService();
+			Process service = ServiceTests.StartService(serviceArguments);
 			ExceptionDispatchInfo error = null;
 			Thread thread = new Thread(() =>
 			{
@@ -35,23 +38,8 @@ namespace RensaRix.Tests
 						ui.Text = "\"" + Path.Combine(Path.GetTempPath(), "RensaRix.Tests.ui.txt") + "\" \"" + Application.StartupPath + "\" \"" + 0 + "\"";
 
 						VirtualPanel landing = ui.Controls.OfType<VirtualPanel>().SelectMany(p => p.Controls.OfType<VirtualPanel>()).First(p => p.VirtualControls.OfType<VirtualButton>().Any(b => b.Text == "Sign Up"));
-						VirtualButton[] buttons = landing.VirtualControls.OfType<VirtualButton>().Where(b => b.Text == "Login" || b.Text == "Sign Up").ToArray();
-						for (Stopwatch time = Stopwatch.StartNew(); !buttons.All(b => b.Visible) && time.Elapsed.TotalSeconds < 60; Thread.Sleep(10))
-						{
-							Application.DoEvents();
-						}
-						Assert.True(landing.Visible && buttons.All(b => b.Visible));
-
-						using (Bitmap bitmap = new Bitmap(landing.Width, landing.Height))
-						{
-							landing.DrawToBitmap(bitmap, landing.ClientRectangle);
-							foreach (VirtualButton button in buttons)
-							{
-								Assert.True(landing.ClientRectangle.Contains(button.Bounds));
-								Color pixel = bitmap.GetPixel(button.Bounds.Right - 20, button.Bounds.Top + button.Bounds.Height / 2);
-								Assert.Equal(button.BackColor.ToArgb(), pixel.ToArgb());
-							}
-						}
+						Until(() => landing.Visible && landing.VirtualControls.OfType<VirtualButton>().Where(b => b.Text == "Login" || b.Text == "Sign Up").All(b => b.Visible));
+						test(ui, landing);
 					}
 				}
 				catch (Exception e)
@@ -64,6 +52,57 @@ namespace RensaRix.Tests
 			thread.Join();
 			ServiceTests.StopService(service);
 			error?.Throw();
+		}
+
+		/// <summary>
+		/// Lets the UI's thread work until the condition holds, for a minute at most.
+		/// </summary>
+		internal static void Until(Func<bool> condition)
+		{
+			for (Stopwatch time = Stopwatch.StartNew(); !condition() && time.Elapsed.TotalSeconds < 60; Thread.Sleep(10))
+			{
+				Application.DoEvents();
+			}
+			Assert.True(condition());
+		}
+
+		// With the service running the UI connects and the landing screen draws its Login and Sign Up buttons, each in
+		// its own colour.
+		[Fact]
+		public void UIStartsAndDrawsTheLandingScreen()
+		{
+			WithUI((ui, landing) =>
+			{
+				VirtualButton[] buttons = landing.VirtualControls.OfType<VirtualButton>().Where(b => b.Text == "Login" || b.Text == "Sign Up").ToArray();
+				using (Bitmap bitmap = new Bitmap(landing.Width, landing.Height))
+				{
+					landing.DrawToBitmap(bitmap, landing.ClientRectangle);
+					foreach (VirtualButton button in buttons)
+					{
+						Assert.True(landing.ClientRectangle.Contains(button.Bounds));
+						Color pixel = bitmap.GetPixel(button.Bounds.Right - 20, button.Bounds.Top + button.Bounds.Height / 2);
+						Assert.Equal(button.BackColor.ToArgb(), pixel.ToArgb());
+					}
+				}
+			});
+		}
+
+		// The debug menu's "Set Restore Backup Path" hands the service the machine-wide folder for restored files, which
+		// the service makes where the UI names it, not under its own working folder.
+		[Fact]
+		public void RestorePathHandedToTheServiceIsAbsolute()
+		{
+			string restored = Path.Combine(Platform.CommonDocuments, "RensaRix Restored Files");
+			Assert.True(Path.IsPathRooted(restored));
+			if (Directory.Exists(restored))
+			{
+				Directory.Delete(restored, true);
+			}
+			WithUI((ui, landing) =>
+			{
+				((MenuItem)typeof(UI).GetField("p_MenuSetRestoreBackupPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui)).PerformClick();
+				Until(() => Directory.Exists(restored));
+			});
 		}
 
 		// BringToFront (an info tip is brought above the other controls of its owner) moves the control to the end of

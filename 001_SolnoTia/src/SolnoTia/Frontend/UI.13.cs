@@ -31,7 +31,7 @@ namespace SolnoTia.Frontend
                     // C:\Users\Public\Documents followed by the folder name, and Path.Combine
                     // inserts the separator between them.
                     var dir = System.IO.Path.Combine(
-                        Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "RensaRix Restored Files");
+                        Platform.CommonDocuments, "RensaRix Restored Files");
                     var command = p_Communicator.SendCommand(CommandIDs.SetRestoreBackupPath, ResponseIDs.Standby_SuccessFail, dir).Result;
 
                     if (command != null)
