@@ -4,9 +4,10 @@ using System.Configuration;
 namespace BelneDor.Properties
 {
     /// <summary>
-    /// The account's settings: the backend's and the helpdesk's addresses, the signed-in session and the tunnel's
-    /// private key. A NAME=VALUE argument on the service's command line sets a setting when the settings are loaded
-    /// (the README's start command points the addresses at the stand-in that way); it is kept with the next Save.
+    /// The account's settings: the backend's, the helpdesk's and the error-report API's addresses, the signed-in
+    /// session and the tunnel's private key. A NAME=VALUE argument on the service's command line sets a setting when
+    /// the settings are loaded (the README's start command points the addresses at the stand-in that way); it is kept
+    /// with the next Save.
     /// </summary>
     internal sealed partial class Settings
     {
@@ -47,6 +48,24 @@ namespace BelneDor.Properties
             set
             {
                 this["HelpdeskURL"] = value;
+            }
+        }
+
+        /// <summary>
+        /// Where Global reports an error as an event (Sentry's store API, at the host and project of the DSN that
+        /// UserFeedbackWebClient sends); its answer is the event's id.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://oORG_ID.ingest.sentry.io/api/PROJECT_ID/store/")]
+        public string EventURL
+        {
+            get
+            {
+                return ((string)(this["EventURL"]));
+            }
+            set
+            {
+                this["EventURL"] = value;
             }
         }
 

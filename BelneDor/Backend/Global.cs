@@ -2,7 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using RensaRix.Sentry;
 using RensaRix.Shared;
+using BelneDor.Properties;
 
 namespace BelneDor.Backend
 {
@@ -12,6 +16,11 @@ namespace BelneDor.Backend
     public static class Global
     {
         private static readonly object p_LogLock = new object();
+
+        /// <summary>
+        /// When the last error was reported (see Report).
+        /// </summary>
+        private static DateTime p_LastSentryEvent;
 
         /// <summary>
         /// The install folder: the service's own folder until the UI sends the launcher's (CommandIDs.LogFile).
@@ -53,8 +62,8 @@ namespace BelneDor.Backend
 
         /// <summary>
         /// Appends a line to the log file: time, type and method, and the message. showWindow marks the line as an
-        /// error (a service has no window to show it in); logLineNumbers adds where it was logged from. The callers
-        /// pass their !DEBUG_* switches in show_line_numbers or debug: true there is a DEBUG line of a build without
+        /// error, which with logLineNumbers (where it was logged from) is also reported (see Report). The callers pass
+        /// their !DEBUG_* switches in show_line_numbers or debug: true there is a DEBUG line of a build without
         /// netstandard.dll, which is left out. append is kept for the callers, which all pass false: every line is
         /// appended.
         /// </summary>
@@ -87,6 +96,11 @@ namespace BelneDor.Backend
             {
                 // Nowhere left to report it
             }
+
+            if (showWindow && logLineNumbers)
+            {
+                Report(type, message, line, false);
+            }
         }
 
         /// <summary>
@@ -103,6 +117,45 @@ namespace BelneDor.Backend
             {
                 RensaRixService.Instance.EventLog.WriteEntry(type.FullName + ": " + message, EventLogEntryType.Error);
             }
+            if (showWindow && logLineNumbers)
+            {
+                Report(type, ex.GetType().Name + ": " + ex.Message, ex.ToString(), true);
+            }
+        }
+
+        /// <summary>
+        /// Sends a reported entry as an event to the error-report API (Settings.EventURL), at most one an hour, and
+        /// hands its event id to the UI, which asks the user about it: an exception as FatalError (the crash-report
+        /// form), a message as UserFeedback (the feedback form). The data is the report's subject, the details the
+        /// event's message.
+        /// </summary>
+        private static void Report(Type type, string data, string details, bool fatal)
+        {
+            lock (p_LogLock)
+            {
+                if (RensaRixService.Instance == null || DateTime.Now < p_LastSentryEvent.AddHours(1))
+                {
+                    return;
+                }
+                p_LastSentryEvent = DateTime.Now;
+            }
+            Task.Run(async () =>
+            {
+                try
+                {
+                    using (UserFeedbackWebClient client = new UserFeedbackWebClient(data, string.Empty, fatal, string.Empty))
+                    {
+                        EventId eventId = JsonConvert.DeserializeObject<EventId>(client.UploadString(Settings.Default.EventURL,
+                            JsonConvert.SerializeObject(new { level = fatal ? "fatal" : "error", logger = type.FullName, platform = "csharp", message = details })));
+                        await RensaRixService.SendCommand(fatal ? CommandIDs.FatalError : CommandIDs.UserFeedback, ResponseIDs.Standby_OK,
+                            JsonConvert.SerializeObject(new SentryDetails { Data = data, EventID = eventId.Id }));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LogEvent(typeof(Global), ex, showWindow: false, logLineNumbers: false, methodName: "Report");
+                }
+            });
         }
     }
 }

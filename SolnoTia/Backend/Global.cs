@@ -9,8 +9,12 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using BelneDor.Backend;
 using Microsoft.WindowsAPICodePack.Net;
+using Newtonsoft.Json;
+using RensaRix.Sentry;
 using RensaRix.Shared;
 using SolnoTia.Properties;
 
@@ -47,6 +51,11 @@ namespace SolnoTia.Backend
         private static readonly List<IntPtr> p_FontResources = new List<IntPtr>();
 
         private static Control p_LockedControl;
+
+        /// <summary>
+        /// The UI, whose window asks the user about a reported entry (see Report).
+        /// </summary>
+        private static Control p_Window;
 
         #endregion
 
@@ -87,6 +96,7 @@ namespace SolnoTia.Backend
             LogFile = logFile;
             AppPath = appPath;
             UpdateLevel = updateLevel;
+            p_Window = control;
 
             // A second run (a new launch string, or the UI loaded again) keeps the fonts already
             // loaded, which the controls' fonts still use; FreeMemoryFonts lets them be loaded anew.
@@ -118,7 +128,8 @@ namespace SolnoTia.Backend
         /// <summary>
         /// Appends a line to the log file: time, type and method, and the message. printOut writes the
         /// line to the console as well, isError marks it as an error, stackTrace adds where it was
-        /// logged from, and suppress (the callers' debug switches) leaves the line out.
+        /// logged from, and suppress (the callers' debug switches) leaves the line out. An error with
+        /// its stack trace is also reported (see Report).
         /// </summary>
         public static void LogEvent(Type type, string message, bool printOut = false, bool isError = false, bool stackTrace = false,
             string methodName = "", bool suppress = false)
@@ -153,17 +164,59 @@ namespace SolnoTia.Backend
             {
                 // Nowhere left to report it
             }
+
+            if (isError && stackTrace)
+            {
+                Report(type, message, line, false);
+            }
         }
 
         /// <summary>
         /// Logs an exception: its message, or with stackTrace the whole exception (type, message,
-        /// stack and inner exceptions). isError false logs it as a warning.
+        /// stack and inner exceptions). isError false logs it as a warning; an error with its stack
+        /// trace is also reported (see Report).
         /// </summary>
         public static void LogEvent(Type type, Exception ex, bool printOut = false, bool isError = true, bool stackTrace = true,
             string methodName = "")
         {
             LogEvent(type, (isError ? string.Empty : "Warning: ") + (stackTrace ? ex.ToString() : ex.GetType().Name + ": " + ex.Message),
                 printOut, isError, false, methodName);
+            if (isError && stackTrace)
+            {
+                Report(type, ex.GetType().Name + ": " + ex.Message, ex.ToString(), true);
+            }
+        }
+
+        /// <summary>
+        /// Sends a reported entry as an event to the error-report API (Settings.EventURL), at most one
+        /// an hour (Settings.LastSentryEvent), and posts its event id to the UI's window, which asks
+        /// the user about it: an exception opens the crash-report form (WM_USER 400), a message the
+        /// feedback form (401). The data is the report's subject, the details the event's message.
+        /// </summary>
+        private static void Report(Type type, string data, string details, bool fatal)
+        {
+            if (p_Window == null || p_Window.IsDisposed || DateTime.Now < Settings.Default.LastSentryEvent.AddHours(1))
+            {
+                return;
+            }
+            Settings.Default.LastSentryEvent = DateTime.Now;
+            Task.Run(() =>
+            {
+                try
+                {
+                    Settings.Default.Save();
+                    using (UserFeedbackWebClient client = new UserFeedbackWebClient(data, string.Empty, fatal, string.Empty))
+                    {
+                        EventId eventId = JsonConvert.DeserializeObject<EventId>(client.UploadString(Settings.Default.EventURL,
+                            JsonConvert.SerializeObject(new { level = fatal ? "fatal" : "error", logger = type.FullName, platform = "csharp", message = details })));
+                        Win32.SendMessage(p_Window.Handle, 0x400, new IntPtr(fatal ? 400 : 401), JsonConvert.SerializeObject(new SentryDetails { Data = data, EventID = eventId.Id }));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LogEvent(typeof(Global), ex, false, false, false, "Report");
+                }
+            });
         }
 
         #endregion

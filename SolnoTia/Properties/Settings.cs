@@ -562,5 +562,23 @@ namespace SolnoTia.Properties
                 this["FeedbackURL"] = value;
             }
         }
+
+        /// <summary>
+        /// Where Global reports an error as an event (Sentry's store API, at the host and project of
+        /// the DSN that UserFeedbackWebClient sends); its answer is the event's id.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://oORG_ID.ingest.sentry.io/api/PROJECT_ID/store/")]
+        public string EventURL
+        {
+            get
+            {
+                return ((string)(this["EventURL"]));
+            }
+            set
+            {
+                this["EventURL"] = value;
+            }
+        }
     }
 }

@@ -4,7 +4,7 @@
 //   mono Backend.exe PORT [DATA.json] [RECEIVED.jsonl]
 //
 // DATA (default: data.json beside this program) holds the accounts and VPN servers; RECEIVED (default:
-// received.jsonl beside this program) gets one JSON line for each ticket, feedback, "SMS" and "e-mail" sent.
+// received.jsonl beside this program) gets one JSON line for each ticket, event, feedback, "SMS" and "e-mail" sent.
 //   POST /graphql              {operationName, query, variables}; the operation is chosen by operationName (the query
 //                              text is not parsed: every field is answered). Signed-in operations need the header
 //                              "Authorization: Bearer TOKEN" with the token login gave. The reply is
@@ -13,6 +13,7 @@
 //                              description, priority and status are required.
 //   POST .../user-feedback/    Sentry user feedback: "Authorization: DSN https://KEY@..." with the data's sentryKey;
 //                              event_id, email and comments are required.
+//   POST .../store/            a Sentry event, with the same DSN; a message is required. The reply is {"id": NEW ID}.
 //   POST /billing              {email, status}: a test's own call sets an account's subscription status (ACTIVE,
 //                              IN_TRIAL, NON_RENEWING, CANCELLED...; any other word removes it). Every account is
 //                              unpaid (no subscription, no product available) until then.
@@ -95,6 +96,10 @@ namespace Backend
 					else if (path.EndsWith("/user-feedback/"))
 					{
 						reply = Feedback(JObject.Parse(body), authorization, ref status);
+					}
+					else if (path.EndsWith("/store/"))
+					{
+						reply = Event(JObject.Parse(body), authorization, ref status);
 					}
 					else if (path == "/billing")
 					{
@@ -388,14 +393,29 @@ namespace Backend
 			return ticket.ToString(Formatting.None);
 		}
 
-		private string Feedback(JObject feedback, string authorization, ref int status)
+		private bool ValidDSN(string authorization, ref int status)
 		{
 			Uri dsn = null;
 			if (!authorization.StartsWith("DSN ") || !Uri.TryCreate(authorization.Substring(4), UriKind.Absolute, out dsn) || dsn.UserInfo != (string)p_Data["sentryKey"])
 			{
 				status = 401;
-				return Message("Invalid DSN");
+				return false;
 			}
+			return true;
+		}
+
+		private string Event(JObject sentryEvent, string authorization, ref int status)
+		{
+			if (!ValidDSN(authorization, ref status)) { return Message("Invalid DSN"); }
+			if (string.IsNullOrWhiteSpace((string)sentryEvent["message"])) { status = 400; return Message("Missing field: message"); }
+			sentryEvent["id"] = Guid.NewGuid().ToString("N");
+			Keep("event", (JObject)sentryEvent.DeepClone());
+			return new JObject { ["id"] = sentryEvent["id"] }.ToString(Formatting.None);
+		}
+
+		private string Feedback(JObject feedback, string authorization, ref int status)
+		{
+			if (!ValidDSN(authorization, ref status)) { return Message("Invalid DSN"); }
 			foreach (string field in new[] { "event_id", "email", "comments" })
 			{
 				if (string.IsNullOrWhiteSpace((string)feedback[field])) { status = 400; return Message("Missing field: " + field); }

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
 using SolnoTia.Backend;
 using Xunit;
@@ -82,6 +86,48 @@ namespace RensaRix.Tests
 			{
 				StopService(service);
 				ui.StopComms();
+			}
+		}
+
+		// A command that fails in the service is logged as an error with its stack: the service stores it as an event
+		// with the error-report API (the backend stand-in) and hands the UI its id as FatalError, the crash-report form's
+		// command. Another error within the hour is not reported.
+		[Fact]
+		public void ServiceErrorReachesTheUIAsFatalError()
+		{
+			string received = Path.Combine(Path.GetTempPath(), "RensaRix.Tests." + Guid.NewGuid().ToString("N") + ".jsonl");
+			global::Backend.Program standIn = AccountFixture.StartStandIn(received, out string url);
+			BlockingCollection<Command> pushed = new BlockingCollection<Command>();
+			Communicator ui = new Communicator("UI-Service", "Service-UI");
+			ui.CommandReceived += command =>
+			{
+				pushed.Add(command);
+				ui.SendResponse(command, ResponseIDs.Response1, command.Info);
+				return Task.Delay(0);
+			};
+			ui.StartComms();
+			Process service = StartService("EventURL=" + url + "api/1/store/");
+			try
+			{
+				for (int i = 0; i < 2; i++)
+				{
+					Command reply = ui.SendCommand(CommandIDs.TurnOnVPN, ResponseIDs.Standby_SuccessFail, "not a connection", 20).Result;
+					Assert.Equal(ResponseIDs.Response2, reply.ResponseID);
+				}
+				Assert.True(pushed.TryTake(out Command fatal, 20000));
+				Assert.Equal(CommandIDs.FatalError, fatal.CommandID);
+				JObject stored = AccountFixture.Kept(received, "event").Single();
+				Assert.Equal("fatal", (string)stored["level"]);
+				SentryDetails details = JsonConvert.DeserializeObject<SentryDetails>(fatal.Info);
+				Assert.Equal((string)stored["id"], details.EventID);
+				Assert.StartsWith("JsonReaderException", details.Data);
+				Assert.False(pushed.TryTake(out fatal, 2000));
+			}
+			finally
+			{
+				StopService(service);
+				ui.StopComms();
+				standIn.Stop();
 			}
 		}
 

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
 using SolnoTia.Frontend;
 using Xunit;
@@ -103,6 +104,37 @@ namespace RensaRix.Tests
 				((MenuItem)typeof(UI).GetField("p_MenuSetRestoreBackupPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui)).PerformClick();
 				Until(() => Directory.Exists(restored));
 			});
+		}
+
+		// "Send Feedback" logs its entry with the report flags: the entry is stored as an event by the error-report API
+		// (the backend stand-in), and the UI's window gets its id and opens the feedback form for that event.
+		[Fact]
+		public void FeedbackEntryIsStoredAsAnEventAndOpensTheFormForIt()
+		{
+			string received = Path.Combine(Path.GetTempPath(), "RensaRix.Tests." + Guid.NewGuid().ToString("N") + ".jsonl");
+			global::Backend.Program standIn = AccountFixture.StartStandIn(received, out string url);
+			try
+			{
+				WithUI((ui, landing) =>
+				{
+					// The UI's settings as its launcher's EventURL argument sets them, with no report made yet.
+					Type settings = typeof(UI).Assembly.GetType("SolnoTia.Properties.Settings");
+					object defaults = settings.GetProperty("Default").GetValue(null);
+					settings.GetProperty("EventURL").SetValue(defaults, url + "api/1/store/");
+					settings.GetProperty("LastSentryEvent").SetValue(defaults, DateTime.MinValue);
+					File.WriteAllText(SolnoTia.Backend.Global.LogFile, "");
+					typeof(UI).GetMethod("SendUserFeedback", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ui, new object[] { false });
+					Until(() => File.ReadAllText(SolnoTia.Backend.Global.LogFile).Contains("Requesting user feedback, event ID: "));
+					JObject stored = AccountFixture.Kept(received, "event").Single();
+					Assert.Contains("User Feedback - ", (string)stored["message"]);
+					Assert.Contains("Requesting user feedback, event ID: " + stored["id"], File.ReadAllText(SolnoTia.Backend.Global.LogFile));
+					Until(() => ui.Controls.OfType<VirtualFeedbackDialog>().Single().Visible);
+				});
+			}
+			finally
+			{
+				standIn.Stop();
+			}
 		}
 
 		// BringToFront (an info tip is brought above the other controls of its owner) moves the control to the end of
