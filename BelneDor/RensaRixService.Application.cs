@@ -26,13 +26,16 @@ namespace BelneDor
         }
 
         /// <summary>
-        /// Writes the service's settings and paths to the log, as the UI does with its own.
+        /// Writes the service's settings and paths to the log, as the UI does with its own: the session's token and
+        /// the tunnel's private key are shown as "[hidden]".
         /// </summary>
         private void LogProperties(Command command)
         {
             foreach (SettingsPropertyValue value in Settings.Default.PropertyValues)
             {
-                Global.LogEvent(GetType(), $"Settings.Default.{value.Name} {JsonConvert.SerializeObject(value.PropertyValue)}", methodName: "LogProperties");
+                bool secret = value.Name == "AuthToken" || value.Name == "PrivateKey";
+                string text = secret ? (string.IsNullOrEmpty((string)value.PropertyValue) ? "" : "[hidden]") : JsonConvert.SerializeObject(value.PropertyValue);
+                Global.LogEvent(GetType(), $"Settings.Default.{value.Name} {text}", methodName: "LogProperties");
             }
             Global.LogEvent(GetType(), $"Global.AppPath {Global.AppPath}, Global.LogFile {Global.LogFile}, Global.Server {Global.Server}", methodName: "LogProperties");
             Respond(command, true, StatusCodes.Request_Success, Global.LogFile);

@@ -13,7 +13,7 @@ using BelneDor.Properties;
 namespace BelneDor.Account
 {
     /// <summary>
-    /// The account backend's GraphQL client. Each call POSTs {operationName, query, variables} to Settings.BackendURL,
+    /// The account backend's GraphQL client. Each call POSTs {operationName, query, variables} to BackendURL,
     /// with the signed-in account's token (Settings.AuthToken) as bearer; the reply's data field of the operation's
     /// name becomes the GraphQLResponse's data. A backend that can't be reached gives an error of code
     /// "UNREACHABLE" instead of an exception.
@@ -27,11 +27,20 @@ namespace BelneDor.Account
 
         private static readonly HttpClient p_Client = new HttpClient();
 
+        /// <summary>
+        /// The production backend (Settings.BackendURL), or the staging one (Settings.StagingBackendURL) while the debug
+        /// menu's switch has chosen it (Global.Server "dev").
+        /// </summary>
+        private static string BackendURL
+        {
+            get { return Global.Server == "dev" ? Settings.Default.StagingBackendURL : Settings.Default.BackendURL; }
+        }
+
         public static async Task<GraphQLResponse<T>> Send<T>(string operation, string query, object variables = null)
         {
             try
             {
-                using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, Settings.Default.BackendURL))
+                using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, BackendURL))
                 {
                     if (!string.IsNullOrEmpty(Settings.Default.AuthToken))
                     {
@@ -50,7 +59,7 @@ namespace BelneDor.Account
                 Global.LogEvent(typeof(BackendClient), $"{operation}: {ex.GetType().Name}: {ex.Message}", methodName: "Send");
                 return new GraphQLResponse<T>(default(T), new[] { new GraphQL.GraphQLError
                 {
-                    Message = $"Backend unreachable ({Settings.Default.BackendURL}): {ex.Message}",
+                    Message = $"Backend unreachable ({BackendURL}): {ex.Message}",
                     Extensions = new Dictionary<string, object> { { "code", "UNREACHABLE" } }
                 } });
             }

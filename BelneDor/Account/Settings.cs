@@ -4,7 +4,7 @@ using System.Configuration;
 namespace BelneDor.Properties
 {
     /// <summary>
-    /// The account's settings: the backend's, the helpdesk's and the error-report API's addresses, the signed-in
+    /// The account's settings: the backends', the helpdesk's and the error-report API's addresses, the signed-in
     /// session and the tunnel's private key. A NAME=VALUE argument on the service's command line sets a setting when
     /// the settings are loaded (the README's start command points the addresses at the stand-in that way); it is kept
     /// with the next Save.
@@ -31,6 +31,24 @@ namespace BelneDor.Properties
             set
             {
                 this["BackendURL"] = value;
+            }
+        }
+
+        /// <summary>
+        /// The staging backend's GraphQL endpoint, which the debug menu's switch chooses (Global.Server "dev"); empty until
+        /// set, as BackendURL.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string StagingBackendURL
+        {
+            get
+            {
+                return ((string)(this["StagingBackendURL"]));
+            }
+            set
+            {
+                this["StagingBackendURL"] = value;
             }
         }
 

@@ -131,6 +131,46 @@ namespace RensaRix.Tests
 			}
 		}
 
+		// The debug menu's switch chooses the backend: "dev" sends the requests to the staging address, "com" back to the
+		// production one. Its "Log Properties" writes the signed-in session's token as hidden.
+		[Fact]
+		public void StagingSwitchChoosesTheBackendAndTheLogHidesTheToken()
+		{
+			string production = Path.Combine(Path.GetTempPath(), "RensaRix.Tests." + Guid.NewGuid().ToString("N") + ".jsonl");
+			string staging = Path.Combine(Path.GetTempPath(), "RensaRix.Tests." + Guid.NewGuid().ToString("N") + ".jsonl");
+			global::Backend.Program productionStandIn = AccountFixture.StartStandIn(production, out string productionURL);
+			global::Backend.Program stagingStandIn = AccountFixture.StartStandIn(staging, out string stagingURL);
+			File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BelneDor.settings.json"));
+			Communicator ui = new Communicator("UI-Service", "Service-UI");
+			ui.StartComms();
+			Process service = StartService($"BackendURL={productionURL}graphql StagingBackendURL={stagingURL}graphql");
+			try
+			{
+				foreach (string server in new[] { "dev", "com" })
+				{
+					Assert.Equal(ResponseIDs.Response1, ui.SendCommand(CommandIDs.SwitchStagingProduction, ResponseIDs.Standby_OK, server, 20).Result.ResponseID);
+					Assert.Equal(ResponseIDs.Response1, ui.SendCommand(CommandIDs.ForgotPassword, ResponseIDs.Standby_SuccessFail, "alice@example.com", 20).Result.ResponseID);
+				}
+				Assert.Single(AccountFixture.Kept(staging, "email"));
+				Assert.Single(AccountFixture.Kept(production, "email"));
+
+				Credentials credentials = new Credentials { username = "alice@example.com", password = "alice-pass-1" };
+				Assert.Equal(ResponseIDs.Response1, ui.SendCommand(CommandIDs.Login, ResponseIDs.Standby_SuccessFail, JsonConvert.SerializeObject(credentials), 20).Result.ResponseID);
+				string log = Path.Combine(Path.GetTempPath(), "RensaRix.Tests.properties.txt");
+				File.Delete(log);
+				ui.SendCommand(CommandIDs.LogFile, ResponseIDs.Standby_SuccessFail, JsonConvert.SerializeObject(new LogFileInfo(Path.GetTempPath(), log)), 20).Wait();
+				ui.SendCommand(CommandIDs.LogProperties, ResponseIDs.Standby_OK, string.Empty, 20).Wait();
+				Assert.Contains("Settings.Default.AuthToken [hidden]", File.ReadAllText(log));
+			}
+			finally
+			{
+				StopService(service);
+				ui.StopComms();
+				productionStandIn.Stop();
+				stagingStandIn.Stop();
+			}
+		}
+
 		// "Open on Startup" saved on puts the launcher into the machine's Run key, whose value the uninstaller deletes;
 		// saved off, the value goes.
 		[Fact]

@@ -137,6 +137,51 @@ namespace RensaRix.Tests
 			}
 		}
 
+		// Hiding to the tray and showing again (as the launcher does, ShowInTaskbar off and on) gives the UI's window a
+		// new handle: the hot-keys are installed on that one.
+		[Fact]
+		public void HotKeysFollowTheWindowShownAgain()
+		{
+			WithUI((ui, landing) =>
+			{
+				Form form = (Form)ui.Parent;
+				IntPtr first = ui.Handle;
+				form.Visible = false;
+				form.ShowInTaskbar = false;
+				form.ShowInTaskbar = true;
+				form.Visible = true;
+				Assert.NotEqual(first, ui.Handle);
+				object hook = typeof(UI).GetField("p_KeyboardHook", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
+				Assert.Equal(ui.Handle, typeof(KeyboardHook).GetField("p_Handle", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hook));
+			});
+		}
+
+		// The 2FA dialog's "Resend" asks the service, through the UI's command, for a code by SMS to the account of the
+		// e-mail being signed in: the backend stand-in texts it.
+		[Fact]
+		public void TwoFactorResendTextsTheCodeForTheEmailBeingSignedIn()
+		{
+			string received = Path.Combine(Path.GetTempPath(), "RensaRix.Tests." + Guid.NewGuid().ToString("N") + ".jsonl");
+			global::Backend.Program standIn = AccountFixture.StartStandIn(received, out string url);
+			try
+			{
+				WithUI((ui, landing) =>
+				{
+					BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+					((Control)typeof(UI).GetField("p_TextEmail", field).GetValue(ui)).Text = "bob@example.com";
+					object dialog = typeof(UI).GetField("p_2FADialog", field).GetValue(ui);
+					object resend = typeof(Virtual2FADialog).GetField("p_LinkResend", field).GetValue(dialog);
+					typeof(VirtualHyperlink).GetMethod("OnMouseClick", field).Invoke(resend, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+					Until(() => AccountFixture.Kept(received, "sms").Count == 1);
+					Assert.EndsWith("5550100", (string)AccountFixture.Kept(received, "sms")[0]["to"]);
+				}, "BackendURL=" + url + "graphql");
+			}
+			finally
+			{
+				standIn.Stop();
+			}
+		}
+
 		// BringToFront (an info tip is brought above the other controls of its owner) moves the control to the end of
 		// its owner's list and leaves it in that owner.
 		[Fact]

@@ -718,6 +718,17 @@ namespace SolnoTia.Frontend
         }
 
         /// <summary>
+        /// Event raised when the 2FA dialog's "Resend" is clicked: a code by SMS for the e-mail
+        /// being signed in.
+        /// </summary>
+        /// <param name="sender">The sender object.</param>
+        /// <param name="e">The event arguments.</param>
+        private void p_2FADialog_Resend(object sender, EventArgs e)
+        {
+            Request2FASMS(p_TextEmail.Text);
+        }
+
+        /// <summary>
         /// Event raised when the 2FA dialog is shown.
         /// </summary>
         /// <param name="sender">The sender object.</param>

@@ -193,10 +193,16 @@ namespace SolnoTia.Frontend
 
         private void p_MenuRequest2FASMS_Click(object sender, EventArgs e)
         {
+            Request2FASMS("tester@mail.example");
+        }
+
+        /// <summary>
+        /// Asks the service for a 2FA code by SMS to the account of the e-mail.
+        /// </summary>
+        private void Request2FASMS(string email)
+        {
             try
             {
-                var email = "tester@mail.example";
-
                 Task.Run(() =>
                 {
                     // The ?? guarantees SendCommand is never handed a null argument. An empty

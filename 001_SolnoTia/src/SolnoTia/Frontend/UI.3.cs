@@ -218,6 +218,18 @@ namespace SolnoTia.Frontend
         }
 
         /// <summary>
+        /// The window gets a new handle when it comes back from the tray, by whichever way it is
+        /// shown: the keyboard hook is installed again on it.
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+
+            if (Parent is Form)
+                p_KeyboardHook?.Refresh(Handle);
+        }
+
+        /// <summary>
         /// Returning the current location stops the control from scrolling a child into view when
         /// that child receives focus.
         /// </summary>

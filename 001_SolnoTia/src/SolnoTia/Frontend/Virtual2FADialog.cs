@@ -166,6 +166,11 @@ namespace SolnoTia.Frontend
         public event EventHandler ResultChanged;
 
         /// <summary>
+        /// Occurs when the user asks for the code to be sent again.
+        /// </summary>
+        public event EventHandler Resend;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="SolnoTia.Frontend.Virtual2FADialog"/> class.
         /// </summary>
         public Virtual2FADialog()
@@ -683,7 +688,8 @@ namespace SolnoTia.Frontend
         /// <param name="e">The <see cref="System.Windows.Forms.MouseEventArgs"/> instance containing the event data.</param>
         private void p_LinkResend_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            
+            // Raise event
+            this.Resend?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
