@@ -325,7 +325,7 @@ namespace BelneDor
                     Directory.CreateDirectory(Global.LogFolder);
                     using (WebClient client = new WebClient())
                     {
-                        await client.DownloadFileTaskAsync(new Uri(new Uri(Settings.Default.BackendURL), response.Data.DownloadUrl), setup);
+                        await client.DownloadFileTaskAsync(new Uri(new Uri(BackendClient.BackendURL), response.Data.DownloadUrl), setup);
                     }
                     Global.LogEvent(GetType(), $"Version {response.Data.Version} downloaded: {setup}", methodName: "AppVersion");
                 }

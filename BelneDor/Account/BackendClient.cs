@@ -31,7 +31,7 @@ namespace BelneDor.Account
         /// The production backend (Settings.BackendURL), or the staging one (Settings.StagingBackendURL) while the debug
         /// menu's switch has chosen it (Global.Server "dev").
         /// </summary>
-        private static string BackendURL
+        internal static string BackendURL
         {
             get { return Global.Server == "dev" ? Settings.Default.StagingBackendURL : Settings.Default.BackendURL; }
         }

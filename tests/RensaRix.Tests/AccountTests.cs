@@ -33,13 +33,13 @@ namespace RensaRix.Tests
 			p_Service = ServiceTests.StartService("BackendURL=" + Url + "graphql");
 		}
 
-		internal static global::Backend.Program StartStandIn(string received, out string url)
+		internal static global::Backend.Program StartStandIn(string received, out string url, string data = null)
 		{
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
-			global::Backend.Program standIn = new global::Backend.Program(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"), received);
+			global::Backend.Program standIn = new global::Backend.Program(port, data ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json"), received);
 			new Thread(standIn.Serve) { IsBackground = true }.Start();
 			url = $"http://127.0.0.1:{port}/";
 			return standIn;

@@ -25,6 +25,7 @@ namespace RensaRix.Tests
 		{
 			string log = string.Format("/usr/local/share/RensaRix/RensaRix_{0:yyyy-MM-dd}.txt", DateTime.Now);
 			File.Delete(log);
+			File.Delete("/usr/local/share/RensaRix/RensaRix.instance");
 			Process first = StartLauncher();
 			try
 			{

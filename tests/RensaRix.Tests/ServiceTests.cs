@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using RensaRix.Frontend;
 using RensaRix.Shared;
 using SolnoTia.Backend;
 using Xunit;
@@ -168,6 +169,55 @@ namespace RensaRix.Tests
 				ui.StopComms();
 				productionStandIn.Stop();
 				stagingStandIn.Stop();
+			}
+		}
+
+		// With a newer version in the backend's data, CheckAppUpdates downloads its setup into the log folder, and the
+		// launcher's "Update Now" (WM_USER 300; 1 for a newer build) starts that file with "/update 1 /S".
+		[Fact]
+		public void UpdateNowStartsTheDownloadedSetup()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "RensaRix.Tests.update");
+			Directory.CreateDirectory(Path.Combine(data, "download"));
+			JObject backend = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")));
+			backend["apps"]["STABLE"]["version"] = "0.0.1";
+			File.WriteAllText(Path.Combine(data, "data.json"), backend.ToString());
+			File.Copy(Path.Combine(LauncherTests.Install, "..", "stubs", "Backend", "bin", "download", "RensaRixSetup.exe"), Path.Combine(data, "download", "RensaRixSetup.exe"), true);
+			string setup = Path.Combine(Platform.LogFolder, "RensaRixSetup.exe");
+			string started = Path.Combine(Platform.LogFolder, "RensaRixSetup.started.txt");
+			File.Delete(setup);
+			File.Delete(started);
+			global::Backend.Program standIn = AccountFixture.StartStandIn(Path.Combine(data, "received.jsonl"), out string url, Path.Combine(data, "data.json"));
+			Communicator ui = new Communicator("UI-Service", "Service-UI");
+			ui.StartComms();
+			Process service = StartService("BackendURL=" + url + "graphql");
+			try
+			{
+				Command reply = ui.SendCommand(CommandIDs.CheckAppUpdates, ResponseIDs.Standby_SuccessFail, "STABLE", 20).Result;
+				Assert.Equal("0.0.1", JsonConvert.DeserializeObject<ServiceResponse<StatusCodes, AppQL>>(reply.Info).Data.Version);
+				Assert.True(File.Exists(setup));
+
+				Thread launcher = new Thread(() =>
+				{
+					using (FormMain form = new FormMain(false, 0, IntPtr.Zero))
+					{
+						Win32.SendMessage(form.Handle, Win32.WM_USER, (IntPtr)300, (IntPtr)1);
+					}
+				});
+				launcher.SetApartmentState(ApartmentState.STA);
+				launcher.Start();
+				launcher.Join();
+				for (int wait = 0; wait < 100 && !File.Exists(started); wait++)
+				{
+					Thread.Sleep(100);
+				}
+				Assert.Equal(setup + " /update 1 /S", File.ReadAllText(started).Trim());
+			}
+			finally
+			{
+				StopService(service);
+				ui.StopComms();
+				standIn.Stop();
 			}
 		}
 

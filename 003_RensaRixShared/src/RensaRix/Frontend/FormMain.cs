@@ -859,8 +859,8 @@ namespace RensaRix.Frontend
                     }
                 }
 
-                pStartInfo.FileName = Path.GetTempPath() + "RensaRix" + Path.DirectorySeparatorChar + "RensaRixSetup.exe";
-                pStartInfo.WorkingDirectory = Path.GetTempPath() + "RensaRix";
+                pStartInfo.FileName = Backend.Global.LogFolder + Path.DirectorySeparatorChar + "RensaRixSetup.exe";
+                pStartInfo.WorkingDirectory = Backend.Global.LogFolder;
                 pStartInfo.Verb = "runas";
                 pStartInfo.UseShellExecute = true;
 
