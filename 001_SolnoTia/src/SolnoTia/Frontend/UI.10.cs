@@ -365,11 +365,14 @@ namespace SolnoTia.Frontend
                                             // Images.Count - 1 is the index of this icon. For
                                             // example, with 4 images already present, the new icon
                                             // lands at index 4 and the row uses ImageIndex 4.
-                                            p_ImageListExclusions.Images.Add(Icon.ExtractAssociatedIcon(selectedFile));
-                                            var itemAdd = new ListViewItem(Path.GetFileName(selectedFile));
-                                            itemAdd.SubItems.Add(Path.GetDirectoryName(selectedFile));
-                                            itemAdd.ImageIndex = p_ImageListExclusions.Images.Count - 1;
-                                            p_ListExclusions.Items.Add(itemAdd);
+                                            Invoke(new Action(() =>
+                                            {
+                                                p_ImageListExclusions.Images.Add(Icon.ExtractAssociatedIcon(selectedFile));
+                                                var itemAdd = new ListViewItem(Path.GetFileName(selectedFile));
+                                                itemAdd.SubItems.Add(Path.GetDirectoryName(selectedFile));
+                                                itemAdd.ImageIndex = p_ImageListExclusions.Images.Count - 1;
+                                                p_ListExclusions.Items.Add(itemAdd);
+                                            }));
                                         }
                                         else p_DialogText = $"Unable to exclude {Path.GetFileName(selectedFile)}: {code}. Please try again later or contact support.";
                                     }
@@ -460,11 +463,14 @@ namespace SolnoTia.Frontend
                                             // Every folder row uses the same Directory resource
                                             // image. A new copy is still appended each time, so
                                             // the Count - 1 index rule matches the file case.
-                                            p_ImageListExclusions.Images.Add(Resources.Directory);
-                                            var itemAdd = new ListViewItem(pathName);
-                                            itemAdd.SubItems.Add(pathParent);
-                                            itemAdd.ImageIndex = p_ImageListExclusions.Images.Count - 1;
-                                            p_ListExclusions.Items.Add(itemAdd);
+                                            Invoke(new Action(() =>
+                                            {
+                                                p_ImageListExclusions.Images.Add(Resources.Directory);
+                                                var itemAdd = new ListViewItem(pathName);
+                                                itemAdd.SubItems.Add(pathParent);
+                                                itemAdd.ImageIndex = p_ImageListExclusions.Images.Count - 1;
+                                                p_ListExclusions.Items.Add(itemAdd);
+                                            }));
                                         }
                                         else p_DialogText = $"Unable to exclude {Path.GetDirectoryName(selectedFolder)}: {code}. Please try again later or contact support.";
                                     }
