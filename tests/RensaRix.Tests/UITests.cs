@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
@@ -31,7 +32,7 @@ namespace RensaRix.Tests
 			{
 				try
 				{
-					using (Form form = new Form { ClientSize = new Size(996, 680) })
+					using (Form form = new LauncherWindow { ClientSize = new Size(996, 680) })
 					{
 						form.Show();
 						UI ui = new UI();
@@ -53,6 +54,33 @@ namespace RensaRix.Tests
 			thread.Join();
 			ServiceTests.StopService(service);
 			error?.Throw();
+		}
+
+		/// <summary>
+		/// The launcher's window as the UI's messages reach it: it notes a request to exit (WM_USER 100).
+		/// </summary>
+		internal class LauncherWindow : Form
+		{
+			internal bool ExitAsked;
+
+			protected override void WndProc(ref Message m)
+			{
+				ExitAsked |= m.Msg == 0x400 && m.WParam.ToInt32() == 100;
+				base.WndProc(ref m);
+			}
+		}
+
+		/// <summary>
+		/// Resumes an await on the control's thread. Mono's WinForms context posts to the first thread that made a
+		/// control, so in a test thread after the first one an awaiting handler would never go on.
+		/// </summary>
+		private class ThreadContext : SynchronizationContext
+		{
+			private readonly Control control;
+
+			internal ThreadContext(Control control) => this.control = control;
+
+			public override void Post(SendOrPostCallback callback, object state) => control.BeginInvoke(callback, state);
 		}
 
 		/// <summary>
@@ -180,6 +208,27 @@ namespace RensaRix.Tests
 			{
 				standIn.Stop();
 			}
+		}
+
+		// Closing the window while a scan shows and choosing "Yes, cancel and exit" has the service cancel the scan and
+		// asks the launcher's window to exit.
+		[Fact]
+		public void ExitChosenDuringAScanCancelsItAndClosesTheWindow()
+		{
+			WithUI((ui, landing) =>
+			{
+				BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+				((Control)typeof(UI).GetField("p_PanelScan", field).GetValue(ui)).Dock = DockStyle.Fill;
+				SynchronizationContext.SetSynchronizationContext(new ThreadContext(ui));
+				File.WriteAllText(SolnoTia.Backend.Global.LogFile, "");
+				Task closing = (Task)typeof(UI).GetMethod("CloseWindow", field).Invoke(ui, new object[] { true, false });
+				VirtualDialog dialog = (VirtualDialog)typeof(UI).GetField("p_MainDialog", field).GetValue(ui);
+				Until(() => dialog.Visible);
+				typeof(VirtualDialog).GetProperty("Result").SetValue(dialog, 1);
+				Until(() => closing.IsCompleted);
+				Assert.Contains("Command received: CancelFullScan", File.ReadAllText(SolnoTia.Backend.Global.LogFile));
+				Assert.True(((LauncherWindow)ui.Parent).ExitAsked);
+			});
 		}
 
 		// BringToFront (an info tip is brought above the other controls of its owner) moves the control to the end of

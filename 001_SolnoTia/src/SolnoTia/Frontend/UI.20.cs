@@ -929,10 +929,15 @@ namespace SolnoTia.Frontend
                         response = await p_MainDialog.Show("A scan is in progress, are you sure you want to exit?", "RensaRix", IconTypes.Question,
                             "Yes, cancel and exit", "No, keep scanning", string.Empty,
                             true, false, true, 2, 2, 10);
-                        if (response.Equals(1) || response.Equals(2))
+                        if (!response.Equals(1))
                         {
                             return;
                         }
+
+                        // The service stops the scan before the exit message is sent.
+                        var task = Task.Run(() => p_Communicator.SendCommand(CommandIDs.CancelFullScan, ResponseIDs.Standby_SuccessFail, string.Empty, 100).Result);
+                        while (!task.IsCompleted) Application.DoEvents();
+                        Win32.SendMessage(Parent.Handle, 0x400, new IntPtr(100), IntPtr.Zero);
                     }
                     else if (p_CategoryAntivirus.ButtonInstallOrUpgrade.Text.Contains("Installing"))
                     {
