@@ -60,7 +60,7 @@ namespace SolnoTia.Frontend
                         if (!string.IsNullOrEmpty(Properties.Settings.Default.LoginData) & toggleVPN)
                         {
                             // A manual disconnect skips only one automatic connection, because the
-                            // flag is cleared at the end of every completed pass.
+                            // flag is cleared at the end of every completed toggling pass.
                             if (p_ManualDisconnect)
                             {
                                 Global.LogEvent(GetType(), "Disconnected manually, skipping automatic connection", false, false, false, "UpdateNetwork");
@@ -142,7 +142,10 @@ namespace SolnoTia.Frontend
                 // stored when offline, so a returning network is logged as established, not
                 // changed.
                 p_Network = network;
-                p_ManualDisconnect = false;
+                if (toggleVPN)
+                {
+                    p_ManualDisconnect = false;
+                }
 
                 // UpdateTrustedNetworks calls back into UpdateNetwork with updateTrustedNetworks
                 // false, which ends the recursion after one level.
