@@ -436,7 +436,7 @@ namespace SolnoTia.Frontend
                                                 loginData = serviceResponse.Data;
                                                 Global.LogEvent(GetType(), "Auto-login successful, E-mail: " + loginData.Email + ", User ID: " + loginData.Id);
 
-                                                p_TextEmail.Text = loginData.Email;
+                                                Invoke((Action)(() => p_TextEmail.Text = loginData.Email));
                                             }
                                             else
                                             {
