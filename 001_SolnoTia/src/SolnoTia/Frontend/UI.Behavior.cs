@@ -205,15 +205,15 @@ namespace SolnoTia.Frontend
 
                     foreach (ListViewItem lvi in p_ListAppGuard.Items)
                     {
-                        // The stored entry is rebuilt as directory sub-item + "\" + display name +
+                        // The stored entry is rebuilt as directory sub-item + separator + display name +
                         // extension and compared case-insensitively with the chosen path. For
                         // example, "C:\Program Files\Foo\my app.exe" is listed as "My App" under
                         // "C:\Program Files\Foo", and both sides lower-case to the same text, so
                         // title-casing the name does not break the match.
-                        var item = lvi.SubItems[1].Text + @"\" + lvi.Text + ".exe";
+                        var item = Path.Combine(lvi.SubItems[1].Text, lvi.Text + ".exe");
                         if (Platform.IsLinux)
                         {
-                            item = lvi.SubItems[1].Text + @"\" + lvi.Text + ".desktop";
+                            item = Path.Combine(lvi.SubItems[1].Text, lvi.Text + ".desktop");
                         }
 
                         // Only an exact path match counts as a duplicate. The same file name in
