@@ -267,6 +267,11 @@ namespace SolnoTia.Frontend
                             // does not return before the load is done.
                             Application.DoEvents();
                         }
+                        if (task.IsFaulted)
+                        {
+                            Global.LogEvent(GetType(), task.Exception);
+                            errors.Add(new ServerError(StatusCodes.Unknown_Failure, "Failure loading All settings (something went wrong)"));
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -473,7 +478,10 @@ namespace SolnoTia.Frontend
                         }
 
                         p_ComboDefaultPort.Tag = null;
-                        p_ComboDefaultPort.Text = p_ComboDefaultPort.Items[p_ComboDefaultPort.SelectedIndex];
+                        if (p_ComboDefaultPort.SelectedIndex >= 0)
+                        {
+                            p_ComboDefaultPort.Text = p_ComboDefaultPort.Items[p_ComboDefaultPort.SelectedIndex];
+                        }
                         // The shown port is the loaded one, so the save button starts disabled.
                         p_ButtonSavePort.Enabled = false;
                         p_SelectedIndex = p_ComboDefaultPort.SelectedIndex;
