@@ -245,9 +245,9 @@ namespace SolnoTia.Frontend
 			{
 				if (response != null)
 				{
-					// Unlike the other handlers, a failure reply here is read as a list of
-					// ServerError rather than as a ServiceResponse.
-					errors = JsonConvert.DeserializeObject<List<ServerError>>(response.Info);
+					// As in the other handlers, a failure reply here is read as a ServiceResponse.
+					ServiceResponse<AVM_Status_Code, string> serviceResponse = JsonConvert.DeserializeObject<ServiceResponse<AVM_Status_Code, string>>(response.Info);
+					Global.LogEvent(GetType(), $"Unable to send the cancel update databases signal: {serviceResponse.Status}", false, false, false, "p_MenuCancelUpdateDatabases_Click_x");
 				}
 				else
 				{
