@@ -322,6 +322,7 @@ namespace SolnoTia.Frontend
                     else if (p_ButtonManualScan.Pushed)
                     {
                         addon = 4;
+                        success = true;
                     }
                     else if (p_ButtonAntivirusSettings.Pushed)
                     {
