@@ -524,11 +524,15 @@ namespace SolnoTia.Frontend
                                 //Out of bounds at the bottom, nothing else to do...
                                 if (bOut)
                                 {
-                                    // The walk stops at the first card past the bottom and returns
-                                    // y = -100 with width 0, whether or not that entry is this
-                                    // card. Every card after it is therefore hidden as well, and
-                                    // HitTest can never match it.
-                                    return new Rectangle(x, y, width, height);
+                                    // The first card past the bottom and every card after it in
+                                    // this list get y = -100 with width 0, so HitTest can never
+                                    // match them. Other cards keep walking to reach the Threats list.
+                                    if (alert.Equals(this))
+                                    {
+                                        return new Rectangle(x, y, width, height);
+                                    }
+
+                                    continue;
                                 }
 
                                 //See if we have found ourselves in the list...
@@ -565,9 +569,10 @@ namespace SolnoTia.Frontend
                             width = 0;
                             height = this.Height;
 
-                            // bOut needs no reset here, because the Alerts loop returns as soon as
-                            // it sets it.
+                            // bOut is reset here so that a full Alerts list does not hide the
+                            // Threats list.
                             yLastOut = 0;
+                            bOut = false;
 
                             for (int i = 0; i < owner.Threats.Count; i++)
                             {
