@@ -2335,6 +2335,9 @@ namespace SolnoTia.Frontend
                 // Check if the current location is the visible confirm button.
                 if (this.p_ButtonConfirm.Visible && this.p_ButtonConfirm.Bounds.Contains(e.Location))
                 {
+                    this.p_SavedPoint = new Point();
+                    this.p_ScrollState = ScrollStates.None;
+
                     if (this.p_ButtonConfirm.MouseUpProc(e))
                     {
                         handled = true;
