@@ -831,7 +831,7 @@ namespace SolnoTia.Frontend
                 }
                 else if (p_Owner is VirtualLocation)
                 {
-                    return new Rectangle(1000, 1000, 20, 20).Contains(new Point(e.X, e.Y));
+                    return p_Bounds.Contains(new Point(e.X, e.Y));
                 }
             }
 
