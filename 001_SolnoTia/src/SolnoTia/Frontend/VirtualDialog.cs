@@ -559,7 +559,7 @@ namespace SolnoTia.Frontend
                 if (p_CloseResult < 0) { p_CloseResult = 0; }
 
                 // Check whether defaultButton is invalid
-                if (defaultButton < 0) { defaultButton = 0; }
+                if (defaultButton < 0) { defaultButton = 0; p_DefaultButton = 0; }
 
                 // Check whether parent is not null
                 if (Parent != null)
