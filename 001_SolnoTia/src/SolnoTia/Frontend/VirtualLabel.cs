@@ -196,9 +196,9 @@ namespace SolnoTia.Frontend
                 else {
                     if (!string.IsNullOrEmpty(this.Text)) {
                         string text = Text;
-                        // Only text containing Environment.NewLine goes through Universal.LeftOf;
-                        // other text is drawn as is.
-                        if (Text.Contains(Environment.NewLine)) {
+                        // Only single-line text containing Environment.NewLine goes through
+                        // Universal.LeftOf; other text is drawn as is.
+                        if (p_SingleLine && Text.Contains(Environment.NewLine)) {
                             text = Universal.LeftOf(Text, Environment.NewLine, "", false);
                         }
 
