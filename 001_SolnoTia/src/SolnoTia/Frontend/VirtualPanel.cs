@@ -336,6 +336,7 @@ namespace SolnoTia.Frontend
         {
             // Unlike Hide(), the non-animated path here raises no Hidden event. The animated path
             // raises it from the timer when the fade ends.
+            p_TimerShow.Stop();
             if (animate) {
                 p_TimerHide.Start();
             }
@@ -362,6 +363,7 @@ namespace SolnoTia.Frontend
         {
             // Animated shows start at 0.1. Visible and BringToFront come before the timer starts,
             // so every fade step is painted on top. Focus and Shown wait for the fade to finish.
+            p_TimerHide.Stop();
             if (animate) {
                 Alpha = 0.1f;
             }
