@@ -70,6 +70,8 @@ namespace SolnoTia.Frontend
       }
       set
       {
+        p_Timer.Stop();
+
         if (!p_Checked.Equals(value))
         {
           p_Checked = value;
@@ -235,6 +237,8 @@ namespace SolnoTia.Frontend
     {
       try
       {
+        p_Timer.Stop();
+
         bool isAnimating = false;
 
         if (p_Checked)
