@@ -918,9 +918,10 @@ namespace uninst
 		}
 
 		/// <summary>
-		/// With createPSI, output is redirected but never read, so a child that writes a lot of
-		/// output can block while this process waits on it. With UseShellExecute false, the runas
-		/// verb does not request elevation; the child inherits this process's rights.
+		/// With createPSI, output is redirected and drained asynchronously, so a child that writes
+		/// a lot of output does not block while this process waits on it. With UseShellExecute
+		/// false, the runas verb does not request elevation; the child inherits this process's
+		/// rights.
 		/// </summary>
 		public static void StartProcess(string fileName, string args = "", string workingDir = "", bool admin = true, bool createPSI = true, bool wait = true)
 		{
@@ -982,6 +983,11 @@ namespace uninst
 				}
 			}
 			proc.Start();
+			if (createPSI)
+			{
+				proc.BeginOutputReadLine();
+				proc.BeginErrorReadLine();
+			}
 			if (wait)
 			{
 				proc.WaitForExit();
