@@ -385,8 +385,8 @@ namespace RensaRix.Frontend
                                 buttonSize = new Size((Win32.GetSystemMetrics(Win32.SystemMetric.SM_CXSMSIZE) * 2) + 2,
                                     Win32.GetSystemMetrics(Win32.SystemMetric.SM_CYSMSIZE) + 2);
 
-                                var pt = new Point((m.LParam.ToInt32() & 0xffff) - this.Bounds.X,
-                                    (int)((m.LParam.ToInt32() & 0xffff0000) >> 16) - this.Bounds.Y);
+                                var pt = new Point(unchecked((short)(m.LParam.ToInt32() & 0xffff)) - this.Bounds.X,
+                                    unchecked((short)((m.LParam.ToInt32() >> 16) & 0xffff)) - this.Bounds.Y);
 
                                 leftPos = ((windowRect.Right - windowRect.Left) - (clientRect.Right - clientRect.Left)) / 2;
 
