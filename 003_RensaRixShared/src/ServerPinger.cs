@@ -174,18 +174,19 @@ namespace RensaRix.Shared
                 }
             }
 
-            // Loss divides the accumulated failures by this run's reply count only; with 20
-            // replies and 5 failures it is 0.25. Zero iterations divides by zero and gives NaN or
-            // infinity.
-            this.loss = (double)this.num_fail / replies.Count();
+            // Loss divides the accumulated failures by all accumulated replies; with 20
+            // replies and 5 failures it is 0.25. With no replies at all it divides zero by zero
+            // and gives NaN.
+            this.loss = (double)this.num_fail / (this.num_success + this.num_fail);
 
 
             double t_std = 0;
-            if (this.num_success>0)
+            int run_success = replies.Count(r => r.Status == IPStatus.Success);
+            if (run_success>0)
             {
                 // Integer division: replies of 10, 11 and 12 ms give 33/3 = 11, and 10 and 11 ms
                 // give 10, not 10.5.
-                this.avg_ping = sum / this.num_success;
+                this.avg_ping = sum / run_success;
                 
 
                 foreach (PingReply reply in replies)
@@ -199,9 +200,9 @@ namespace RensaRix.Shared
                 }
                 // Sample standard deviation with n-1; a single success has no spread, so 0 is used
                 // to avoid dividing by zero.
-                if (this.num_success > 1)
+                if (run_success > 1)
                 {
-                    t_std = Math.Sqrt(t_std / (this.num_success - 1));
+                    t_std = Math.Sqrt(t_std / (run_success - 1));
                 }
                 else
                 {
