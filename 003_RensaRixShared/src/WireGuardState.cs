@@ -316,9 +316,14 @@ namespace RensaRix.Shared
             }
             else
             {
-                // When the state is Unknown, only the Startup branch can run, because it is
-                // checked first and always assigns. The later "|| initialize_case" parts can never
-                // be reached, so from Unknown only startup lines bring back a known state.
+                // When the state is Unknown, the last recognised state is used instead. If both are
+                // Unknown, only the Startup branch can run, because it is checked first and always
+                // assigns. The later "|| initialize_case" parts can never be reached, so with no
+                // recognised state only startup lines bring back a known state.
+                if (p_WGState == State.Unknown)
+                {
+                    p_WGState = p_LastGoodState;
+                }
                 var initialize_case = p_WGState == State.Unknown;
 
                 if ((p_WGState == State.Startup) || initialize_case)

@@ -32,7 +32,7 @@ namespace RensaRix.Tests
 			Assert.Equal(to, state.CurrentState);
 		}
 
-		// After an unknown line only startup lines are read, and a return to the last known state is no change.
+		// After an unknown line the last known state's table reads the next line, and a return to that state is no change.
 		[Fact]
 		public void UnknownKeepsLastGoodState()
 		{
@@ -40,7 +40,7 @@ namespace RensaRix.Tests
 			Assert.True(state.RecordNewEvent("peer(gN65…aV8=) - Received handshake response"));
 			Assert.False(state.RecordNewEvent("[TUN] [RensaRix] Some line no table knows"));
 			Assert.False(state.RecordNewEvent("peer(gN65…aV8=) - Sending keepalive packet"));
-			Assert.Equal(State.Unknown, state.CurrentState);
+			Assert.Equal(State.Connected, state.CurrentState);
 			Assert.False(state.RecordNewEvent("peer(gN65…aV8=) - Received handshake response"));
 			Assert.True(state.IsWireGuardInStableState());
 		}
