@@ -21,6 +21,7 @@ namespace kavsdk8l3.Structures
         /// <summary>
         /// BYTE m_Buffer[64]; //max buffer size
         /// </summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
         public readonly Byte[] m_Buffer;
     }
 }
