@@ -136,7 +136,7 @@ typedef struct {
 typedef struct { DWORD structSize; DWORD detectType; DWORD detectDanger; const WCHAR *threatName; } KAV_DETECT_INFO;
 typedef struct { DWORD numberOfViruses, y, mo, d, h, mi, s; } KAV_DATABASES_INFO;
 typedef struct { WCHAR KeyFileName[256]; DWORD expDateYear, expDateMonth, expDateDay; } KAV_LICENSE_INFO;
-typedef struct { DWORD structSize, urlCheckTimeoutMs; BOOL onDemandDelayed; DWORD onDemandTimeoutMs; BOOL onAccessDelayed; DWORD onAccessTimeoutMs, cacheSizeKb; } KAV_KSN_SETTINGS;
+typedef struct { DWORD structSize, urlCheckTimeoutMs; uint8_t onDemandDelayed; DWORD onDemandTimeoutMs; uint8_t onAccessDelayed; DWORD onAccessTimeoutMs, cacheSizeKb; } KAV_KSN_SETTINGS;
 typedef struct { DWORD structSize; WCHAR ksnRegion[64]; DWORD whiteApplications, malwareApplications, blockedThreats; ULONGLONG responseTimestamp; } KAV_KSN_INFO;
 typedef struct { DWORD structSize; WCHAR objectPath[260]; WCHAR threatName[256]; ULONGLONG objectSize; DWORD y, mo, d, h, mi, s; } KAV_QB_OBJECT_INFO;
 typedef struct { DWORD structSize; DWORD proxyType; const WCHAR *host; DWORD port; const WCHAR *userName; const WCHAR *password; DWORD method; } KAV_PROXY_SETTINGS;

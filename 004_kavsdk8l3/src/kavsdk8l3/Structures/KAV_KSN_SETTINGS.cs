@@ -29,6 +29,7 @@ namespace kavsdk8l3.Structures
         /// <summary>
         /// bool objectCheckOnDemandDelayed;
         /// </summary>
+        [MarshalAs(UnmanagedType.I1)]
         public bool objectCheckOnDemandDelayed;
         /// <summary>
         /// DWORD objectCheckOnDemandTimeoutMs;
@@ -37,6 +38,7 @@ namespace kavsdk8l3.Structures
         /// <summary>
         /// bool objectCheckOnAccessDelayed;
         /// </summary>
+        [MarshalAs(UnmanagedType.I1)]
         public bool objectCheckOnAccessDelayed;
         /// <summary>
         /// DWORD objectCheckOnAccessTimeoutMs;
