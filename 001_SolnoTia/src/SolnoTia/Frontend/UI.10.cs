@@ -326,7 +326,7 @@ namespace SolnoTia.Frontend
                             // column and compared case-insensitively. A row "a.exe" under
                             // "C:\Tools" becomes "c:\tools\a.exe" and matches a selection of
                             // "C:\TOOLS\A.EXE".
-                            if ((item.SubItems[1].Text + "\\" + item.Text).ToLower().Equals(selectedFile.ToLower()))
+                            if (Path.Combine(item.SubItems[1].Text, item.Text).ToLower().Equals(selectedFile.ToLower()))
                             {
                                 exists = true;
                                 break;
@@ -424,7 +424,7 @@ namespace SolnoTia.Frontend
                         {
                             // The same rebuild as for files. A row "Logs" under "D:\Data" becomes
                             // "d:\data\logs" and matches a selection of "D:\Data\Logs".
-                            if ((item.SubItems[1].Text + "\\" + item.Text).ToLower().Equals(selectedFolder.ToLower()))
+                            if (Path.Combine(item.SubItems[1].Text, item.Text).ToLower().Equals(selectedFolder.ToLower()))
                             {
                                 exists = true;
                                 break;
