@@ -209,7 +209,7 @@ namespace SolnoTia.Backend
                     {
                         EventId eventId = JsonConvert.DeserializeObject<EventId>(client.UploadString(Settings.Default.EventURL,
                             JsonConvert.SerializeObject(new { level = fatal ? "fatal" : "error", logger = type.FullName, platform = "csharp", message = details })));
-                        Win32.SendMessage(p_Window.Handle, 0x400, new IntPtr(fatal ? 400 : 401), JsonConvert.SerializeObject(new SentryDetails { Data = data, EventID = eventId.Id }));
+                        Win32.SendMessage(p_Window.Handle, Win32.WM_USER, new IntPtr(fatal ? 400 : 401), JsonConvert.SerializeObject(new SentryDetails { Data = data, EventID = eventId.Id }));
                     }
                 }
                 catch (Exception ex)

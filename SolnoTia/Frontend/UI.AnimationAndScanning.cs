@@ -446,9 +446,9 @@ namespace SolnoTia.Frontend
                     intPtr = new IntPtr(1);
                 }
 
-                // 1024 is WM_USER, so wParam 102 and the lParam mean something only to the
-                // parent's own handler. The lParam is 1 to request centering and 0 otherwise.
-                _ = Win32.SendMessage(Parent.Handle, 1024, new IntPtr(102), intPtr);
+                // wParam 102 and the lParam mean something only to the parent's own handler. The
+                // lParam is 1 to request centering and 0 otherwise.
+                _ = Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(102), intPtr);
                 // The keyboard hook is refreshed with this control's current handle after the
                 // parent has been messaged.
                 p_KeyboardHook.Refresh(Handle);

@@ -385,12 +385,11 @@ namespace SolnoTia.Frontend
                         // access throws, and the catch only logs it.
                         var windowForm = Parent as Form;
 
-                        // 0x400 is WM_USER, the start of the application-defined message range.
                         // The wParam and lParam values are this program's own codes.
                         if (!activeHandle.Equals(windowForm.Handle))
                         {
                             // Send F8
-                            Win32.SendMessage(Handle, 0x400, new IntPtr(1001), new IntPtr(1));
+                            Win32.SendMessage(Handle, Win32.WM_USER, new IntPtr(1001), new IntPtr(1));
                         }
                     }
                 }
@@ -937,7 +936,7 @@ namespace SolnoTia.Frontend
                         // The service stops the scan before the exit message is sent.
                         var task = Task.Run(() => p_Communicator.SendCommand(CommandIDs.CancelFullScan, ResponseIDs.Standby_SuccessFail, string.Empty, 100).Result);
                         while (!task.IsCompleted) Application.DoEvents();
-                        Win32.SendMessage(Parent.Handle, 0x400, new IntPtr(100), IntPtr.Zero);
+                        Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(100), IntPtr.Zero);
                     }
                     else if (p_CategoryAntivirus.ButtonInstallOrUpgrade.Text.Contains("Installing"))
                     {
@@ -974,7 +973,7 @@ namespace SolnoTia.Frontend
                     {
                         // This WM_USER message to the parent is sent only when nothing needed
                         // confirmation.
-                        Win32.SendMessage(Parent.Handle, 0x400, new IntPtr(100), IntPtr.Zero);
+                        Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(100), IntPtr.Zero);
                     }
                 }
                 else if (p_VPNStatus.Connected)
@@ -984,7 +983,7 @@ namespace SolnoTia.Frontend
                 }
                 else
                 {
-                    Win32.SendMessage(Parent.Handle, 0x400, new IntPtr(100), IntPtr.Zero);
+                    Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(100), IntPtr.Zero);
                 }
             }
             catch

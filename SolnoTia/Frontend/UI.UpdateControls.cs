@@ -560,10 +560,9 @@ public partial class UI : VirtualUserControl
 				WindowFrameData windowFrameData = new WindowFrameData(backgroundColor1.ToArgb(), backgroundColor2.ToArgb(), frameColor.ToArgb(), textColor.ToArgb());
 				IntPtr intPtr = Marshal.AllocHGlobal(Marshal.SizeOf(windowFrameData));
 				Marshal.StructureToPtr(windowFrameData, intPtr, fDeleteOld: false);
-				// 1024 is WM_USER. SendMessage waits for the receiver, so the structure is still
-				// filled in while it is read. A null Parent throws here, and the catch below logs
-				// it.
-				Win32.SendMessage(Parent.Handle, 1024, new IntPtr(103), intPtr);
+				// SendMessage waits for the receiver, so the structure is still filled in while it
+				// is read. A null Parent throws here, and the catch below logs it.
+				Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(103), intPtr);
 			}
 		}
 		catch (Exception e)

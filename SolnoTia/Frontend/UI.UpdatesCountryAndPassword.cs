@@ -375,9 +375,9 @@ namespace SolnoTia.Frontend {
 								// lParam 2 when the major or minor number is higher, lParam 1 when
 								// only the build or revision is higher. For example, 1.6.0 over
 								// 1.5.9 sends 2, and 1.5.10 over 1.5.9 sends 1.
-								Win32.SendMessage(Parent.Handle, 1024, (IntPtr)300, (IntPtr)2);
+								Win32.SendMessage(Parent.Handle, Win32.WM_USER, (IntPtr)300, (IntPtr)2);
 							} else {
-								Win32.SendMessage(Parent.Handle, 1024, (IntPtr)300, (IntPtr)1);
+								Win32.SendMessage(Parent.Handle, Win32.WM_USER, (IntPtr)300, (IntPtr)1);
 							}
 						} else {
 							LogEvent(GetType(), "Same/old version detected: " + cloudVersionString + " <= " + appVersionString, false, false, false, "CheckAppUpdatesCompleted", false);

@@ -65,7 +65,7 @@ namespace RensaRix.Tests
 
 			protected override void WndProc(ref Message m)
 			{
-				ExitAsked |= m.Msg == 0x400 && m.WParam.ToInt32() == 100;
+				ExitAsked |= m.Msg == Win32.WM_USER && m.WParam.ToInt32() == 100;
 				base.WndProc(ref m);
 			}
 		}
