@@ -929,37 +929,37 @@ namespace uninst
 			Process proc = new Process();
 			if (createPSI)
 			{
-				ProcessStartInfo proc2 = new ProcessStartInfo();
+				ProcessStartInfo startInfo = new ProcessStartInfo();
 
-				proc2.FileName = fileName;
+				startInfo.FileName = fileName;
 
 				if (!String.IsNullOrEmpty(workingDir))
 				{
-					proc2.WorkingDirectory = workingDir;
+					startInfo.WorkingDirectory = workingDir;
 				}
 				else
 				{
 					// If no working directory is given, the executable's own folder is used.
-					proc2.WorkingDirectory = Path.GetDirectoryName(fileName);
+					startInfo.WorkingDirectory = Path.GetDirectoryName(fileName);
 				}
 
 				if (!String.IsNullOrEmpty(args))
 				{
-					proc2.Arguments = args;
+					startInfo.Arguments = args;
 				}
 
-				proc2.CreateNoWindow = true;
-				proc2.RedirectStandardOutput = true;
-				proc2.RedirectStandardError = true;
-				proc2.UseShellExecute = false;
+				startInfo.CreateNoWindow = true;
+				startInfo.RedirectStandardOutput = true;
+				startInfo.RedirectStandardError = true;
+				startInfo.UseShellExecute = false;
 
 				if (admin)
 				{
-					proc2.Verb = "runas";
+					startInfo.Verb = "runas";
 				}
 
 				// Link the created ProcessStartInfo to hour process object
-				proc.StartInfo = proc2;
+				proc.StartInfo = startInfo;
 				proc.EnableRaisingEvents = true;
 			}
 			else

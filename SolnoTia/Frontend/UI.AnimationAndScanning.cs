@@ -439,16 +439,16 @@ namespace SolnoTia.Frontend
         {
             try
             {
-                IntPtr intPtr = IntPtr.Zero;
+                IntPtr lParam = IntPtr.Zero;
 
                 if (center)
                 {
-                    intPtr = new IntPtr(1);
+                    lParam = new IntPtr(1);
                 }
 
                 // wParam 102 and the lParam mean something only to the parent's own handler. The
                 // lParam is 1 to request centering and 0 otherwise.
-                _ = Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(102), intPtr);
+                _ = Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(102), lParam);
                 // The keyboard hook is refreshed with this control's current handle after the
                 // parent has been messaged.
                 p_KeyboardHook.Refresh(Handle);

@@ -306,18 +306,18 @@ namespace SolnoTia.Frontend
                 if (p_CategoryPanel != null && !IsDisposed)
                 {
                     int vertical = 0;
-                    int num = 0;
+                    int networksHeight = 0;
                     // Total height of all trusted network rows. Rows are laid out below a fixed
                     // 538-pixel area.
                     foreach (VirtualNetwork virtualNetwork in p_CategoryPanel.Networks)
                     {
-                        num += virtualNetwork.Height;
+                        networksHeight += virtualNetwork.Height;
                     }
 
                     // Example: three 60-pixel rows give 538 + 180 = 718. With a parent 700 pixels
                     // high, the scroll bar width (say 17) is taken off, so the panel becomes 583
                     // wide and the options 547.
-                    if (538 + num > this.Parent.ClientSize.Height)
+                    if (538 + networksHeight > this.Parent.ClientSize.Height)
                     {
                         vertical = SystemInformation.VerticalScrollBarWidth;
                     }
@@ -325,7 +325,7 @@ namespace SolnoTia.Frontend
                     // This layout is applied only while the background VPN options are shown.
                     if (p_OptionAlways.Visible)
                     {
-                        p_CategoryPanel.SetBounds(p_CategoryPanel.Bounds.X, p_CategoryPanel.Bounds.Y, (600 - vertical), 538 + num);
+                        p_CategoryPanel.SetBounds(p_CategoryPanel.Bounds.X, p_CategoryPanel.Bounds.Y, (600 - vertical), 538 + networksHeight);
 
                         p_ButtonDismissAll.SetBounds(502 - vertical, 28, 36, 36);
                         if (!p_TipInfo.Visible)
@@ -361,9 +361,9 @@ namespace SolnoTia.Frontend
                                 format.LineAlignment = StringAlignment.Center;
                                 format.Trimming = StringTrimming.EllipsisCharacter;
 
-                                // The link sits 490 + num below the top, under the rows. Its width
+                                // The link sits 490 + networksHeight below the top, under the rows. Its width
                                 // is the measured text, capped by a 540 layout width, plus 36.
-                                p_LinkAddNetwork.SetBounds(20, (490 + num), Convert.ToInt32(graphics.MeasureString(p_LinkAddNetwork.Text, p_LinkAddNetwork.Font, 540, format).Width) + 36, 30);
+                                p_LinkAddNetwork.SetBounds(20, (490 + networksHeight), Convert.ToInt32(graphics.MeasureString(p_LinkAddNetwork.Text, p_LinkAddNetwork.Font, 540, format).Width) + 36, 30);
                             }
                         }
                     }

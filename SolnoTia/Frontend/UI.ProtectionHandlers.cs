@@ -159,24 +159,24 @@ namespace SolnoTia.Frontend
                                             // One alert is raised per file. Disinfected files use
                                             // the Antivirus severity, bad files High and
                                             // suspicious files Low.
-                                            foreach (string obj in disinfectedFiles)
-                                                AddAlert("Antivirus", Path.GetFileName(obj) + " scanned successfully. This file has been disinfected, and is now safe to use.", "https://support.example/support/solutions/articles/67000714353-getting-started-with-antivirus", AlertSeverity.Antivirus);
+                                            foreach (string file in disinfectedFiles)
+                                                AddAlert("Antivirus", Path.GetFileName(file) + " scanned successfully. This file has been disinfected, and is now safe to use.", "https://support.example/support/solutions/articles/67000714353-getting-started-with-antivirus", AlertSeverity.Antivirus);
                                         }
 
                                         if (badFiles.Count > 0)
                                         {
                                             notify += string.Format("Bad files: {0}{1}", badFiles.Count, Environment.NewLine);
 
-                                            foreach (string obj in badFiles)
-                                                AddAlert("Antivirus", Path.GetFileName(obj) + " scanned successfully. This file is infected, we were unable to remove the threat.", "https://support.example/support/solutions/articles/67000714353-getting-started-with-antivirus", AlertSeverity.High);
+                                            foreach (string file in badFiles)
+                                                AddAlert("Antivirus", Path.GetFileName(file) + " scanned successfully. This file is infected, we were unable to remove the threat.", "https://support.example/support/solutions/articles/67000714353-getting-started-with-antivirus", AlertSeverity.High);
                                         }
 
                                         if (suspiciousFiles.Count > 0)
                                         {
                                             notify += string.Format("Suspicious files: {0}{1}", suspiciousFiles.Count, Environment.NewLine);
 
-                                            foreach (string obj in suspiciousFiles)
-                                                AddAlert("Antivirus", Path.GetFileName(obj) + " scanned successfully. This file was flagged as suspicious, contact support for assistance.", "https://support.example/support/solutions/articles/67000714353-getting-started-with-antivirus", AlertSeverity.Low);
+                                            foreach (string file in suspiciousFiles)
+                                                AddAlert("Antivirus", Path.GetFileName(file) + " scanned successfully. This file was flagged as suspicious, contact support for assistance.", "https://support.example/support/solutions/articles/67000714353-getting-started-with-antivirus", AlertSeverity.Low);
                                         }
                                     }
                                     else

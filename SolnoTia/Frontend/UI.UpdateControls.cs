@@ -21,27 +21,27 @@ public partial class UI : VirtualUserControl
 	{
 		try
 		{
-			int num = 0;
-			bool flag = false;
-			bool flag2 = false;
+			int alertCount = 0;
+			bool hasAntivirusAlert = false;
+			bool hasHighAlert = false;
 			// The panel counts as showing the alert list only while its Text starts with "Alert".
 			// The "Alerts (n)" text set further down keeps that prefix, so later calls still see
 			// it.
-			bool flag3 = p_CategoryPanel.Text.StartsWith("Alert");
+			bool showingAlerts = p_CategoryPanel.Text.StartsWith("Alert");
 			foreach (VirtualAlert alert in p_Alerts)
 			{
 				switch (alert.Severity)
 				{
 				case AlertSeverity.Low:
-					num++;
+					alertCount++;
 					break;
 				case AlertSeverity.High:
-					num++;
-					flag2 = true;
+					alertCount++;
+					hasHighAlert = true;
 					break;
 				case AlertSeverity.Antivirus:
-					num++;
-					flag = true;
+					alertCount++;
+					hasAntivirusAlert = true;
 					break;
 				}
 			}
@@ -53,15 +53,15 @@ public partial class UI : VirtualUserControl
 			{
 				if (p_CategoryAntivirus.InstallOrUpgradeRequired != AntivirusState.InstallationRequired)
 				{
-					if (num > 0)
+					if (alertCount > 0)
 					{
 						// Antivirus severity wins over High here. One Antivirus alert among High
 						// ones gives LabelColor, not ErrorTextColor.
-						if (flag)
+						if (hasAntivirusAlert)
 						{
 							p_CategoryAntivirus.DescriptionColor = Global.LabelColor;
 						}
-						else if (flag2)
+						else if (hasHighAlert)
 						{
 							p_CategoryAntivirus.DescriptionColor = Global.ErrorTextColor;
 						}
@@ -69,12 +69,12 @@ public partial class UI : VirtualUserControl
 						{
 							p_CategoryAntivirus.DescriptionColor = Global.AntivirusTextColor;
 						}
-						// The singular/plural wording uses the full list count, not num. Alerts of
-						// other severities are in the count, so they also switch the text to the
+						// The singular/plural wording uses the full list count, not alertCount. Alerts
+						// of other severities are in the count, so they also switch the text to the
 						// "1+" form.
 						if (p_Alerts.Count < 2)
 						{
-							if (flag)
+							if (hasAntivirusAlert)
 							{
 								p_CategoryAntivirus.Description = "1 new notification";
 							}
@@ -83,7 +83,7 @@ public partial class UI : VirtualUserControl
 								p_CategoryAntivirus.Description = "1 issue detected";
 							}
 						}
-						else if (flag)
+						else if (hasAntivirusAlert)
 						{
 							p_CategoryAntivirus.Description = "1+ notifications";
 						}
@@ -115,9 +115,9 @@ public partial class UI : VirtualUserControl
 				p_CategoryAntivirus.Description = "Inactive";
 				p_CategoryAntivirus.Height = 100;
 			}
-			// num is reused from here as a counter, so only the first Low, High or Antivirus alert
-			// goes on p_ButtonAlert1.
-			num = 0;
+			// alertCount is reused from here as a counter, so only the first Low, High or
+			// Antivirus alert goes on p_ButtonAlert1.
+			alertCount = 0;
 			if (save)
 			{
 				// The stored list is emptied and rebuilt from p_Alerts in list order. The saved
@@ -134,7 +134,7 @@ public partial class UI : VirtualUserControl
 						Settings.Default.Alerts.Add(virtualAlert.ToXml());
 					}
 					virtualAlert.UpdateFonts();
-					if (flag3)
+					if (showingAlerts)
 					{
 						p_CategoryPanel.Alerts.Add(virtualAlert);
 					}
@@ -143,9 +143,9 @@ public partial class UI : VirtualUserControl
 					if (p_CategoryAntivirus.InstallOrUpgradeRequired == AntivirusState.NoUpdatesRequired)
 					{
 						AlertSeverity severity = virtualAlert.Severity;
-						// ++num == 1 is true only for the first qualifying alert. Later alerts are
-						// still saved and listed but never reach the button.
-						if ((severity == AlertSeverity.Low || severity == AlertSeverity.High || severity == AlertSeverity.Antivirus) && ++num == 1)
+						// ++alertCount == 1 is true only for the first qualifying alert. Later alerts
+						// are still saved and listed but never reach the button.
+						if ((severity == AlertSeverity.Low || severity == AlertSeverity.High || severity == AlertSeverity.Antivirus) && ++alertCount == 1)
 						{
 							p_ButtonAlert1.Alert = virtualAlert;
 							p_ButtonAlert1.Visible = true;
@@ -159,7 +159,7 @@ public partial class UI : VirtualUserControl
 			{
 				SaveLocalSettings();
 			}
-			if (flag3)
+			if (showingAlerts)
 			{
 				p_CategoryPanel.Text = string.Format("Alerts ({0})", p_CategoryPanel.Alerts.Count);
 			}
@@ -167,7 +167,7 @@ public partial class UI : VirtualUserControl
 			// example, with X = 17 the dismiss button lands at 485 instead of 502.
 			Point point = p_CategoryPanel.UpdateBounds();
 			p_ButtonDismissAll.SetBounds(502 - point.X, 28, 36, 36);
-			p_ButtonDismissAll.Visible = p_Alerts.Count > 0 && flag3;
+			p_ButtonDismissAll.Visible = p_Alerts.Count > 0 && showingAlerts;
 			// The tooltip is moved only while hidden, so a tip on screen does not jump.
 			if (!p_TipInfo.Visible)
 			{
@@ -288,9 +288,9 @@ public partial class UI : VirtualUserControl
 	{
 		try
 		{
-			Bitmap bitmap = null;
-			Bitmap bitmap2 = null;
-			bool flag = false;
+			Bitmap textImage = null;
+			Bitmap detailsImage = null;
+			bool transitional = false;
 			p_ButtonActivate.Enabled = Settings.Default.AccountActive;
 			p_ToggleVPN.Enabled = Settings.Default.AccountActive;
 			p_ButtonExpandVPN.Enabled = Settings.Default.AccountActive;
@@ -364,8 +364,8 @@ public partial class UI : VirtualUserControl
 						{
 							p_IconMain.Text = "RensaRix - Connected";
 						}
-						bitmap = Resources.TextConnected;
-						bitmap2 = Resources.DetailsConnected;
+						textImage = Resources.TextConnected;
+						detailsImage = Resources.DetailsConnected;
 					}
 					else if (connecting)
 					{
@@ -374,15 +374,15 @@ public partial class UI : VirtualUserControl
 						// Nothing here clears p_Flag.
 						if (p_Flag)
 						{
-							flag = true;
+							transitional = true;
 							p_CategoryVPN.Description = "Connecting...";
 							p_MenuToggleVPN.Text = "Turn Off";
 							if (p_IconMain != null && !p_IconMain.IsDisposed)
 							{
 								p_IconMain.Text = "RensaRix - Connecting...";
 							}
-							bitmap = Resources.TextConnecting;
-							bitmap2 = Resources.DetailsConnecting;
+							textImage = Resources.TextConnecting;
+							detailsImage = Resources.DetailsConnecting;
 						}
 						else
 						{
@@ -393,8 +393,8 @@ public partial class UI : VirtualUserControl
 							{
 								p_IconMain.Text = "RensaRix - Connected";
 							}
-							bitmap = Resources.TextConnected;
-							bitmap2 = Resources.DetailsConnected;
+							textImage = Resources.TextConnected;
+							detailsImage = Resources.DetailsConnected;
 						}
 					}
 					else
@@ -405,13 +405,13 @@ public partial class UI : VirtualUserControl
 						{
 							p_IconMain.Text = "RensaRix - Connected";
 						}
-						bitmap = Resources.TextConnected;
-						bitmap2 = Resources.DetailsConnected;
+						textImage = Resources.TextConnected;
+						detailsImage = Resources.DetailsConnected;
 					}
-					// flag marks a transitional state, connecting or cancelling. Such states start
-					// the icon at frame 0 with no overlay. Settled states use frame -1 with the
+					// transitional marks a connecting or cancelling state. Such states start the
+					// icon at frame 0 with no overlay. Settled states use frame -1 with the
 					// coloured overlay.
-					if (!flag)
+					if (!transitional)
 					{
 						p_IconFrame = -1;
 						UpdateIcons(Resources.TrayIcon_Green, Resources.Overlay_Green, null, "green", string.Empty, true, false);
@@ -423,7 +423,7 @@ public partial class UI : VirtualUserControl
 					}
 					// The window title follows the tray text only in settled states, so it never
 					// reads "Connecting...".
-					if (p_IconMain != null && !p_IconMain.IsDisposed && !flag && Parent is Form form)
+					if (p_IconMain != null && !p_IconMain.IsDisposed && !transitional && Parent is Form form)
 					{
 						form.Text = p_IconMain.Text;
 					}
@@ -435,29 +435,29 @@ public partial class UI : VirtualUserControl
 					Global.SetVPNImage(p_MenuToggleVPN, Resources.MenuToggleDisabled);
 					if (cancelling)
 					{
-						flag = true;
+						transitional = true;
 						p_CategoryVPN.Description = "Cancelling...";
 						p_MenuToggleVPN.Text = "Turn On";
 						if (p_IconMain != null && !p_IconMain.IsDisposed)
 						{
 							p_IconMain.Text = "RensaRix - Cancelling...";
 						}
-						bitmap = Resources.TextCancelling;
-						bitmap2 = Resources.DetailsCancelling;
+						textImage = Resources.TextCancelling;
+						detailsImage = Resources.DetailsCancelling;
 					}
 					else if (connecting)
 					{
 						if (p_Flag)
 						{
-							flag = true;
+							transitional = true;
 							p_CategoryVPN.Description = "Connecting...";
 							p_MenuToggleVPN.Text = "Turn On";
 							if (p_IconMain != null && !p_IconMain.IsDisposed)
 							{
 								p_IconMain.Text = "RensaRix - Connecting...";
 							}
-							bitmap = Resources.TextConnecting;
-							bitmap2 = Resources.DetailsConnecting;
+							textImage = Resources.TextConnecting;
+							detailsImage = Resources.DetailsConnecting;
 						}
 						else
 						{
@@ -468,8 +468,8 @@ public partial class UI : VirtualUserControl
 							{
 								p_IconMain.Text = "RensaRix - Not connected";
 							}
-							bitmap = Resources.TextNotConnected;
-							bitmap2 = Resources.DetailsNotConnected;
+							textImage = Resources.TextNotConnected;
+							detailsImage = Resources.DetailsNotConnected;
 						}
 					}
 					else
@@ -480,10 +480,10 @@ public partial class UI : VirtualUserControl
 						{
 							p_IconMain.Text = "RensaRix - Not connected";
 						}
-						bitmap = Resources.TextNotConnected;
-						bitmap2 = Resources.DetailsNotConnected;
+						textImage = Resources.TextNotConnected;
+						detailsImage = Resources.DetailsNotConnected;
 					}
-					if (!flag)
+					if (!transitional)
 					{
 						p_IconFrame = -1;
 						UpdateIcons(Resources.TrayIcon_Yellow, Resources.Overlay_Yellow, null, "yellow", string.Empty, true, false);
@@ -493,7 +493,7 @@ public partial class UI : VirtualUserControl
 						p_IconFrame = 0;
 						UpdateIcons(Resources.TrayIcon_Yellow, null, null, "yellow", string.Empty, true, false);
 					}
-					if (p_IconMain != null && !p_IconMain.IsDisposed && !flag && Parent is Form form2)
+					if (p_IconMain != null && !p_IconMain.IsDisposed && !transitional && Parent is Form form2)
 					{
 						form2.Text = p_IconMain.Text;
 					}
@@ -525,13 +525,13 @@ public partial class UI : VirtualUserControl
 						form3.Text = p_IconMain.Text;
 					}
 				}
-				bitmap = Resources.TextInactive;
-				bitmap2 = Resources.DetailsInactive;
+				textImage = Resources.TextInactive;
+				detailsImage = Resources.DetailsInactive;
 			}
 			// Every branch above assigns both bitmaps, so the images are always replaced on each
 			// call.
-			p_BitmapText1.Image = bitmap;
-			p_BitmapDetails1.Image = bitmap2;
+			p_BitmapText1.Image = textImage;
+			p_BitmapDetails1.Image = detailsImage;
 			if (animate)
 			{
 				p_TimerTransition.Start();
@@ -558,11 +558,11 @@ public partial class UI : VirtualUserControl
 			if (!Platform.IsWindows11Plus && Platform.IsWindows10Plus)
 			{
 				WindowFrameData windowFrameData = new WindowFrameData(backgroundColor1.ToArgb(), backgroundColor2.ToArgb(), frameColor.ToArgb(), textColor.ToArgb());
-				IntPtr intPtr = Marshal.AllocHGlobal(Marshal.SizeOf(windowFrameData));
-				Marshal.StructureToPtr(windowFrameData, intPtr, fDeleteOld: false);
+				IntPtr lParam = Marshal.AllocHGlobal(Marshal.SizeOf(windowFrameData));
+				Marshal.StructureToPtr(windowFrameData, lParam, fDeleteOld: false);
 				// SendMessage waits for the receiver, so the structure is still filled in while it
 				// is read. A null Parent throws here, and the catch below logs it.
-				Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(103), intPtr);
+				Win32.SendMessage(Parent.Handle, Win32.WM_USER, new IntPtr(103), lParam);
 			}
 		}
 		catch (Exception e)

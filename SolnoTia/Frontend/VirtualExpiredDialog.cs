@@ -250,7 +250,6 @@ namespace SolnoTia.Frontend
         {
             try
             {
-                var flag = false;
                 // The cast compares character codes: Enter arrives as '\r' (13, Keys.Return) and
                 // Escape as 27.
                 switch ((Keys)e.KeyChar)
@@ -265,10 +264,7 @@ namespace SolnoTia.Frontend
                         return;
                 }
 
-                if (!flag)
-                {
-                    base.OnKeyPress(e);
-                }
+                base.OnKeyPress(e);
             }
             catch
             {

@@ -237,7 +237,7 @@ namespace SolnoTia.Frontend
                 // Area the buffered content is finally drawn to, inset 5 px on every side.
                 // Example: a 500x455 box gives 490x445.
                 Rectangle bounds3 = new Rectangle(bounds.X + 5, bounds.Y + 5, bounds.Width - 10, bounds.Height - 10);
-                float num = 28f;
+                float cornerSize = 28f;
 
                 // draw dim layer
                 using (SolidBrush brush = new SolidBrush(Color.FromArgb(Convert.ToInt32(200f * Alpha), Color.Gray)))
@@ -253,14 +253,14 @@ namespace SolnoTia.Frontend
                 {
                     using (TextureBrush brush = new TextureBrush(p_BlurredImage))
                     {
-                        Global.FillRoundedRectangle(g, bounds, brush, num);
+                        Global.FillRoundedRectangle(g, bounds, brush, cornerSize);
                     }
                 }
 
                 // draw additional layer
                 using (LinearGradientBrush linearGradientBrush = new LinearGradientBrush(bounds, Color.FromArgb(240, Color.White), Color.FromArgb(240, BackColor), LinearGradientMode.Vertical))
                 {
-                    Global.FillRoundedRectangle(g, bounds, linearGradientBrush, num);
+                    Global.FillRoundedRectangle(g, bounds, linearGradientBrush, cornerSize);
                 }
 
                 // allocate a block of memory for buffering the form
