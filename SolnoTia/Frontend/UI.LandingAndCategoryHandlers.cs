@@ -238,7 +238,7 @@ namespace SolnoTia.Frontend
 				// Strength score from 0 to 4, one point per rule. Examples: "abc" scores 1 (Low),
 				// "abc123" scores 3 (Medium), "Abc123" scores 4 (High). Only empty text scores 0,
 				// so the switch covers every value.
-				int n = 0;
+				int score = 0;
 				p_TipPassword1.Visible = false;
 
 				// Continue needs both boxes non-blank and an exact, case-sensitive match.
@@ -247,22 +247,22 @@ namespace SolnoTia.Frontend
 
 				if (p_TextPassword1.Text.Length >= 1)
 				{
-					n++;
+					score++;
 				}
 				if (p_TextPassword1.Text.Length >= 6)
 				{
-					n++;
+					score++;
 				}
 				if (p_TextPassword1.Text.Any(char.IsDigit) && p_TextPassword1.Text.Any(char.IsLetter))
 				{
-					n++;
+					score++;
 				}
 				if (p_TextPassword1.Text.Any(char.IsUpper) && p_TextPassword1.Text.Any(char.IsLower))
 				{
-					n++;
+					score++;
 				}
 
-				switch (n)
+				switch (score)
 				{
 					case 0:
 					{
@@ -937,9 +937,9 @@ namespace SolnoTia.Frontend
 		{
 			try
 			{
-				bool s = p_LabelSettingsTitle.Text.Equals("Connect\u2004Automatically") || p_LabelSettingsTitle.Text.Equals("Ad && Malware Blocking");
-				bool a = p_LabelSettingsTitle.Text.Equals("Application Guard") || p_LabelSettingsTitle.Text.Equals("Regenerate Key") || p_LabelSettingsTitle.Text.Equals("Default Port");
-				bool c = p_LabelSettingsTitle.Text.Equals("Protection Tier") || p_LabelSettingsTitle.Text.Equals("Exclusions");
+				bool vpnSettings = p_LabelSettingsTitle.Text.Equals("Connect\u2004Automatically") || p_LabelSettingsTitle.Text.Equals("Ad && Malware Blocking");
+				bool advancedVPNSettings = p_LabelSettingsTitle.Text.Equals("Application Guard") || p_LabelSettingsTitle.Text.Equals("Regenerate Key") || p_LabelSettingsTitle.Text.Equals("Default Port");
+				bool antivirusSettings = p_LabelSettingsTitle.Text.Equals("Protection Tier") || p_LabelSettingsTitle.Text.Equals("Exclusions");
 
 				// The flags are read before the busy check. A busy click returns without saving or
 				// switching panels.
@@ -948,13 +948,14 @@ namespace SolnoTia.Frontend
 					return;
 				}
 
-				// Settings are saved for the s and c titles and for Application Guard. Regenerate
-				// Key and Default Port are also in a but are never saved here.
-				if (s || p_LabelSettingsTitle.Text.Equals("Application Guard") || c)
+				// Settings are saved for the VPN and antivirus settings titles and for Application
+				// Guard. Regenerate Key and Default Port are also advanced VPN settings but are never
+				// saved here.
+				if (vpnSettings || p_LabelSettingsTitle.Text.Equals("Application Guard") || antivirusSettings)
 				{
 					SaveCurrentSettings(0);
 				}
-				ShowCategoryPanel(true, false, s, a, false, c);
+				ShowCategoryPanel(true, false, vpnSettings, advancedVPNSettings, false, antivirusSettings);
 			}
 			catch (Exception ex) { Global.LogEvent(GetType(), ex, false, true, true); }
 		}

@@ -500,7 +500,7 @@ namespace SolnoTia.Frontend
             (p1.Width + 145),
             (p1.Height + 40));
 
-          int a = 14;
+          int shadowAlpha = 14;
           if (p1.Y >= 0)
           {
             // An expanded category taller than 100 casts a darker shadow (alpha 50) reaching 15px
@@ -513,10 +513,10 @@ namespace SolnoTia.Frontend
                   offset.Y + p1.Y - 25,
                   p1.Width + 30,
                   p1.Height + 40);
-              a = 50;
+              shadowAlpha = 50;
             }
 
-            Backend.Global.DrawShadow(g, p1p, System.Drawing.Color.FromArgb(a, System.Drawing.Color.Black), 20);
+            Backend.Global.DrawShadow(g, p1p, System.Drawing.Color.FromArgb(shadowAlpha, System.Drawing.Color.Black), 20);
           }
         }
       }
