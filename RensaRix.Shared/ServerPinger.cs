@@ -148,11 +148,13 @@ namespace RensaRix.Shared
         private void EstimatePingStats(List<PingReply> replies)
         {
             long sum = 0;
+            int run_success = 0;
             foreach( PingReply reply in replies)
             {
                 if (reply.Status == IPStatus.Success)
                 {
                     this.num_success += 1;
+                    run_success += 1;
 
                     // averages & sums updates
                     sum += reply.RoundtripTime;
@@ -181,7 +183,6 @@ namespace RensaRix.Shared
 
 
             double t_std = 0;
-            int run_success = replies.Count(r => r.Status == IPStatus.Success);
             if (run_success>0)
             {
                 // Integer division: replies of 10, 11 and 12 ms give 33/3 = 11, and 10 and 11 ms
