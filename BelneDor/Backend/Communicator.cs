@@ -67,7 +67,7 @@ namespace BelneDor.Backend
 				security.AddAccessRule(new MutexAccessRule(new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null),
 					MutexRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
 				result = new Mutex(initially_owned, mutex_name, out bool createdNew, security);
-				if (!createdNew)
+				if (initially_owned && !createdNew)
 				{
 					result.WaitOne();
 				}
@@ -126,7 +126,7 @@ namespace BelneDor.Backend
 				{
 					throw new ArgumentException(string.Format("Type {0} is not serializable.", typeof(T)));
 				}
-				T result = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(ASCIIEncoding.ASCII.GetString(JsonStringByteArray));
+				T result = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(JsonStringByteArray));
 				return result;
 			}
 			/// <summary>
@@ -143,7 +143,7 @@ namespace BelneDor.Backend
 					{
 						throw new ArgumentException(string.Format("Type {0} is not serializable.", typeof(T)));
 					}
-					return ASCIIEncoding.ASCII.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(data));
+					return Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(data));
 				}
 				catch
 				{
@@ -408,7 +408,11 @@ namespace BelneDor.Backend
 		{
 			if (response_commands.TryAdd(c.guid, c))
 			{
-				commands_awaiting_response[c.guid].Set();
+				// SendCommand may have timed out and dropped its entry since the message was received
+				if (commands_awaiting_response.TryGetValue(c.guid, out AsyncAutoResetEvent waiter))
+					waiter.Set();
+				else
+					response_commands.TryRemove(c.guid, out c);
 			}
 			return Task.Delay(0);
 		}
@@ -580,10 +584,12 @@ namespace BelneDor.Backend
 			/// </summary>
 			public void ClearMarkedGUIDS()
 			{
+				bool timed_out = true;
 				try
 				{
 					if (receipt_acknowledgement_memory_mutex.WaitOne(ComSysUtils.TIMEOUT_MS))
 					{
+						timed_out = false;
 						byte[] erroneous_guid = new byte[ComSysUtils.GUID_SIZE]; // this guid can never reply a message, it is the sentinel
 						ComSysUtils.SafeWriteToMemoryMapDebugLog($"-----{DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fffffffK")} -SVC- write to mmf, pre accessor");
 						using (MemoryMappedViewAccessor accessor = marked_guids.CreateViewAccessor())
@@ -603,7 +609,7 @@ namespace BelneDor.Backend
 				}
 				finally
 				{
-					receipt_acknowledgement_memory_mutex.ReleaseMutex();
+					if (!timed_out) receipt_acknowledgement_memory_mutex.ReleaseMutex();
 				}
 			}
 			/// <summary>
@@ -717,7 +723,7 @@ namespace BelneDor.Backend
 					}
 					else
 					{
-						send_memory_mutex.ReleaseMutex();
+						send_blocker.Set();
 						throw new CorrespondentNotResponsive($"Correspondent hogged the 'sent messages box' for {ComSysUtils.TIMEOUT_MS / 1000} seconds");
 					}
 				}
@@ -755,6 +761,7 @@ namespace BelneDor.Backend
 					else
 					{
 						Global.LogEvent(GetType(), $"CheckReceiver timed out trying to read from receiver", false, false, false, "CheckReceipt", false);
+						send_blocker.Set();
 						break;
 					}
 					receipt_acknowledgement_memory_mutex.ReleaseMutex();
@@ -776,6 +783,9 @@ namespace BelneDor.Backend
 						{
 							Global.LogEvent(GetType(), $"RemoveMessageFromQueue threw exception on received message with guid {guid}, error: {e}, message: {e.Message}",
 								false, false, false, "CheckReceipt", false);
+							// a stale ack, such as one left from an earlier run: it is passed over and the queue head sent again
+							last_guid_from_receiver = guid;
+							send_blocker.Set();
 						}
 					}
 				}
@@ -856,7 +866,15 @@ namespace BelneDor.Backend
 				{
 					if(ReadMessage(out Guid unused, out byte[] message))
 					{
-						OnMessageReceived(message);
+						// a message that cannot be handled is dropped, and the receiver goes on to the next one
+						try
+						{
+							OnMessageReceived(message);
+						}
+						catch (Exception e)
+						{
+							Global.LogEvent(GetType(), "ComSys SVC MessageReceiver could not handle a message, " + e.Message, false, false, false, "MessageReceiver", false);
+						}
 					}
 				}
 				void launch()
@@ -870,10 +888,12 @@ namespace BelneDor.Backend
 			/// </summary>
 			public void ClearSentMessages()
 			{
+				bool timed_out = true;
 				try
 				{
 					if (send_memory_mutex.WaitOne(ComSysUtils.TIMEOUT_MS))
 					{
+						timed_out = false;
 						using (MemoryMappedViewAccessor accessor = sent_messages.CreateViewAccessor())
 						{
 							accessor.WriteArray(0, new byte[ComSysUtils.MEMORY_MAP_SIZE], 0, ComSysUtils.MEMORY_MAP_SIZE);
@@ -891,7 +911,7 @@ namespace BelneDor.Backend
 				}
 				finally
 				{
-					send_memory_mutex.ReleaseMutex();
+					if (!timed_out) send_memory_mutex.ReleaseMutex();
 				}
 			}
 			/// <summary>
@@ -899,10 +919,12 @@ namespace BelneDor.Backend
 			/// </summary>
 			public void EraseSentMessageGUID()
 			{
+				bool timed_out = true;
 				try
 				{
 					if (send_memory_mutex.WaitOne(ComSysUtils.TIMEOUT_MS))
 					{
+						timed_out = false;
 						byte[] erroneous_guid = new byte[ComSysUtils.GUID_SIZE]; // this guid can never reply a message, it is the sentinel
 						ComSysUtils.SafeWriteToMemoryMapDebugLog($"-----{DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss.fffffffK")} -SVC- write to mmf, pre accessor");
 						using (MemoryMappedViewAccessor accessor = sent_messages.CreateViewAccessor())
@@ -922,7 +944,7 @@ namespace BelneDor.Backend
 				}
 				finally
 				{
-					send_memory_mutex.ReleaseMutex();
+					if (!timed_out) send_memory_mutex.ReleaseMutex();
 				}
 			}
 			/// <summary>

@@ -41,7 +41,7 @@ namespace SolnoTia.Backend
                 var mutexSecurity = new MutexSecurity();
                 mutexSecurity.AddAccessRule(new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), MutexRights.FullControl, AccessControlType.Allow));
                 retrievedMutex = new Mutex(initially_owned, mutex_name, out var created, mutexSecurity);
-                if (!created)
+                if (initially_owned && !created)
                 {
                     retrievedMutex.WaitOne();
                 }
@@ -130,7 +130,7 @@ namespace SolnoTia.Backend
                     throw new ArgumentException($"Type {typeof(T)} is not serializable.");
                 }
 
-                return JsonConvert.DeserializeObject<T>(Encoding.ASCII.GetString(JsonStringByteArray));
+                return JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(JsonStringByteArray));
             }
 
             public static byte[] Encode<T>(T data)
@@ -143,7 +143,7 @@ namespace SolnoTia.Backend
                         throw new ArgumentException($"Type {typeof(T)} is not serializable.");
                     }
 
-                    return Encoding.ASCII.GetBytes(JsonConvert.SerializeObject(data));
+                    return Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(data));
                 }
                 catch
                 {
@@ -252,10 +252,12 @@ namespace SolnoTia.Backend
 
             public void ClearMarkedGUIDS()
             {
+                bool timed_out = true;
                 try
                 {
                     if (this.receipt_acknowledgement_memory_mutex.WaitOne(ComSysUtils.TIMEOUT_MS))
                     {
+                        timed_out = false;
                         byte[] write_guid_array = new byte[ComSysUtils.GUID_SIZE];
                         using (var view_accessor = this.marked_guids.CreateViewAccessor())
                         {
@@ -276,7 +278,7 @@ namespace SolnoTia.Backend
                 }
                 finally
                 {
-                    this.receipt_acknowledgement_memory_mutex.ReleaseMutex();
+                    if (!timed_out) this.receipt_acknowledgement_memory_mutex.ReleaseMutex();
                 }
             }
 
@@ -303,7 +305,9 @@ namespace SolnoTia.Backend
                         if (this.processing_switch)
                         {
                             blocker.WaitOne();
-                            Task.Run(action).Wait();
+                            // a send that fails (CorrespondentNotResponsive) is tried again on the next turn
+                            try { Task.Run(action).Wait(); }
+                            catch (AggregateException e) { Global.LogEvent(GetType(), "Exception in LaunchRoller, " + e.InnerException.Message); }
                         }
 
                         Task.Delay(1).Wait();
@@ -384,7 +388,7 @@ namespace SolnoTia.Backend
                     }
                     else
                     {
-                        this.send_memory_mutex.ReleaseMutex();
+                        this.send_blocker.Set();
                         throw new CorrespondentNotResponsive($"Correspondent hogged the 'sent messages box' for {ComSysUtils.TIMEOUT_MS / 1000} seconds");
                     }
                 }
@@ -397,6 +401,7 @@ namespace SolnoTia.Backend
                 byte[] guid_read_buffer = new byte[ComSysUtils.GUID_SIZE];
                 Guid myReadGuid = new Guid();
                 bool equal = false;
+                bool timed_out = false;
 
                 int wait_ms = 10;
                 while (!equal)
@@ -419,6 +424,8 @@ namespace SolnoTia.Backend
                         else
                         {
                             Global.LogEvent(GetType(), "CheckReceiver timed out trying to read from receiver");
+                            timed_out = true;
+                            this.send_blocker.Set();
                             break;
                         }
                     }
@@ -428,7 +435,7 @@ namespace SolnoTia.Backend
                     }
                     finally
                     {
-                        this.receipt_acknowledgement_memory_mutex.ReleaseMutex();
+                        if (!timed_out) this.receipt_acknowledgement_memory_mutex.ReleaseMutex();
                     }
                 }
 
@@ -448,6 +455,9 @@ namespace SolnoTia.Backend
                         catch (Exception e)
                         {
                             Global.LogEvent(GetType(), $"RemoveMessageFromQueue threw exception on received message with guid {myReadGuid}, error: {e}, message: {e.Message}");
+                            // a stale ack, such as one left from an earlier run: it is passed over and the queue head sent again
+                            last_guid_from_receiver = myReadGuid;
+                            this.send_blocker.Set();
                         }
                     }
                 }
@@ -494,17 +504,27 @@ namespace SolnoTia.Backend
                 this.processing_switch = false;
                 this.canceler = new CancellationTokenSource();
 
-                Action rolling_message_check_action = () => { if (ReadMessage(out Guid guid, out byte[] message)) { OnMessageReceived(message); } };
+                // a message that cannot be handled is dropped, and the receiver goes on to the next one
+                Action rolling_message_check_action = () =>
+                {
+                    if (ReadMessage(out Guid guid, out byte[] message))
+                    {
+                        try { OnMessageReceived(message); }
+                        catch (Exception e) { Global.LogEvent(GetType(), "ComSys UI MessageReceiver could not handle a message, " + e.Message); }
+                    }
+                };
                 Task.Run(() => LaunchRoller(rolling_message_check_action, 1), canceler.Token);
             }
 
             public void ClearSentMessages()
             {
+                bool timed_out = true;
                 try
                 {
                     // possible lock here
                     if (this.send_memory_mutex.WaitOne(ComSysUtils.TIMEOUT_MS))
                     {
+                        timed_out = false;
                         using (var view_accessor = this.sent_messages.CreateViewAccessor())
                         {
                             view_accessor.WriteArray(0, new byte[ComSysUtils.MEMORY_MAP_SIZE], 0, ComSysUtils.MEMORY_MAP_SIZE);
@@ -523,17 +543,19 @@ namespace SolnoTia.Backend
                 }
                 finally
                 {
-                    this.send_memory_mutex.ReleaseMutex();
+                    if (!timed_out) this.send_memory_mutex.ReleaseMutex();
                 }
             }
 
             public void EraseSentMessageGUID()
             {
+                bool timed_out = true;
                 try
                 {
                     // possible lock here
                     if (this.send_memory_mutex.WaitOne(ComSysUtils.TIMEOUT_MS))
                     {
+                        timed_out = false;
                         byte[] write_guid_array = new byte[ComSysUtils.GUID_SIZE];
                         using (var view_accessor = this.sent_messages.CreateViewAccessor())
                         {
@@ -554,7 +576,7 @@ namespace SolnoTia.Backend
                 }
                 finally
                 {
-                    this.send_memory_mutex.ReleaseMutex();
+                    if (!timed_out) this.send_memory_mutex.ReleaseMutex();
                 }
             }
 
@@ -1048,7 +1070,11 @@ namespace SolnoTia.Backend
         {
             if (response_commands.TryAdd(c.guid, c))
             {
-                this.commands_awaiting_response[c.guid].Set();
+                // SendCommand may have timed out and dropped its entry since the message was received
+                if (this.commands_awaiting_response.TryGetValue(c.guid, out AsyncAutoResetEvent waiter))
+                    waiter.Set();
+                else
+                    response_commands.TryRemove(c.guid, out c);
             }
             return Task.Delay(0);
         }

@@ -13,8 +13,8 @@ namespace RensaRix.Tests
 	[Collection("Communicator")]
 	public class CommunicatorTests
 	{
-		// A read whose wait for the lock times out leaves the lock alone (it used to release a lock it did not
-		// hold, and throw).
+		// A read or a clear whose wait for the lock times out leaves the lock alone (it used to release a lock it did
+		// not hold, and throw).
 		private static void ReadTimesOut(CrossProcessMutex held, Func<bool> read)
 		{
 			ManualResetEvent taken = new ManualResetEvent(false);
@@ -23,6 +23,66 @@ namespace RensaRix.Tests
 			taken.WaitOne();
 			Assert.False(read());
 			holder.Join();
+		}
+
+		/// <summary>
+		/// A message that is no command, one side's sending across a lock the other holds past the timeout, and an
+		/// acknowledgement left in the map from an earlier run: the channel goes on to carry the next request.
+		/// </summary>
+		private static void ChannelGoesOn(CrossProcessMutex sendBox, System.IO.MemoryMappedFiles.MemoryMappedFile acks,
+			Action sendNoCommand, Action<bool> receiving, Func<string, Task<Command>> send)
+		{
+			sendNoCommand();
+			Assert.Equal("after!", send("after").Result?.Info);
+
+			int timeout = ServiceCommunicator.ComSysUtils.TIMEOUT_MS;
+			ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = 100;
+			ManualResetEvent taken = new ManualResetEvent(false);
+			Thread holder = new Thread(() => { sendBox.WaitOne(); taken.Set(); Thread.Sleep(500); sendBox.ReleaseMutex(); });
+			holder.Start();
+			taken.WaitOne();
+			Task<Command> held = send("held");
+			holder.Join();
+			Assert.Equal("held!", held.Result?.Info);
+			ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = timeout;
+
+			receiving(false);
+			Thread.Sleep(500); // the sender's own check of the last acknowledgement is over
+			using (var accessor = acks.CreateViewAccessor())
+			{
+				accessor.WriteArray(0, Guid.NewGuid().ToByteArray(), 0, 16);
+			}
+			Task.Delay(500).ContinueWith(delay => receiving(true));
+			Assert.Equal("first!", send("first").Result?.Info);
+			Assert.Equal("second!", send("second").Result?.Info);
+		}
+
+		[Fact]
+		public void ChannelGoesOnAfterABadMessageAHeldLockAndAStaleAck()
+		{
+			string name = "Test" + Guid.NewGuid().ToString("N");
+			UICommunicator ui = new UICommunicator(name + "-UI", name + "-SVC");
+			ServiceCommunicator service = new ServiceCommunicator(name + "-SVC", name + "-UI");
+			try
+			{
+				service.CommandReceived += c => { service.SendResponse(c, ResponseIDs.Response1, c.Info + "!"); return Task.Delay(0); };
+				ui.CommandReceived += c => { ui.SendResponse(c, ResponseIDs.Response1, c.Info + "!"); return Task.Delay(0); };
+				ui.StartComms();
+				service.StartComms();
+				ChannelGoesOn(ui.sender.send_memory_mutex, ui.sender.marked_guids, () => ui.sender.AddMessageToQueue<Command>(null),
+					on => service.receiver.Processing_Switch = on, info => ui.SendCommand(CommandIDs.AppVersion, ResponseIDs.Standby_SuccessFail, info, 10));
+				ChannelGoesOn(service.sender.send_memory_mutex, service.sender.marked_guids, () => service.sender.AddMessageToQueue<Command>(null),
+					on => ui.receiver.Processing_Switch = on, info => service.SendCommand(CommandIDs.Inform, ResponseIDs.Standby_OK, info, 10));
+			}
+			finally
+			{
+				ui.StopComms();
+				service.StopComms();
+				foreach (string file in Directory.GetFiles(CrossProcessMutex.SharedFolder, "Global." + name + "*"))
+				{
+					File.Delete(file);
+				}
+			}
 		}
 
 		// The UI's Communicator and the service's, each side's request answered by the other.
@@ -38,6 +98,10 @@ namespace RensaRix.Tests
 				ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = 100;
 				ReadTimesOut(service.receiver.send_memory_mutex, () => service.receiver.ReadMessage(out Guid unused, out byte[] message));
 				ReadTimesOut(ui.receiver.send_memory_mutex, () => ui.receiver.ReadMessage(out Guid unused, out byte[] message));
+				ReadTimesOut(service.receiver.send_memory_mutex, () => { service.receiver.EraseSentMessageGUID(); return false; });
+				ReadTimesOut(ui.receiver.send_memory_mutex, () => { ui.receiver.EraseSentMessageGUID(); return false; });
+				ReadTimesOut(service.sender.receipt_acknowledgement_memory_mutex, () => { service.sender.ClearMarkedGUIDS(); return false; });
+				ReadTimesOut(ui.sender.receipt_acknowledgement_memory_mutex, () => { ui.sender.ClearMarkedGUIDS(); return false; });
 				ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = timeout;
 
 				Guid received = Guid.Empty;
@@ -50,6 +114,8 @@ namespace RensaRix.Tests
 				Assert.Equal(received, reply.guid);
 				Assert.Equal("ping", reply.Info);
 				Assert.Equal("pong!", service.SendCommand(CommandIDs.Inform, ResponseIDs.Standby_OK, "pong", 20).Result.Info);
+				// Text beyond ASCII, such as a network's name, arrives as it was sent.
+				Assert.Equal("Café Wi-Fi!", service.SendCommand(CommandIDs.Inform, ResponseIDs.Standby_OK, "Café Wi-Fi", 20).Result.Info);
 
 				// A request may not carry a reply's id, nor a reply a request's.
 				Assert.Null(ui.SendCommand(CommandIDs.AppVersion, ResponseIDs.Response1, "", 1).Result);
