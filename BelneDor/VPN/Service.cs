@@ -59,6 +59,11 @@ namespace BelneDor.VPN
         /// Reset on a transition to a stable state, after each Add, and after a forced teardown.
         /// </summary>
         private static int connecting_state_streak = 0;
+        /// <summary>
+        /// 1 while a tick removes the service after an interruption. Ticks go on meanwhile, since Remove waits for
+        /// what they read from the log, but no other tick removes it again.
+        /// </summary>
+        private static int removing_after_interruption = 0;
         private static bool connected = false;
 
         // if we init the WireGuard service ourselves, it is important to remember that
@@ -670,13 +675,18 @@ namespace BelneDor.VPN
                     // tunnel, otherwise the subsequent VPN configuration attempt will fail
                     Global.LogEvent(typeof(VPN.Service), $"DEBUG Shutting down WireGuard service...", false, false, false, "WGThreadTailLog", !DEBUG_WG);
                     // This runs on a timer thread. It may block for minutes, and
-                    // System.Threading.Timer keeps dispatching further ticks meanwhile, so ticks
-                    // can overlap. Remove also switches the timer to fast and then slow polling.
-                    Remove(Global.VPNConfigFile, true, VPN.Service.CONNECTION_TIMEOUT);
+                    // System.Threading.Timer keeps dispatching further ticks meanwhile, so only the
+                    // first of them removes. Remove also switches the timer to fast and then slow polling.
+                    if (Interlocked.Exchange(ref removing_after_interruption, 1) == 1) return;
+                    try
+                    {
+                        Remove(Global.VPNConfigFile, true, VPN.Service.CONNECTION_TIMEOUT);
 
-                    // report the error to the backend
-                    // all instances should be the same (companion-instance)
-                    await RensaRixService.Instance.ConnectionInterrupted();
+                        // report the error to the backend
+                        // all instances should be the same (companion-instance)
+                        await RensaRixService.Instance.ConnectionInterrupted();
+                    }
+                    finally { removing_after_interruption = 0; }
                     // Returning here skips the state-change notification below for this tick.
                     return;
                 }
