@@ -11,6 +11,7 @@ namespace SolnoTia.Backend
     /// Stored in application settings in binary form. The same type is also the JSON shape of the
     /// login reply's data object, so the JSON names must match the server's keys.
     /// </summary>
+    [Serializable]
     [SettingsSerializeAs(SettingsSerializeAs.Binary)]
     public class LoginData
     {

@@ -6,6 +6,7 @@ namespace SolnoTia.Backend
     /// Entitlement per product from the login reply. Null means the key was absent or null in the
     /// reply, which is different from any number.
     /// </summary>
+    [System.Serializable]
     public class ProductAccess
     {
         /// <summary>

@@ -6,6 +6,7 @@ namespace SolnoTia.Backend
     /// Purchased add-ons from the login reply. Null means the key was absent or null, which is
     /// different from any number.
     /// </summary>
+    [System.Serializable]
     public class ProductAddons
     {
         [JsonProperty(PropertyName = "monthly-maintenance_wpoa86gu")]

@@ -2491,9 +2491,9 @@ namespace SolnoTia.Frontend
                         handled = true;
                     }
                 }
-                else if (this.OnBeforeMouseWheel(e))
+                else if (!this.OnBeforeMouseWheel(e))
                 {
-                    // A true result from BeforeMouseWheel ends the handler here. The return also
+                    // A false result from BeforeMouseWheel ends the handler here. The return also
                     // skips the base call at the end.
                     handled = true;
                     return;
@@ -2646,9 +2646,9 @@ namespace SolnoTia.Frontend
         /// </summary>
         protected virtual bool OnBeforeMouseWheel(EventArgs e)
         {
-            // With no subscriber this returns true. The wheel event is then treated as consumed,
-            // and neither the items nor the base class receive it. A subscriber must return false
-            // to let the panel process the wheel itself.
+            // With no subscriber this returns true and the panel processes the wheel itself. A
+            // subscriber returns false to block the wheel, which neither the items nor the base
+            // class then receive.
             return this.BeforeMouseWheel == null || this.BeforeMouseWheel(this, e);
         }
 

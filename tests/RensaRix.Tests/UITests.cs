@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using RensaRix.Shared;
+using SolnoTia.Backend;
 using SolnoTia.Frontend;
 using Xunit;
 
@@ -245,6 +247,37 @@ namespace RensaRix.Tests
 				Assert.Equal(new VirtualControl[] { second, first }, panel.VirtualControls);
 				Assert.Same(panel, first.Owner);
 			}
+		}
+
+		// The category panel passes the wheel on (to its items, then its MouseWheel) unless BeforeMouseWheel blocks
+		// it, as the UI's handler does while busy.
+		[Fact]
+		public void CategoryPanelTakesTheWheelUnlessBlocked()
+		{
+			using (VirtualCategoryPanel panel = new VirtualCategoryPanel())
+			{
+				int wheeled = 0;
+				panel.MouseWheel += (sender, e) => wheeled++;
+				MethodInfo onMouseWheel = typeof(VirtualCategoryPanel).GetMethod("OnMouseWheel", BindingFlags.Instance | BindingFlags.NonPublic);
+				onMouseWheel.Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120) });
+				Assert.Equal(1, wheeled);
+				panel.BeforeMouseWheel += (sender, e) => false;
+				onMouseWheel.Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120) });
+				Assert.Equal(1, wheeled);
+			}
+		}
+
+		// The login data, which asks to be kept in settings in binary form, is saved that way and read back.
+		[Fact]
+		public void LoginDataSavesAsABinarySetting()
+		{
+			LoginData data = new LoginData("<Data><Email>alice@example.com</Email><ProductAccess><VPN>7</VPN></ProductAccess></Data>");
+			SettingsProperty property = new SettingsProperty("LoginData") { PropertyType = typeof(LoginData),
+				SerializeAs = ((SettingsSerializeAsAttribute)Attribute.GetCustomAttribute(typeof(LoginData), typeof(SettingsSerializeAsAttribute))).SerializeAs };
+			object saved = new SettingsPropertyValue(property) { PropertyValue = data }.SerializedValue;
+			LoginData read = (LoginData)new SettingsPropertyValue(property) { SerializedValue = saved, Deserialized = false }.PropertyValue;
+			Assert.Equal("alice@example.com", read.Email);
+			Assert.Equal(7, read.ProductAccess.VPN);
 		}
 	}
 }
