@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.MemoryMappedFiles;
 using System.Threading;
 using System.Threading.Tasks;
 using RensaRix.Shared;
@@ -26,10 +27,33 @@ namespace RensaRix.Tests
 		}
 
 		/// <summary>
+		/// The UI's Communicator and the service's on names of their own, whose files are removed afterwards.
+		/// </summary>
+		private static void WithPair(Action<UICommunicator, ServiceCommunicator> test)
+		{
+			string name = "Test" + Guid.NewGuid().ToString("N");
+			UICommunicator ui = new UICommunicator(name + "-UI", name + "-SVC");
+			ServiceCommunicator service = new ServiceCommunicator(name + "-SVC", name + "-UI");
+			try
+			{
+				test(ui, service);
+			}
+			finally
+			{
+				ui.StopComms();
+				service.StopComms();
+				foreach (string file in Directory.GetFiles(CrossProcessMutex.SharedFolder, "Global." + name + "*"))
+				{
+					File.Delete(file);
+				}
+			}
+		}
+
+		/// <summary>
 		/// A message that is no command, one side's sending across a lock the other holds past the timeout, and an
 		/// acknowledgement left in the map from an earlier run: the channel goes on to carry the next request.
 		/// </summary>
-		private static void ChannelGoesOn(CrossProcessMutex sendBox, System.IO.MemoryMappedFiles.MemoryMappedFile acks,
+		private static void ChannelGoesOn(CrossProcessMutex sendBox, MemoryMappedFile acks,
 			Action sendNoCommand, Action<bool> receiving, Func<string, Task<Command>> send)
 		{
 			sendNoCommand();
@@ -60,10 +84,7 @@ namespace RensaRix.Tests
 		[Fact]
 		public void ChannelGoesOnAfterABadMessageAHeldLockAndAStaleAck()
 		{
-			string name = "Test" + Guid.NewGuid().ToString("N");
-			UICommunicator ui = new UICommunicator(name + "-UI", name + "-SVC");
-			ServiceCommunicator service = new ServiceCommunicator(name + "-SVC", name + "-UI");
-			try
+			WithPair((ui, service) =>
 			{
 				service.CommandReceived += c => { service.SendResponse(c, ResponseIDs.Response1, c.Info + "!"); return Task.Delay(0); };
 				ui.CommandReceived += c => { ui.SendResponse(c, ResponseIDs.Response1, c.Info + "!"); return Task.Delay(0); };
@@ -73,26 +94,14 @@ namespace RensaRix.Tests
 					on => service.receiver.Processing_Switch = on, info => ui.SendCommand(CommandIDs.AppVersion, ResponseIDs.Standby_SuccessFail, info, 10));
 				ChannelGoesOn(service.sender.send_memory_mutex, service.sender.marked_guids, () => service.sender.AddMessageToQueue<Command>(null),
 					on => ui.receiver.Processing_Switch = on, info => service.SendCommand(CommandIDs.Inform, ResponseIDs.Standby_OK, info, 10));
-			}
-			finally
-			{
-				ui.StopComms();
-				service.StopComms();
-				foreach (string file in Directory.GetFiles(CrossProcessMutex.SharedFolder, "Global." + name + "*"))
-				{
-					File.Delete(file);
-				}
-			}
+			});
 		}
 
 		// The UI's Communicator and the service's, each side's request answered by the other.
 		[Fact]
 		public void ReplyCarriesTheCommandGuidAndResponseIdsAreRefused()
 		{
-			string name = "Test" + Guid.NewGuid().ToString("N");
-			UICommunicator ui = new UICommunicator(name + "-UI", name + "-SVC");
-			ServiceCommunicator service = new ServiceCommunicator(name + "-SVC", name + "-UI");
-			try
+			WithPair((ui, service) =>
 			{
 				int timeout = ServiceCommunicator.ComSysUtils.TIMEOUT_MS;
 				ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = 100;
@@ -121,16 +130,7 @@ namespace RensaRix.Tests
 				Assert.Null(ui.SendCommand(CommandIDs.AppVersion, ResponseIDs.Response1, "", 1).Result);
 				Assert.False(service.SendResponse(reply, ResponseIDs.Standby_OK, ""));
 				Assert.False(ui.SendResponse(reply, ResponseIDs.Standby_OK, ""));
-			}
-			finally
-			{
-				ui.StopComms();
-				service.StopComms();
-				foreach (string file in Directory.GetFiles(CrossProcessMutex.SharedFolder, "Global." + name + "*"))
-				{
-					File.Delete(file);
-				}
-			}
+			});
 		}
 	}
 }
