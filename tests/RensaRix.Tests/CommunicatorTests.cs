@@ -14,16 +14,26 @@ namespace RensaRix.Tests
 	[Collection("Communicator")]
 	public class CommunicatorTests
 	{
-		// A read or a clear whose wait for the lock times out leaves the lock alone (it used to release a lock it did
-		// not hold, and throw).
-		private static void ReadTimesOut(CrossProcessMutex held, Func<bool> read)
+		/// <summary>
+		/// Runs the step while another thread holds the lock for 300 ms and the Communicators wait 100 ms for a lock.
+		/// </summary>
+		private static void WhileHeld(CrossProcessMutex held, Action step)
 		{
+			int timeout = ServiceCommunicator.ComSysUtils.TIMEOUT_MS;
+			ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = 100;
 			ManualResetEvent taken = new ManualResetEvent(false);
 			Thread holder = new Thread(() => { held.WaitOne(); taken.Set(); Thread.Sleep(300); held.ReleaseMutex(); });
 			holder.Start();
 			taken.WaitOne();
-			Assert.False(read());
-			holder.Join();
+			try
+			{
+				step();
+			}
+			finally
+			{
+				holder.Join();
+				ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = timeout;
+			}
 		}
 
 		/// <summary>
@@ -59,16 +69,9 @@ namespace RensaRix.Tests
 			sendNoCommand();
 			Assert.Equal("after!", send("after").Result?.Info);
 
-			int timeout = ServiceCommunicator.ComSysUtils.TIMEOUT_MS;
-			ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = 100;
-			ManualResetEvent taken = new ManualResetEvent(false);
-			Thread holder = new Thread(() => { sendBox.WaitOne(); taken.Set(); Thread.Sleep(500); sendBox.ReleaseMutex(); });
-			holder.Start();
-			taken.WaitOne();
-			Task<Command> held = send("held");
-			holder.Join();
+			Task<Command> held = null;
+			WhileHeld(sendBox, () => held = send("held"));
 			Assert.Equal("held!", held.Result?.Info);
-			ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = timeout;
 
 			receiving(false);
 			Thread.Sleep(500); // the sender's own check of the last acknowledgement is over
@@ -103,15 +106,14 @@ namespace RensaRix.Tests
 		{
 			WithPair((ui, service) =>
 			{
-				int timeout = ServiceCommunicator.ComSysUtils.TIMEOUT_MS;
-				ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = 100;
-				ReadTimesOut(service.receiver.send_memory_mutex, () => service.receiver.ReadMessage(out Guid unused, out byte[] message));
-				ReadTimesOut(ui.receiver.send_memory_mutex, () => ui.receiver.ReadMessage(out Guid unused, out byte[] message));
-				ReadTimesOut(service.receiver.send_memory_mutex, () => { service.receiver.EraseSentMessageGUID(); return false; });
-				ReadTimesOut(ui.receiver.send_memory_mutex, () => { ui.receiver.EraseSentMessageGUID(); return false; });
-				ReadTimesOut(service.sender.receipt_acknowledgement_memory_mutex, () => { service.sender.ClearMarkedGUIDS(); return false; });
-				ReadTimesOut(ui.sender.receipt_acknowledgement_memory_mutex, () => { ui.sender.ClearMarkedGUIDS(); return false; });
-				ServiceCommunicator.ComSysUtils.TIMEOUT_MS = UICommunicator.ComSysUtils.TIMEOUT_MS = timeout;
+				// A read or a clear whose wait for the lock times out leaves the lock alone (it used to release a lock it
+				// did not hold, and throw).
+				WhileHeld(service.receiver.send_memory_mutex, () => Assert.False(service.receiver.ReadMessage(out Guid unused, out byte[] message)));
+				WhileHeld(ui.receiver.send_memory_mutex, () => Assert.False(ui.receiver.ReadMessage(out Guid unused, out byte[] message)));
+				WhileHeld(service.receiver.send_memory_mutex, service.receiver.EraseSentMessageGUID);
+				WhileHeld(ui.receiver.send_memory_mutex, ui.receiver.EraseSentMessageGUID);
+				WhileHeld(service.sender.receipt_acknowledgement_memory_mutex, service.sender.ClearMarkedGUIDS);
+				WhileHeld(ui.sender.receipt_acknowledgement_memory_mutex, ui.sender.ClearMarkedGUIDS);
 
 				Guid received = Guid.Empty;
 				service.CommandReceived += c => { received = c.guid; service.SendResponse(c, ResponseIDs.Response1, c.Info); return Task.Delay(0); };

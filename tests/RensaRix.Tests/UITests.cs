@@ -259,10 +259,11 @@ namespace RensaRix.Tests
 				int wheeled = 0;
 				panel.MouseWheel += (sender, e) => wheeled++;
 				MethodInfo onMouseWheel = typeof(VirtualCategoryPanel).GetMethod("OnMouseWheel", BindingFlags.Instance | BindingFlags.NonPublic);
-				onMouseWheel.Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120) });
+				object[] wheel = { new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120) };
+				onMouseWheel.Invoke(panel, wheel);
 				Assert.Equal(1, wheeled);
 				panel.BeforeMouseWheel += (sender, e) => false;
-				onMouseWheel.Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120) });
+				onMouseWheel.Invoke(panel, wheel);
 				Assert.Equal(1, wheeled);
 			}
 		}
@@ -275,7 +276,7 @@ namespace RensaRix.Tests
 			SettingsProperty property = new SettingsProperty("LoginData") { PropertyType = typeof(LoginData),
 				SerializeAs = ((SettingsSerializeAsAttribute)Attribute.GetCustomAttribute(typeof(LoginData), typeof(SettingsSerializeAsAttribute))).SerializeAs };
 			object saved = new SettingsPropertyValue(property) { PropertyValue = data }.SerializedValue;
-			LoginData read = (LoginData)new SettingsPropertyValue(property) { SerializedValue = saved, Deserialized = false }.PropertyValue;
+			LoginData read = (LoginData)new SettingsPropertyValue(property) { SerializedValue = saved }.PropertyValue;
 			Assert.Equal("alice@example.com", read.Email);
 			Assert.Equal(7, read.ProductAccess.VPN);
 		}
